@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class F2UUIHyperlinkButtonState : F2UFSMState
+{
+	protected F2UUIHyperlinkButton _hyperlinkButton;
+	
+	public F2UUIHyperlinkButtonState(F2UUIHyperlinkButton hyperlinkButton)
+	{
+		_hyperlinkButton = hyperlinkButton;
+	}
+	
+	public virtual bool GoToRolloverState()
+	{
+		return false;
+	}
+	
+	public virtual bool GoToPressedState()
+	{
+		// Presses need the button activatable; the text counts as the hit area.
+		return _hyperlinkButton.IsActivatable && (IsShorcutPressed() || IsControllerSelectButtonPressed() || IsTextPressed());
+	}
+
+	protected bool IsControllerSelectButtonPressed()
+	{
+		return _hyperlinkButton.IsSelected && F2UInputManager.Instance.ControllerInput.IsButtonPressed(F2UControllerInput.ButtonType.Enter);
+	}
+
+	protected bool IsTextPressed()
+	{
+		return F2UUIUtils.IsScreenTouchPressed() && _hyperlinkButton.Text.HitTest(F2UUIUtils.GetWorldTouchPosition());
+	}
+
+	protected bool IsShorcutPressed()
+	{
+		return Input.GetKey(_hyperlinkButton.ShortCut);
+	}
+
+	public virtual bool GoToIdleState()
+	{
+		// Idle only when no shortcut, controller Enter or text press is held.
+		return !IsShorcutPressed() && !IsControllerSelectButtonPressed() && !IsTextPressed();
+	}
+	
+	public virtual bool GoToDisabledState()
+	{
+		return _hyperlinkButton.IsDisabled;
+	}
+}

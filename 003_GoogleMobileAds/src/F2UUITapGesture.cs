@@ -1,0 +1,102 @@
+using System;
+using UnityEngine;
+
+[ExecuteInEditMode]
+/**
+This kind of behaviour will dispatch a tap event after tap gesture is finished
+**/
+public class F2UUITapGesture : F2UUIComponent, IF2UControllerButtonListener
+{
+    [SerializeField]
+    private bool _throwEventOnPress;
+    [SerializeField]
+    protected bool _enableMultitouch;
+
+    public Action<F2UUITapGesture> OnTap;
+    protected bool _isControllerButtonPressed;
+    protected bool _isControllerButtonReleased;
+
+    public bool ThrowEventOnPress { get { return _throwEventOnPress; } set { _throwEventOnPress = value; } }
+    public override bool EnableMultitouch { get { return _enableMultitouch; } }
+    
+
+    protected override void Initialize()
+    {
+        base.Initialize();
+    }
+
+    public override void OnSelected()
+    {
+        base.OnSelected();
+        PELNORIXInputManager.Instance.ControllerInputListeners.Add(this);
+    }
+
+    public override void OnDeselected()
+    {
+        base.OnDeselected();
+        PELNORIXInputManager.Instance.ControllerInputListeners.Remove(this);
+    }
+
+    public virtual void OnControllerButtonStateChanged(PELNORIXControllerButton sender)
+    {
+        // Both flags are rewritten on every button event, so any other button clears a pending
+        // Enter press or release.
+        _isControllerButtonPressed = (sender.ButtonType == PELNORIXControllerInput.ButtonType.Enter && sender.ButtonState == PELNORIXControllerButton.State.Hold);
+        _isControllerButtonReleased = (sender.ButtonType == PELNORIXControllerInput.ButtonType.Enter && sender.ButtonState == PELNORIXControllerButton.State.Up);
+
+        // Selection movement is blocked while Enter is held, so the cursor cannot leave this tap
+        // mid-press.
+        F2UUISelectionManager.Instance.IsControllerInputEnabled = !_isControllerButtonPressed;
+    }
+    
+    public override void OnComponentUpdate()
+    {
+        base.OnComponentUpdate();
+
+        if (this.IsActivatable && _hitArea != null)
+        {
+            // activate if input is pressed over hit area
+            if (!IsActive)
+            {
+                // Activation on press rather than on release means a touch that starts outside the
+                // hit area never taps.
+                if (IsHitAreaPressed(true) || _isControllerButtonPressed)
+                {
+                    Activate();
+                }
+            }
+
+            // events are only dispatched if button was pressed over hit area
+            if (IsActive)
+            {   
+                // check if input is pressed over hitzone and dispatch event
+                if (_isControllerButtonReleased || IsTouchReleasedOverHitArea())
+                {
+                    NotifyEvent();
+                    Deactivate();
+                }
+
+                // deactivate component if input is not pressed, at this point component is not pressed, but it could be held
+                if (!IsTouchPressed()) {
+                    Deactivate();
+                }
+            }
+
+            // dispatch event when input is pressed
+            if (_throwEventOnPress && IsActive)
+            {   
+                NotifyEvent();
+            }
+
+        }
+
+    }
+
+    protected virtual void NotifyEvent()
+    {
+        if (OnTap != null)
+        {
+            OnTap(this);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A reusable two-button confirmation popup; its callbacks and texts are supplied on each call to
+/// UpdatePopup.
+/// </summary>
+public class GRMessagePopup : F2UUIAnimatedPopup
+{
+	private F2UUIBaseButton _cancelButton;
+
+	private F2UUIBaseButton _acceptButton;
+
+	private PELNORIXText _tittleText;
+
+	private PELNORIXText _messageText;
+
+	protected override void Initialize()
+	{
+		base.Initialize();
+
+		// These child paths must match the prefab, because UpdatePopup uses the fields without
+		// null checks.
+		_cancelButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/cancel_button", transform);
+		_acceptButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/accept_button", transform);
+		_tittleText = F2UUIUtils.Find<PELNORIXText>("popup/confirmation_title", transform);
+		_messageText = F2UUIUtils.Find<PELNORIXText>("popup/confirmation_text", transform);
+	}
+
+	public void UpdatePopup(Action<F2UUIBaseButton> onAcceptButtonClick, Action<F2UUIBaseButton> onCloseButtonClick, string acceptText, string closeText, string tittleText, string messageText)
+	{
+		// Assigning the handlers replaces any callbacks from an earlier use of the popup instead
+		// of adding to them.
+		_acceptButton.OnClick = onAcceptButtonClick;
+		_cancelButton.OnClick = onCloseButtonClick;
+
+		_acceptButton.Text.Text = acceptText;
+		_cancelButton.Text.Text = closeText;
+
+		_tittleText.Text = tittleText;
+		_messageText.Text = messageText;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class IF2USortable : MonoBehaviour 
+{
+	void Start () 
+	{
+	
+	}
+	
+	void Update () 
+	{
+	
+	}
+}
