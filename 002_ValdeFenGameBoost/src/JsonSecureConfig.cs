@@ -63,10 +63,9 @@ namespace ValdeFen.GameBoost
                 // Cache or no-data errors that did not come from the network are ignored; any
                 // other error also leaves the stored values as they are.
                 Dictionary<string, object> error = (Dictionary<String, object>)Json.Deserialize(errorJson);
-                // The casts assume the deserializer gives int for these numbers; any other numeric
-                // type throws InvalidCastException.
-                bool fromNetwork = ((int)error["fromNetwork"] == 1);
-                int code = (int)error["resultCode"];
+                // The deserializer gives long for these numbers, so they are unboxed as long.
+                bool fromNetwork = ((long)error["fromNetwork"] == 1);
+                int code = (int)((long)error["resultCode"]);
                 if (!fromNetwork && (code == (int)GameBoostPluginCSharp.ResultCode.DataAbsent || code == (int)GameBoostPluginCSharp.ResultCode.EmptyCache || code == (int)GameBoostPluginCSharp.ResultCode.NoCacheFile
                     || code == (int)GameBoostPluginCSharp.ResultCode.CacheFileError || code == (int)GameBoostPluginCSharp.ResultCode.CorruptCache || code == (int)GameBoostPluginCSharp.ResultCode.OldCache))
                 {
