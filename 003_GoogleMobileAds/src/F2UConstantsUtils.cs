@@ -43,7 +43,7 @@ public class F2UConstantsUtils
 			F2UBuildSettings.Instance.Reload();
 			// Only AssetFolderType.Resources selects the "f2u" paths. Every other value selects
 			// the "F2UResources" ones.
-			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.Resources)
+			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.ResourcesFolder)
 			{
 				return F2U_RESOURCES_PATH;
 			} 
@@ -61,7 +61,7 @@ public class F2UConstantsUtils
 	{
 		get {
 			F2UBuildSettings.Instance.Reload();
-			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.Resources)
+			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.ResourcesFolder)
 			{
 				return ANIMATIONS_RESOURCES_PATH;
 			} 
@@ -76,7 +76,7 @@ public class F2UConstantsUtils
 	{
 		get {
 			F2UBuildSettings.Instance.Reload();
-			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.Resources)
+			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.ResourcesFolder)
 			{
 				return TEXTS_RESOURCES_PATH;
 			} 
@@ -91,7 +91,7 @@ public class F2UConstantsUtils
 	{
 		get {
 			F2UBuildSettings.Instance.Reload();
-			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.Resources)
+			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.ResourcesFolder)
 			{
 				return TEXTURES_RESOURCES_PATH;
 			} 
@@ -106,7 +106,7 @@ public class F2UConstantsUtils
 	{
 		get {
 			F2UBuildSettings.Instance.Reload();
-			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.Resources)
+			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.ResourcesFolder)
 			{
 				return FONTS_RESOURCES_PATH;
 			} 

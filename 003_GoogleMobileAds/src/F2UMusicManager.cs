@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
-using GameBoostUnity;
-using GameBoost;
+using ValdeFen.GameBoost;
 
 #region F2UMusicManager
 /// <summary>

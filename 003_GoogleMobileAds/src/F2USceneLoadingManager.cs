@@ -1,5 +1,5 @@
 using System;
-using GameBoost;
+using ValdeFen.GameBoost;
 using UnityEngine;
 
 

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using GameBoostUnity;
-using GameBoost;
+using ValdeFen.GameBoost;
 
 
 /// <summary>

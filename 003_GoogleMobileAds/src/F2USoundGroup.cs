@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GameBoostUnity;
-using GameBoost;
+using ValdeFen.GameBoost;
 using UnityEngine;
 
 

@@ -126,7 +126,7 @@ public sealed class F2UTextBinaryReader
                                 " for text = '" + F2UUIUtils.GetHierarchyPath(text.transform) + "', please import the font or assign the correct font binary to fix the issue.", F2ULogManager.Type.Warning, text.gameObject);
                         }
                     }
-                    else if (text.Font.fontName + "_" + indent != fontTextAssetNameInBinary && text.Font.Type == F2UFont.FontType.BinaryFont || (text.Font.fontName != fname && text.Font.Type == F2UFont.FontType.DynamicFont))
+                    else if (text.Font.fontName + "_" + indent != fontTextAssetNameInBinary && text.Font.Type == F2UFont.FontType.BitmapFont || (text.Font.fontName != fname && text.Font.Type == F2UFont.FontType.DynamicFont))
                     {
                         F2ULogManager.F2ULog("The text = '" + F2UUIUtils.GetHierarchyPath(text.transform) + "' has a different font assigned. The assigned font in binary/xfl is: '" + fontTextAssetNameInBinary + "'", F2ULogManager.Type.Warning, text.gameObject);
                     }

@@ -53,14 +53,14 @@ public class F2UUIAnchor : F2UUIComponent
         {
             if (_hitArea != null)
             {
-                if (PELNORIXCameraManager.HasInstance)
+                if (F2UCameraManager.HasInstance)
                 {
                     Bounds tHitAreaWorldBounds = _hitArea.GetWorldBounds();
 
                     // Viewport (0,0) and (1,1) are the bottom-left and top-right screen corners in
                     // world space.
-                    Vector2 tMinBorderWorld = PELNORIXCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(0, 0));
-                    Vector2 tMaxBorderWorld = PELNORIXCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(1f, 1f));
+                    Vector2 tMinBorderWorld = F2UCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(0, 0));
+                    Vector2 tMaxBorderWorld = F2UCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(1f, 1f));
 
                     float tLeftBorder = tMinBorderWorld.x;
                     float tBottomBorder = tMinBorderWorld.y;
@@ -103,12 +103,12 @@ public class F2UUIAnchor : F2UUIComponent
                 }
                 else
                 {
-                    PELNORIXLogManager.PELNORIXLog("Can't apply anchor because PELNORIXCameraManager is null", PELNORIXLogManager.Type.Warning, gameObject);
+                    F2ULogManager.F2ULog("Can't apply anchor because F2UCameraManager is null", F2ULogManager.Type.Warning, gameObject);
                 }
             }
             else
             {
-                PELNORIXLogManager.PELNORIXLog("Can't apply anchor on game object = '" + F2UUIUtils.GetHierarchyPath(transform) + "' because _hitArea is null", PELNORIXLogManager.Type.Warning, gameObject);
+                F2ULogManager.F2ULog("Can't apply anchor on game object = '" + F2UUIUtils.GetHierarchyPath(transform) + "' because _hitArea is null", F2ULogManager.Type.Warning, gameObject);
             }
         }
     }

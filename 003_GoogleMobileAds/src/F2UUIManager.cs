@@ -19,9 +19,9 @@ public class F2UUIManager : MonoBehaviour
         {
             if (_instance == null)
             {
-                if (PELNORIXManagers.Instance != null)
+                if (F2UManagers.Instance != null)
                 {
-                    _instance = PELNORIXManagers.Instance.CreateNewManagerInstance<F2UUIManager>();
+                    _instance = F2UManagers.Instance.CreateNewManagerInstance<F2UUIManager>();
                 }
             }
 
@@ -152,13 +152,13 @@ public class F2UUIManager : MonoBehaviour
 	/// </summary>
 	public int FindAvailablePressedTouchId(F2UUIComponent component, bool checkForTopComponent)
 	{
-        List<int> tTouchIds = PELNORIXInputManager.Instance.ScreenInput.TouchIds;
+        List<int> tTouchIds = F2UInputManager.Instance.ScreenInput.TouchIds;
 		for (int i = 0; i < tTouchIds.Count; i++)
 		{
 			int tTouchId = tTouchIds[i];
 
             // is touch id available
-			if(!_touchesPerComponent.ContainsKey(tTouchId) && PELNORIXInputManager.Instance.ScreenInput.IsScreenTouchPressed(tTouchId)
+			if(!_touchesPerComponent.ContainsKey(tTouchId) && F2UInputManager.Instance.ScreenInput.IsScreenTouchPressed(tTouchId)
 				&& component.IsTouchOverHitArea(checkForTopComponent, tTouchId))
             {
 				return tTouchId;

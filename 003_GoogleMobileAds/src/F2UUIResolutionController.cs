@@ -28,11 +28,11 @@ public class F2UUIResolutionController : F2UUIComponent
 
     public void UpdateResolution()
     {
-        if(PELNORIXCameraManager.HasInstance)
+        if(F2UCameraManager.HasInstance)
         {
             // get camera boundaries
-            Vector2 tMinBorderWorld = PELNORIXCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(0, 0));
-            Vector2 tMaxBorderWorld = PELNORIXCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(1f, 1f));
+            Vector2 tMinBorderWorld = F2UCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(0, 0));
+            Vector2 tMaxBorderWorld = F2UCameraManager.Instance.Camera.ViewportToWorldPoint(new Vector3(1f, 1f));
             
             // calculate bounds size
             float tLeftBorder = tMinBorderWorld.x;
@@ -63,7 +63,7 @@ public class F2UUIResolutionController : F2UUIComponent
         }
         else
         {
-            PELNORIXLogManager.PELNORIXLog("Can't fit UI using resolution controller because there is no PELNORIXCameraManager instance", PELNORIXLogManager.Type.Warning, gameObject);
+            F2ULogManager.F2ULog("Can't fit UI using resolution controller because there is no F2UCameraManager instance", F2ULogManager.Type.Warning, gameObject);
         }
     }
 }

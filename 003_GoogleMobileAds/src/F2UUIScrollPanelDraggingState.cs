@@ -38,7 +38,7 @@ public class F2UUIScrollPanelDraggingState : F2UUIScrollPanelState
             Vector2 offset = _scrollPanel.LastTouchPosition - newPosition;
             // Vertical drags use -offset.y so that moving the finger up raises the offset;
             // horizontal uses +offset.x so that dragging left raises it.
-            _scrollPanel.ScrollingOffset += _scrollPanel._orientation == Orientation.VERTICAL ? -offset.y : offset.x;
+            _scrollPanel.ScrollingOffset += _scrollPanel._orientation == F2UUIScrollPanel.Orientation.Vertical ? -offset.y : offset.x;
 
             // Keeps at most four samples: the check runs before the add, so the list only trims
             // once it already holds more than three.
@@ -59,7 +59,7 @@ public class F2UUIScrollPanelDraggingState : F2UUIScrollPanelState
                 Vector3 previous = _framesForDeaceleration[i];
                 // Uses the same sign rule as UpdateDragging, so a release carries on in the
                 // direction of the drag.
-                float offset = _scrollPanel._orientation == Orientation.VERTICAL ? newPosition.y - previous.y : previous.x - newPosition.x;
+                float offset = _scrollPanel._orientation == F2UUIScrollPanel.Orientation.Vertical ? newPosition.y - previous.y : previous.x - newPosition.x;
                 // Keeps the sample with the largest travel from the release point, whatever its
                 // sign.
                 _scrollPanel.CurrentDecelerationOffset = Mathf.Abs(offset) > Mathf.Abs(_scrollPanel.CurrentDecelerationOffset) ?

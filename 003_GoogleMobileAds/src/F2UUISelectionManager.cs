@@ -40,10 +40,10 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 		{
 			if (_instance == null)
 			{
-				if (PELNORIXManagers.Instance != null)
+				if (F2UManagers.Instance != null)
 				{
 					// Registers as a controller listener once on first creation.
-					_instance = PELNORIXManagers.Instance.CreateNewManagerInstance<F2UUISelectionManager>();
+					_instance = F2UManagers.Instance.CreateNewManagerInstance<F2UUISelectionManager>();
 					_instance.Initialize();
 				}
 			}
@@ -58,7 +58,7 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 
     private void Initialize()
     {
-        PELNORIXInputManager.Instance.ControllerInputListeners.Add(this);
+        F2UInputManager.Instance.ControllerInputListeners.Add(this);
     }
 
     /// <summary>
@@ -108,9 +108,9 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 		}
 	}
 
-	public virtual void OnControllerButtonStateChanged(PELNORIXControllerButton sender)
+	public virtual void OnControllerButtonStateChanged(F2UControllerButton sender)
 	{
-        if (_isControllerInputEnabled && sender.ButtonState == PELNORIXControllerButton.State.Up)
+        if (_isControllerInputEnabled && sender.ButtonState == F2UControllerButton.State.Up)
         {
             MoveSelection(sender.ButtonType);
         }
@@ -133,7 +133,7 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
         _selectables.Remove(component);
     }
 
-	private void MoveSelection(PELNORIXControllerInput.ButtonType direction)
+	private void MoveSelection(F2UControllerInput.ButtonType direction)
     {
 		if(_selectedComponent != null)
 		{
@@ -157,7 +157,7 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
     /// example, moving right to a target 4 right and 3 up gives 3 + 5 * 0.3 = 4.5. Returns null for
     /// an empty list.
     /// </summary>
-    private IF2UUISelectable FindNearestSelectableAtDirection(List<IF2UUISelectable> selectables, PELNORIXControllerInput.ButtonType direction)
+    private IF2UUISelectable FindNearestSelectableAtDirection(List<IF2UUISelectable> selectables, F2UControllerInput.ButtonType direction)
     {
         IF2UUISelectable tSelectableCandidate = null;
         float tMinDistance = float.MaxValue;
@@ -172,12 +172,12 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 
             switch (direction)
             {
-                case PELNORIXControllerInput.ButtonType.Left:
-                case PELNORIXControllerInput.ButtonType.Right:
+                case F2UControllerInput.ButtonType.Left:
+                case F2UControllerInput.ButtonType.Right:
                     tDistance = Mathf.Abs(tSelectable.WorldPosition.y - _selectedComponent.WorldPosition.y);
                     break;
-                case PELNORIXControllerInput.ButtonType.Up:
-                case PELNORIXControllerInput.ButtonType.Down:
+                case F2UControllerInput.ButtonType.Up:
+                case F2UControllerInput.ButtonType.Down:
                     tDistance = Mathf.Abs(tSelectable.WorldPosition.x - _selectedComponent.WorldPosition.x);
                     break;
             }
@@ -196,7 +196,7 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
         return tSelectableCandidate;
     }
 
-    private List<IF2UUISelectable> FindSelectablesAtDirection(PELNORIXControllerInput.ButtonType direction)
+    private List<IF2UUISelectable> FindSelectablesAtDirection(F2UControllerInput.ButtonType direction)
     {
         List<IF2UUISelectable> tSelectablesAtDirection = new List<IF2UUISelectable>();
 
@@ -211,25 +211,25 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
             {
                 switch (direction)
                 {
-                    case PELNORIXControllerInput.ButtonType.Down:
+                    case F2UControllerInput.ButtonType.Down:
                         if (tSelectable.WorldPosition.y < _selectedComponent.WorldPosition.y)
                         {
                             tSelectablesAtDirection.Add(tSelectable);
                         }
                         break;
-                    case PELNORIXControllerInput.ButtonType.Left:
+                    case F2UControllerInput.ButtonType.Left:
                         if (tSelectable.WorldPosition.x < _selectedComponent.WorldPosition.x)
                         {
                             tSelectablesAtDirection.Add(tSelectable);
                         }
                         break;
-                    case PELNORIXControllerInput.ButtonType.Right:
+                    case F2UControllerInput.ButtonType.Right:
                         if (tSelectable.WorldPosition.x > _selectedComponent.WorldPosition.x)
                         {
                             tSelectablesAtDirection.Add(tSelectable);
                         }
                         break;
-                    case PELNORIXControllerInput.ButtonType.Up:
+                    case F2UControllerInput.ButtonType.Up:
                         if (tSelectable.WorldPosition.y > _selectedComponent.WorldPosition.y)
                         {
                             tSelectablesAtDirection.Add(tSelectable);

@@ -52,16 +52,16 @@ public class F2UUISwipeGesture : F2UUIComponent, IF2UControllerButtonListener
     public override void OnSelected()
     {
         base.OnSelected();
-        PELNORIXInputManager.Instance.ControllerInputListeners.Add(this);
+        F2UInputManager.Instance.ControllerInputListeners.Add(this);
     }
 
     public override void OnDeselected()
     {
         base.OnDeselected();
-        PELNORIXInputManager.Instance.ControllerInputListeners.Remove(this);
+        F2UInputManager.Instance.ControllerInputListeners.Remove(this);
     }
 
-    public virtual void OnControllerButtonStateChanged(PELNORIXControllerButton sender)
+    public virtual void OnControllerButtonStateChanged(F2UControllerButton sender)
     {
         UpdateEnterAndBackInput(sender);
         CheckSwipeFromController(sender);
@@ -73,13 +73,13 @@ public class F2UUISwipeGesture : F2UUIComponent, IF2UControllerButtonListener
     /// it was false, the gesture is deactivated and the flag turns true. Back always restores
     /// selection movement.
     /// </summary>
-    private void UpdateEnterAndBackInput(PELNORIXControllerButton sender)
+    private void UpdateEnterAndBackInput(F2UControllerButton sender)
     {
-        if (sender.ButtonState == PELNORIXControllerButton.State.Up)
+        if (sender.ButtonState == F2UControllerButton.State.Up)
         {
             switch (sender.ButtonType)
             {
-                case PELNORIXControllerInput.ButtonType.Enter:
+                case F2UControllerInput.ButtonType.Enter:
                     if (F2UUISelectionManager.Instance.IsControllerInputEnabled)
                     {
                         Activate();
@@ -93,7 +93,7 @@ public class F2UUISwipeGesture : F2UUIComponent, IF2UControllerButtonListener
                     F2UUISelectionManager.Instance.IsControllerInputEnabled = !F2UUISelectionManager.Instance.IsControllerInputEnabled;
                     break;
 
-                case PELNORIXControllerInput.ButtonType.Back:
+                case F2UControllerInput.ButtonType.Back:
                     F2UUISelectionManager.Instance.IsControllerInputEnabled = true;
                     Deactivate();
                     break;
@@ -170,24 +170,24 @@ public class F2UUISwipeGesture : F2UUIComponent, IF2UControllerButtonListener
     /// Works only after Enter has switched IsControllerInputEnabled off. Direction buttons then map
     /// straight to swipes, ignoring _detectSwipeDirection and the distance thresholds.
     /// </summary>
-    private void CheckSwipeFromController(PELNORIXControllerButton sender)
+    private void CheckSwipeFromController(F2UControllerButton sender)
     {
-        if (!F2UUISelectionManager.Instance.IsControllerInputEnabled && sender.ButtonState == PELNORIXControllerButton.State.Up)
+        if (!F2UUISelectionManager.Instance.IsControllerInputEnabled && sender.ButtonState == F2UControllerButton.State.Up)
         {
             SwipeDirections tSwipeDirection = SwipeDirections.None;
 
             switch(sender.ButtonType)
             {
-                case PELNORIXControllerInput.ButtonType.Left:
+                case F2UControllerInput.ButtonType.Left:
                     tSwipeDirection = SwipeDirections.Left;
                     break;
-                case PELNORIXControllerInput.ButtonType.Right:
+                case F2UControllerInput.ButtonType.Right:
                     tSwipeDirection = SwipeDirections.Right;
                     break;
-                case PELNORIXControllerInput.ButtonType.Down:
+                case F2UControllerInput.ButtonType.Down:
                     tSwipeDirection = SwipeDirections.Down;
                     break;
-                case PELNORIXControllerInput.ButtonType.Up:
+                case F2UControllerInput.ButtonType.Up:
                     tSwipeDirection = SwipeDirections.Up;
                     break;
             }

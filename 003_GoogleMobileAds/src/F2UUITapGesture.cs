@@ -28,21 +28,21 @@ public class F2UUITapGesture : F2UUIComponent, IF2UControllerButtonListener
     public override void OnSelected()
     {
         base.OnSelected();
-        PELNORIXInputManager.Instance.ControllerInputListeners.Add(this);
+        F2UInputManager.Instance.ControllerInputListeners.Add(this);
     }
 
     public override void OnDeselected()
     {
         base.OnDeselected();
-        PELNORIXInputManager.Instance.ControllerInputListeners.Remove(this);
+        F2UInputManager.Instance.ControllerInputListeners.Remove(this);
     }
 
-    public virtual void OnControllerButtonStateChanged(PELNORIXControllerButton sender)
+    public virtual void OnControllerButtonStateChanged(F2UControllerButton sender)
     {
         // Both flags are rewritten on every button event, so any other button clears a pending
         // Enter press or release.
-        _isControllerButtonPressed = (sender.ButtonType == PELNORIXControllerInput.ButtonType.Enter && sender.ButtonState == PELNORIXControllerButton.State.Hold);
-        _isControllerButtonReleased = (sender.ButtonType == PELNORIXControllerInput.ButtonType.Enter && sender.ButtonState == PELNORIXControllerButton.State.Up);
+        _isControllerButtonPressed = (sender.ButtonType == F2UControllerInput.ButtonType.Enter && sender.ButtonState == F2UControllerButton.State.Hold);
+        _isControllerButtonReleased = (sender.ButtonType == F2UControllerInput.ButtonType.Enter && sender.ButtonState == F2UControllerButton.State.Up);
 
         // Selection movement is blocked while Enter is held, so the cursor cannot leave this tap
         // mid-press.

@@ -666,7 +666,7 @@ public class F2UUIUtils
 	public static string GetHierarchyPath(IF2USprite sprite)
 	{
 		// The sprite's own name is appended after its parent's path, in the same separator format.
-		return GetHierarchyPath(sprite.ParentTransform) + CHILDREN_SEPARATOR + sprite.Name;
+		return GetHierarchyPath(sprite.ParentTransform) + CHILDREN_SEPARATOR + ((IF2UAnimatedObject)sprite).Name;
 	}
     
 	/// <summary>

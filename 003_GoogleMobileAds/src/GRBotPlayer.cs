@@ -40,7 +40,7 @@ public class GRBotPlayer : GRBasePlayer
 
         // The logical pile is updated at once. Melds, deadwood and drawResult are only recomputed
         // after the card animation lands, and after the caller has been notified.
-        seat.Data.cardsPile.AddCard(cardData, keepOrder: true);
+        seat.Data.cardsPile.AddCard(cardData, isFromDeck: true);
 
         seat.AddCard(card, (_card) =>
        {
@@ -100,7 +100,7 @@ public class GRBotPlayer : GRBasePlayer
 
             seat.AdjustCardsForDiscarding();
 
-            GinRummyLogic.Instance.discardPile.AddCard(card.Data, keepOrder: true);
+            GinRummyLogic.Instance.discardPile.AddCard(card.Data, isFromDeck: true);
 
             GinRummyController.Instance.discardPile.AddCard(card, (_card) =>
             {
@@ -121,7 +121,7 @@ public class GRBotPlayer : GRBasePlayer
     IEnumerator CheckForLayoff()
     {
         // Layoffs wait while animations are paused. This is polled once per physics step.
-        while (PELNORIXAnimationManager.Instance.IsPaused)
+        while (F2UAnimationManager.Instance.IsPaused)
             yield return new WaitForFixedUpdate();
 
         // Sorting puts deadwood in a stable order before the passes walk it by index.
@@ -162,7 +162,7 @@ public class GRBotPlayer : GRBasePlayer
 
                         seat.ShowMeldsAndDeadwoodCards(false, false);
 
-                        oponentSeat.Data.cardsPile.AddCard(card, keepOrder: true);
+                        oponentSeat.Data.cardsPile.AddCard(card, isFromDeck: true);
 
                         if (isLastCard)
                         {

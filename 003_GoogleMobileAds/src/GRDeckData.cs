@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using FPL;
 	
 /// <summary>
 /// Holds a fixed 52-card master list. Play draws from a working copy that Reset rebuilds from it.

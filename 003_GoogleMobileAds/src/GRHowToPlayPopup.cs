@@ -12,9 +12,9 @@ public class GRHowToPlayPopup : F2UUIAnimatedPopup
 
 	public F2UUIBaseButton backButton;
 
-	public PELNORIXText messageText;
+	public F2UText messageText;
 
-	public PELNORIXText pagesText;
+	public F2UText pagesText;
 
 	protected override void Initialize()
 	{
@@ -24,7 +24,7 @@ public class GRHowToPlayPopup : F2UUIAnimatedPopup
 		closeButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/close_button", transform);
 		nextButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/next_button", transform);
 		backButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/back_button", transform);
-		messageText = F2UUIUtils.Find<PELNORIXText>("popup/main_text", transform);
-		pagesText = F2UUIUtils.Find<PELNORIXText>("popup/page_counter_text", transform);
+		messageText = F2UUIUtils.Find<F2UText>("popup/main_text", transform);
+		pagesText = F2UUIUtils.Find<F2UText>("popup/page_counter_text", transform);
 	}
 }

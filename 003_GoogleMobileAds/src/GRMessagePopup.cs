@@ -11,9 +11,9 @@ public class GRMessagePopup : F2UUIAnimatedPopup
 
 	private F2UUIBaseButton _acceptButton;
 
-	private PELNORIXText _tittleText;
+	private F2UText _tittleText;
 
-	private PELNORIXText _messageText;
+	private F2UText _messageText;
 
 	protected override void Initialize()
 	{
@@ -23,8 +23,8 @@ public class GRMessagePopup : F2UUIAnimatedPopup
 		// null checks.
 		_cancelButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/cancel_button", transform);
 		_acceptButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/accept_button", transform);
-		_tittleText = F2UUIUtils.Find<PELNORIXText>("popup/confirmation_title", transform);
-		_messageText = F2UUIUtils.Find<PELNORIXText>("popup/confirmation_text", transform);
+		_tittleText = F2UUIUtils.Find<F2UText>("popup/confirmation_title", transform);
+		_messageText = F2UUIUtils.Find<F2UText>("popup/confirmation_text", transform);
 	}
 
 	public void UpdatePopup(Action<F2UUIBaseButton> onAcceptButtonClick, Action<F2UUIBaseButton> onCloseButtonClick, string acceptText, string closeText, string tittleText, string messageText)

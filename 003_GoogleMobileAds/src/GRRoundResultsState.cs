@@ -1,6 +1,5 @@
 using System.Collections;
 
-using F2U;
 
 using UnityEngine;
 

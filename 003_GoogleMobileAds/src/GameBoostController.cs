@@ -26,11 +26,11 @@ public class GameBoostController : MonoBehaviour
     {   
         ShowButton = false;
 
-        if (comparison == GameBoostCallbackHandler.EGameBoostAppVersionComparison.GB_EQUAL)
+        if (comparison == GameBoostCallbackHandler.EGameBoostAppVersionComparison.KGameBoostAppVersionSame)
         {
             Debug.Log("The installed version is the same as the server-reported version.");
         }
-        else if (comparison == GameBoostCallbackHandler.EGameBoostAppVersionComparison.LESSER)
+        else if (comparison == GameBoostCallbackHandler.EGameBoostAppVersionComparison.KGameBoostAppVersionLesser)
         {
             Debug.Log("The installed version is lesser than the server-reported version.");
             AppVersionUpdateURL = updateURL;
@@ -39,7 +39,7 @@ public class GameBoostController : MonoBehaviour
 
             GRPopupsController.Instance.ShowUpdatePopup(updateURL);
         }
-        else if (comparison == GameBoostCallbackHandler.EGameBoostAppVersionComparison.GREATER)
+        else if (comparison == GameBoostCallbackHandler.EGameBoostAppVersionComparison.KGameBoostAppVersionGreater)
         {
             Debug.Log("The installed version is greater than the server-reported version.");
         }

@@ -202,11 +202,11 @@ public class GinRummyLogic
 		{
 			if (winnerSeat.player is GRPlayer)
 			{
-				PELNORIXSoundManager.Instance.PlaySFX("GR/sounds/sfx/win_game", PELNORIXSoundChannel.Priorities.Normal, null);
+				F2USoundManager.Instance.PlaySFX("GR/sounds/sfx/win_game", F2USoundChannel.Priorities.Normal, null);
 			}
 			else
 			{
-				PELNORIXSoundManager.Instance.PlaySFX("GR/sounds/sfx/lose", PELNORIXSoundChannel.Priorities.Normal, null);
+				F2USoundManager.Instance.PlaySFX("GR/sounds/sfx/lose", F2USoundChannel.Priorities.Normal, null);
 			}
 
 			titleText = winnerName + " " + plural + " " + target;
@@ -223,11 +223,11 @@ public class GinRummyLogic
 			{
 				if (winnerSeat.player is GRPlayer)
 				{
-					PELNORIXSoundManager.Instance.PlaySFX("GR/sounds/sfx/win_game", PELNORIXSoundChannel.Priorities.Normal, null);
+					F2USoundManager.Instance.PlaySFX("GR/sounds/sfx/win_game", F2USoundChannel.Priorities.Normal, null);
 				}
 				else
 				{
-					PELNORIXSoundManager.Instance.PlaySFX("GR/sounds/sfx/lose", PELNORIXSoundChannel.Priorities.Normal, null);
+					F2USoundManager.Instance.PlaySFX("GR/sounds/sfx/lose", F2USoundChannel.Priorities.Normal, null);
 				}
 
 				titleText = winnerName + " " + plural + " " + target;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System;
 using UnityEngine;
-using GameBoostCSharp;
+using ValdeFen.GameBoost;
 
 public class JSONReader
 {

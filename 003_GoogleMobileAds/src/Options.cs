@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using GameBoostCSharp;
+using ValdeFen.GameBoost;
 using UnityEngine;
 
 public interface IF2UAnimatedObject

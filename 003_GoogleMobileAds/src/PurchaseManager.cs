@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using GameBoostCSharp;
+using ValdeFen.GameBoost;
 public class GRPurchasableItem
 {
     public string googleId;
