@@ -5,16 +5,9 @@ using GoogleMobileAds.Common;
 
 namespace GoogleMobileAds.Api
 {
-    public class InterstitialAd : IAdListener
+    public class InterstitialAd : AdEvents
     {
         private IGoogleMobileAdsInterstitialClient client;
-
-        public event EventHandler<EventArgs> AdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
-        public event EventHandler<EventArgs> AdOpened;
-        public event EventHandler<EventArgs> AdClosing;
-        public event EventHandler<EventArgs> AdClosed;
-        public event EventHandler<EventArgs> AdLeftApplication;
 
         public InterstitialAd(string adUnitId)
         {
@@ -35,54 +28,6 @@ namespace GoogleMobileAds.Api
         public void Destroy()
         {
             client.DestroyInterstitial();
-        }
-
-        void IAdListener.FireAdLoaded()
-        {
-            if (AdLoaded != null)
-            {
-                AdLoaded(this, EventArgs.Empty);
-            }
-        }
-
-        void IAdListener.FireAdFailedToLoad(string message)
-        {
-            if (AdFailedToLoad != null)
-            {
-                AdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = message });
-            }
-        }
-
-        void IAdListener.FireAdOpened()
-        {
-            if (AdOpened != null)
-            {
-                AdOpened(this, EventArgs.Empty);
-            }
-        }
-
-        void IAdListener.FireAdClosing()
-        {
-            if (AdClosing != null)
-            {
-                AdClosing(this, EventArgs.Empty);
-            }
-        }
-
-        void IAdListener.FireAdClosed()
-        {
-            if (AdClosed != null)
-            {
-                AdClosed(this, EventArgs.Empty);
-            }
-        }
-
-        void IAdListener.FireAdLeftApplication()
-        {
-            if (AdLeftApplication != null)
-            {
-                AdLeftApplication(this, EventArgs.Empty);
-            }
         }
     }
 }
