@@ -416,18 +416,26 @@ static void free_message(void)
     messageShowing = 0;
 }
 
-/* Splits a comma-separated list and adds (1), removes (0) each name. */
-static void change_notification_types(const char *csv, int add)
+enum { TYPES_ADD, TYPES_REMOVE, TYPES_REPLACE };
+
+/* Adds, removes or replaces the notification types of a comma-separated list. */
+static int change_notification_types(const char *csv, int change)
 {
+    if (!begun)
+        return NOT_BEGUN;
+    if (!csv)
+        return NULL_ARGUMENT;
+    if (change == TYPES_REPLACE)
+        items_free(&notificationTypes);
     char *names = strdup(csv), *rest = names, *name;
     while ((name = strsep(&rest, ",")))
     {
         if (!*name)
             continue;
-        if (add)
-            item_put(&notificationTypes, name);
-        else
+        if (change == TYPES_REMOVE)
             item_remove(&notificationTypes, name);
+        else
+            item_put(&notificationTypes, name);
     }
     free(names);
     Buf list = {0};
@@ -436,6 +444,7 @@ static void change_notification_types(const char *csv, int add)
         buf_addf(&list, "%s%s", item->key, item->next ? "," : "");
     native_log(LOG_INFO, "Notification types: %s", list.s);
     free(list.s);
+    return OK;
 }
 
 /* Exported functions */
@@ -832,33 +841,17 @@ int GameBoost_Vault_AsyncSetBlob(const char *token, int tokenLength, const char 
 
 int GameBoost_Unity_RegisterForNotifications(const char *types, int length)
 {
-    if (!begun)
-        return NOT_BEGUN;
-    if (!types)
-        return NULL_ARGUMENT;
-    change_notification_types(types, 1);
-    return OK;
+    return change_notification_types(types, TYPES_ADD);
 }
 
 int GameBoost_Unity_UnregisterFromNotifications(const char *types, int length)
 {
-    if (!begun)
-        return NOT_BEGUN;
-    if (!types)
-        return NULL_ARGUMENT;
-    change_notification_types(types, 0);
-    return OK;
+    return change_notification_types(types, TYPES_REMOVE);
 }
 
 int GameBoost_Unity_SetNotificationTypes(const char *types, int length)
 {
-    if (!begun)
-        return NOT_BEGUN;
-    if (!types)
-        return NULL_ARGUMENT;
-    items_free(&notificationTypes);
-    change_notification_types(types, 1);
-    return OK;
+    return change_notification_types(types, TYPES_REPLACE);
 }
 
 /* The message for an event, shown once a session unless the devel flag asks for always. */
