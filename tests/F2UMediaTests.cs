@@ -4,6 +4,108 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+/// <summary>A fresh world over a scratch copy of the shipped Resources, and the test-only data files the jobs read.</summary>
+static class Media
+{
+    static string s_Shipped;
+
+    public static string Root { get { return Resources.rootPath; } }
+
+    public static void Fresh()
+    {
+        Engine.Reset();
+        if (s_Shipped == null) s_Shipped = Resources.rootPath;
+        string root = Path.Combine(Path.GetTempPath(), "f2u-media-tests");
+        if (Directory.Exists(root)) Directory.Delete(root, true);
+        foreach (string file in Directory.GetFiles(s_Shipped, "*", SearchOption.AllDirectories))
+            Write(Path.Combine(root, Path.GetRelativePath(s_Shipped, file)), File.ReadAllBytes(file));
+        Resources.rootPath = root;
+        Application.persistentDataPath = Path.Combine(root, "data");
+    }
+
+    public static void Write(string path, byte[] bytes)
+    {
+        path = Path.Combine(Root, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, bytes);
+    }
+
+    /// <summary>Ints, floats, bytes, bools and .NET strings, little-endian, nested arrays flattened.</summary>
+    public static byte[] Bin(params object[] values)
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter writer = new BinaryWriter(stream);
+        Put(writer, values);
+        writer.Flush();
+        return stream.ToArray();
+    }
+
+    static void Put(BinaryWriter writer, object[] values)
+    {
+        foreach (object v in values)
+        {
+            if (v is object[]) Put(writer, (object[])v);
+            else if (v is int) writer.Write((int)v);
+            else if (v is float) writer.Write((float)v);
+            else if (v is byte) writer.Write((byte)v);
+            else if (v is bool) writer.Write((bool)v);
+            else if (v is short) writer.Write((short)v);
+            else if (v is ushort) writer.Write((ushort)v);
+            else if (v is uint) writer.Write((uint)v);
+            else if (v is byte[]) writer.Write((byte[])v);
+            else writer.Write((string)v);
+        }
+    }
+
+    /// <summary>The clips that the sound manager's channels are playing.</summary>
+    public static string[] Playing()
+    {
+        List<string> names = new List<string>();
+        foreach (AudioSource source in F2USoundManager.Instance.GetComponents<AudioSource>())
+            if (source.isPlaying) names.Add(source.clip.name);
+        return names.ToArray();
+    }
+
+    /// <summary>The PNG signature and IHDR size, all the stand-in reads of an image.</summary>
+    public static byte[] Png(int width, int height)
+    {
+        byte[] png = { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 0, 0, 0, 0, 0 };
+        png[18] = (byte)(width >> 8); png[19] = (byte)width; png[22] = (byte)(height >> 8); png[23] = (byte)height;
+        return png;
+    }
+
+    /// <summary>An atlas f2u/textures/NAME/NAME (.bytes, .mat, .png) with frames of w x h pixels in a row.</summary>
+    public static void Atlas(string name, int frames, int w, int h)
+    {
+        List<object> values = new List<object> { (byte)137, (byte)'F', (byte)'P', (byte)'T', 5, 0, w * frames, h, frames };
+        for (int i = 0; i < frames; i++) values.Add(new object[] { i * w, 0, w, h, false });
+        values.Add(name);
+        values.Add(name);
+        string dir = "f2u/textures/" + name + "/" + name;
+        Write(dir + ".bytes", Bin(values.ToArray()));
+        Write(dir + ".mat", new byte[0]);
+        Write(dir + ".png", Png(w * frames, h));
+    }
+
+    /// <summary>An animation binary: labels {frame, name}, actions {frame, type, goto}, sounds {frame, name}, layers {type, keys, name, path}.</summary>
+    public static byte[] Animation(int totalFrames, object[] labels, object[] actions, object[] sounds, params object[][] layers)
+    {
+        return Bin((byte)137, (byte)'F', (byte)'P', (byte)'A', 2, totalFrames, labels.Length / 2, labels, actions.Length / 3, actions,
+                   sounds.Length / 2, sounds, layers.Length, layers, "scene.fla");
+    }
+
+    /// <summary>A layer whose keyframes each span length frames from frame, at pixel position (x, y), as the reader uses the fields.</summary>
+    public static object[] Layer(int type, string name, string path, params object[][] keys)
+    {
+        return new object[] { type, keys.Length, keys, name, path };
+    }
+
+    public static object[] Key(int frame, int textureIndex, int length, float x, float y, int loopType = 0, bool tween = false)
+    {
+        return new object[] { frame, textureIndex, loopType, tween ? 1 : 0, 0, 0f, 0f, 0f, 0f, length, 1f, 1f, 1f, 1f, x, y, 1f, 1f, 0f, 0f, 0f };
+    }
+}
+
 public class F2UBuildSettingsTests
 {
     [Fact]
@@ -21,5 +123,71 @@ public class F2UBuildSettingsTests
         Assert.Equal(1f / 60f, Time.fixedDeltaTime, 5);
         Assert.Equal(30f, manager.AnimationsFPS);
         Assert.Equal(F2UAnimationManager.UpdateMethod.FixedUpdate, manager.UpdateAnimationsMethod);
+    }
+}
+
+public class F2UAnimationTests
+{
+    [Fact]
+    public void AnAnimationPlaysItsLayersLabelsActionsAndSoundsAtTheManagersRate()
+    {
+        Media.Fresh();
+        Media.Atlas("hero", 3, 30, 60);
+        Media.Write("f2u/sounds/step.wav", new byte[8]);
+        Media.Write("f2u/animations/blink.bytes", Media.Animation(2, new object[0], new object[0], new object[0],
+            Media.Layer(0, "eye", "textures/hero", Media.Key(0, 2, 2, 0f, 0f))));
+        Media.Write("f2u/texts/title.bytes", Media.Bin((byte)137, (byte)'F', (byte)'P', (byte)'S', 1, 0, 300f, 30f, 0, 0, 0f, 0f, 12f, 0f, 0f, 0f, 0f, "Hello", "Arial"));
+        TextAsset binary = new TextAsset(Media.Animation(6, new object[] { 0, "idle", 3, "run" }, new object[] { 5, 0, 0 }, new object[] { 1, "sounds/step" },
+            Media.Layer(0, "body", "textures/hero", Media.Key(0, 0, 3, 0f, 0f, 1), Media.Key(3, 1, 3, 300f, -300f, 0, true)),
+            Media.Layer(1, "blink", "animations/blink", Media.Key(0, 0, 6, 0f, 0f)),
+            Media.Layer(2, "title", "texts/title", Media.Key(3, 0, 3, 0f, 0f))));
+        F2UUIUtils.NewF2USoundManager();
+        GameObject container = new GameObject("container");
+
+        F2UAnimation animation = F2UUIUtils.LoadAnimation(container.transform, binary);
+        Engine.Frame();
+        F2USpriteRenderer body = animation.GetChildByName<F2USpriteRenderer>("body");
+        F2UAnimation blink = animation.GetChildByName<F2UAnimation>("blink");
+        F2UText title = animation.GetChildByName<F2UText>("title");
+        Assert.Equal(1, animation.CurrentFrame);
+        Assert.Equal(1, body.TextureAtlasIndex);
+        Assert.Equal(3, body.TextureAtlas.Sprites.Count);
+        Assert.Equal(2, blink.GetChildByName<F2USpriteRenderer>("eye").TextureAtlasIndex);
+        Assert.Equal("Hello", title.Text);
+        Assert.False(title.IsVisible);
+
+        Engine.Frame();
+        Assert.Equal(new[] { "step" }, Media.Playing());
+        animation.GotoAndStop("run");
+        Engine.Frame();
+        Assert.Equal(3, animation.CurrentFrame);
+        Assert.Equal("run", animation.GetCurrentLabel());
+        Assert.Equal(1.002f, body.transform.localPosition.x, 3);
+        Assert.True(title.IsVisible);
+
+        animation.GotoAndPlay(4);
+        F2UAnimationManager.Instance.PauseAll();
+        Engine.Frame();
+        Assert.Equal(4, animation.CurrentFrame);
+        F2UAnimationManager.Instance.ResumeAll();
+        Engine.Run(0.2f);
+        Assert.Equal(5, animation.CurrentFrame);
+        Assert.False(animation.IsPlaying);
+
+        GameObject prefab = new GameObject("door");
+        prefab.SetActive(false);
+        prefab.AddComponent<F2UAdvancedAnimation>().AnimationBinary = binary;
+        Resources.AddAsset("f2u/prefabs/door", prefab);
+        F2UAdvancedAnimation door = (F2UAdvancedAnimation)F2UUIUtils.LoadPrefabAnimation(container.transform, "f2u/prefabs/door");
+        List<string> calls = new List<string>();
+        door.GotoAndPlay("run", a => calls.Add("stopped at " + a.CurrentFrame));
+        Engine.Run(0.1f);
+        door.CrossFadeInFrames("run", 2, a => calls.Add("faded at " + a.CurrentFrame));
+        Engine.Run(0.1f);
+        Assert.Equal(new[] { "stopped at 5", "faded at 5" }, calls);
+        
+        Assert.True(door.IsPlaying);
+        Assert.True(animation == null);
+        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -97,8 +97,10 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears time, input, levels, resources and preferences caches, for a fresh start in the same process.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray())
-				if (go.transform.parent == null) go.DestroyNow();
+			// Scripts may create objects while being destroyed (a lazy singleton asked for in OnDestroy); those go too.
+			for (int round = 0; round < 10 && s_Objects.Count > 0; round++)
+				foreach (GameObject go in s_Objects.ToArray())
+					if (go.transform.parent == null) go.DestroyNow();
 			s_Objects.Clear();
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();

@@ -36,6 +36,7 @@ namespace UnityEngine
 		static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp" };
 		static readonly string[] AudioExtensions = { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+		static readonly Dictionary<string, Object> s_Added = new Dictionary<string, Object>();
 		static string s_Root;
 
 		public static string rootPath
@@ -65,10 +66,20 @@ namespace UnityEngine
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
+		/// <summary>For the host and tests: Load(path) gives this object, as a prefab saved at that path under Resources would (a file there still wins).</summary>
+		public static void AddAsset(string path, Object asset) { s_Added[path.Replace('\\', '/').Trim('/')] = asset; }
+
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (path == null) return null;
 			path = path.Replace('\\', '/').Trim('/');
+			Object asset = LoadFile(path, systemTypeInstance), added;
+			if (asset == null && s_Added.TryGetValue(path, out added) && added && systemTypeInstance.IsInstanceOfType(added)) asset = added;
+			return asset;
+		}
+
+		static Object LoadFile(string path, Type systemTypeInstance)
+		{
 			string dir = Path.Combine(rootPath, Path.GetDirectoryName(path) ?? "");
 			string baseName = Path.GetFileName(path);
 			if (!Directory.Exists(dir) || baseName.Length == 0) return null;
@@ -137,7 +148,7 @@ namespace UnityEngine
 			return list;
 		}
 
-		internal static void ClearCache() { s_Cache.Clear(); }
+		internal static void ClearCache() { s_Cache.Clear(); s_Added.Clear(); }
 
 		static bool Has(string[] list, string ext) { return Array.IndexOf(list, ext) >= 0; }
 
