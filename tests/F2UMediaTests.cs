@@ -191,3 +191,50 @@ public class F2UAnimationTests
         Assert.Empty(Engine.Exceptions);
     }
 }
+
+public class F2USpriteTests
+{
+    [Fact]
+    public void SpritesShareAnAtlasThatIsReleasedWithItsLastUser()
+    {
+        Media.Fresh();
+        Media.Atlas("cards", 2, 40, 60);
+        TextAsset binary = (TextAsset)Resources.Load("f2u/textures/cards/cards", typeof(TextAsset));
+        F2USprite sprite = F2UUIUtils.NewF2USprite();
+        sprite.TextureAtlasBinary = binary;
+        sprite.TextureAtlasIndex = 1;
+        F2USpriteRenderer spriteRenderer = F2UUIUtils.NewF2USpriteRenderer();
+        spriteRenderer.TextureAtlasBinary = binary;
+        GameObject hand = new GameObject("hand");
+        F2UBatchedSprite[] batched = { new F2UBatchedSprite(), new F2UBatchedSprite() };
+        foreach (F2UBatchedSprite b in batched)
+        {
+            b.ParentTransform = hand.transform;
+            b.TextureAtlasBinary = binary;
+            F2USpriteBatchingManager.Instance.Add(b);
+        }
+        Engine.Frame();
+
+        F2UTextureAtlas atlas = sprite.TextureAtlas;
+        Assert.Same(atlas, spriteRenderer.TextureAtlas);
+        Assert.Same(atlas, batched[1].TextureAtlas);
+        Assert.Equal(4, atlas.ReferenceCount);
+        Assert.Equal(40 * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE, sprite.GetLocalSize().x, 4);
+        Assert.Equal(60 * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE, spriteRenderer.GetLocalSize().y, 4);
+        Assert.Contains(new Vector2(0.5f, 0f), sprite.Mesh.uv);
+        Assert.Contains(new Vector2(1f, 1f), sprite.Mesh.uv);
+        F2USpriteBatcher batcher = F2USpriteBatchingManager.Instance.transform.GetChild(0).GetComponent<F2USpriteBatcher>();
+        Assert.Equal(8, batcher.GetComponent<MeshFilter>().mesh.vertices.Length);
+
+        F2UUIUtils.SetSpriteTexture(spriteRenderer, new Texture2D(64, 32), false);
+        F2UUIUtils.ChangeSpriteMaterial(sprite, "f2u/textures/cards/cards", true);
+        Assert.Same(atlas, sprite.TextureAtlas);
+        Assert.Equal(64, spriteRenderer.TextureAtlas.Material.mainTexture.width);
+        foreach (F2UBatchedSprite b in batched) b.Release();
+        Assert.Equal(1, atlas.ReferenceCount);
+        UnityEngine.Object.DestroyImmediate(sprite.gameObject);
+        Assert.Equal(0, atlas.ReferenceCount);
+        Assert.NotSame(atlas, F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset(binary));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
