@@ -87,6 +87,27 @@ static class Media
         Write(dir + ".png", Png(w * frames, h));
     }
 
+    /// <summary>A BMFont v3 binary f2u/fonts/NAME/NAME (.bytes, .mat, .png): chars {id, width, xadvance}, kerning {first, second, amount}.</summary>
+    public static void Font(string name, int[] chars, int[] kernings)
+    {
+        List<object> records = new List<object>();
+        for (int i = 0; i < chars.Length; i += 3)
+            records.Add(new object[] { (uint)chars[i], (ushort)(i * 10), (ushort)0, (ushort)chars[i + 1], (ushort)60, (short)0, (short)0, (short)chars[i + 2], (byte)0, (byte)15 });
+        List<object> pairs = new List<object>();
+        for (int i = 0; i < kernings.Length; i += 3)
+            pairs.Add(new object[] { (uint)kernings[i], (uint)kernings[i + 1], (short)kernings[i + 2] });
+        byte[] nameBytes = System.Text.Encoding.ASCII.GetBytes(name + "\0");
+        string dir = "f2u/fonts/" + name + "/" + name;
+        Write(dir + ".bytes", Bin((byte)'B', (byte)'M', (byte)'F', (byte)3,
+            (byte)1, 14 + nameBytes.Length, (short)18, (byte)0, (byte)0, (ushort)100, new byte[8], nameBytes,
+            (byte)2, 15, (ushort)60, (ushort)50, (ushort)256, (ushort)64, (ushort)1, new byte[5],
+            (byte)3, nameBytes.Length, nameBytes,
+            (byte)4, 20 * records.Count, records.ToArray(),
+            (byte)5, 10 * pairs.Count, pairs.ToArray()));
+        Write(dir + ".mat", new byte[0]);
+        Write(dir + ".png", Png(256, 64));
+    }
+
     /// <summary>An animation binary: labels {frame, name}, actions {frame, type, goto}, sounds {frame, name}, layers {type, keys, name, path}.</summary>
     public static byte[] Animation(int totalFrames, object[] labels, object[] actions, object[] sounds, params object[][] layers)
     {
@@ -236,5 +257,61 @@ public class F2USpriteTests
         Assert.Equal(0, atlas.ReferenceCount);
         Assert.NotSame(atlas, F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset(binary));
         Assert.Empty(Engine.Exceptions);
+    }
+}
+
+public class F2UTextTests
+{
+    static float[] Xs(F2UText text)
+    {
+        Vector3[] vertices = text.GetComponent<MeshFilter>().mesh.vertices;
+        float[] xs = new float[vertices.Length / 4];
+        for (int i = 0; i < xs.Length; i++) xs[i] = vertices[i * 4].x;
+        return xs;
+    }
+
+    [Fact]
+    public void TextIsLaidOutWithABitmapFontAStyleAndAUnityFontFromATextBinary()
+    {
+        Media.Fresh();
+        Media.Font("Sans_18", new[] { 'A', 30, 30, 'V', 30, 30, ' ', 0, 30 }, new[] { 'A', 'V', -6 });
+        F2UText text = F2UUIUtils.NewF2UText();
+        text.FontTextAsset = (TextAsset)Resources.Load("f2u/fonts/Sans_18/Sans_18", typeof(TextAsset));
+        text.StyleKey = "title";
+        F2UStyleSheetManager.Instance.ApplyStyle(text);
+        text.Text = "AV AV";
+
+        Assert.Equal("Sans18", text.Font.fontName);
+        Assert.Equal(2, text.TextLines.Count);
+        float px = F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
+        Assert.Equal(new[] { -0.15f, -0.15f + 24 * px, -0.15f, -0.15f + 30 * px, -0.15f + 54 * px }, Xs(text), new FloatComparer());
+        Color[] colors = text.GetComponent<MeshFilter>().mesh.colors;
+        Assert.Contains(new Color(1f, 0f, 0f, 1f), colors);
+        Assert.Contains(Color.white, colors);
+        text.Kerning = false;
+        text.LetterSpacing = 3 * px;
+        text.ShadowColor = new Color(0f, 0f, 0f, 1f);
+        text.ApplyShadow = true;
+        text.Anchor = TextAnchor.UpperRight;
+        float[] right = { 0.15f - 63 * px, 0.15f - 30 * px, 0.15f - 96 * px, 0.15f - 63 * px, 0.15f - 30 * px };
+        Assert.Equal(right, Xs(text).AsSpan(5).ToArray(), new FloatComparer());
+        Assert.Equal(right[0] + 0.01f, Xs(text)[0], 4);
+        Assert.Contains(new Color(0f, 0f, 0f, 1f), text.GetComponent<MeshFilter>().mesh.colors);
+
+        Media.Write("f2u/fonts/Serif/Serif.ttf", new byte[0]);
+        Media.Write("f2u/texts/note.bytes", Media.Bin((byte)137, (byte)'F', (byte)'P', (byte)'S', 1, 0, 300f, 60f, 2, 0, 0f, 0f, 20f, 0f, 0f, 0f, 0f, "AA AA", "Serif"));
+        F2UText note = F2UUIUtils.NewF2UText();
+        F2UTextBinaryReader.ReadTextFromPath(note, "f2u/texts/note");
+        note.UpdateText();
+        Assert.Equal(F2UFont.FontType.DynamicFont, note.FontType);
+        Assert.Equal(1.002f, note.Size.x, 4);
+        Assert.Equal(5, Xs(note).Length);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    class FloatComparer : IEqualityComparer<float>
+    {
+        public bool Equals(float a, float b) { return Math.Abs(a - b) < 1e-4f; }
+        public int GetHashCode(float f) { return 0; }
     }
 }
