@@ -75,13 +75,13 @@ static class Media
     }
 
     /// <summary>An atlas f2u/textures/NAME/NAME (.bytes, .mat, .png) with frames of w x h pixels in a row.</summary>
-    public static void Atlas(string name, int frames, int w, int h)
+    public static void Atlas(string name, int frames, int w, int h, string folder = "f2u/textures")
     {
         List<object> values = new List<object> { (byte)137, (byte)'F', (byte)'P', (byte)'T', 5, 0, w * frames, h, frames };
         for (int i = 0; i < frames; i++) values.Add(new object[] { i * w, 0, w, h, false });
         values.Add(name);
         values.Add(name);
-        string dir = "f2u/textures/" + name + "/" + name;
+        string dir = folder + "/" + name + "/" + name;
         Write(dir + ".bytes", Bin(values.ToArray()));
         Write(dir + ".mat", new byte[0]);
         Write(dir + ".png", Png(w * frames, h));
@@ -313,5 +313,46 @@ public class F2UTextTests
     {
         public bool Equals(float a, float b) { return Math.Abs(a - b) < 1e-4f; }
         public int GetHashCode(float f) { return 0; }
+    }
+}
+
+public class F2ULocalizationTests
+{
+    [Fact]
+    public void TheCurrentLanguageGivesTextsTexturesSoundsAndFontsAndIsKept()
+    {
+        Media.Fresh();
+        string es = "f2u/localization/es";
+        Media.Write(es + "/xmls/texts.xml", System.Text.Encoding.UTF8.GetBytes("<Texts><greeting text=\"Hola\" styleKey=\"title\"/></Texts>"));
+        Media.Write(es + "/xmls/textures.xml", System.Text.Encoding.UTF8.GetBytes("<Textures><cards path=\"" + es + "/textures/cards/cards\"/></Textures>"));
+        Media.Write(es + "/xmls/sounds.xml", System.Text.Encoding.UTF8.GetBytes("<Sounds><tap path=\"" + es + "/sounds/tap\"/></Sounds>"));
+        Media.Write(es + "/xmls/fonts.xml", System.Text.Encoding.UTF8.GetBytes("<Fonts><Sans_18 path=\"" + es + "/fonts/Sans_18\"/></Fonts>"));
+        Media.Write(es + "/sounds/tap.wav", new byte[8]);
+        Media.Atlas("cards", 2, 40, 60);
+        Media.Atlas("cards", 2, 40, 60, es + "/textures");
+        F2ULocalizationManager localization = F2ULocalizationManager.Instance;
+
+        localization.CurrentLanguage = "es";
+        try
+        {
+            F2UText text = F2UUIUtils.NewF2UText();
+            text.Text = "greeting";
+            localization.LocalizeF2UText(text);
+            Assert.Equal("Hola", text.Text);
+            Assert.Equal("title", text.StyleKey);
+            Assert.Equal("missing", localization.LocalizeText("missing"));
+            Assert.Equal("es", PlayerPrefs.GetString("CurrentLanguageKey"));
+            Assert.Equal(es + "/fonts/Sans_18", localization.LocalizeFont("Sans_18"));
+            Assert.NotNull(F2USoundManager.LoadAudioClip("f2u/sounds/tap"));
+            F2UTextureAtlas atlas = F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/cards/cards", typeof(TextAsset)));
+            Assert.True(atlas.IsLocalized);
+            Assert.Same(Resources.Load(es + "/textures/cards/cards", typeof(Material)), atlas.SourceMaterial);
+            Assert.Empty(Engine.Exceptions);
+        }
+        finally
+        {
+            localization.CurrentLanguage = F2UBuildSettings.Instance.DefaultLanguage;
+        }
+        Assert.Equal("en", PlayerPrefs.GetString("CurrentLanguageKey"));
     }
 }
