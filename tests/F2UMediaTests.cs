@@ -356,3 +356,37 @@ public class F2ULocalizationTests
         Assert.Equal("en", PlayerPrefs.GetString("CurrentLanguageKey"));
     }
 }
+
+public class F2USoundTests
+{
+    [Fact]
+    public void SoundsPlayByNameThroughGroupsAndChannelsByPriorityAndMuteIsKept()
+    {
+        Media.Fresh();
+        foreach (string name in new[] { "a", "b", "c" }) Media.Write("f2u/sounds/" + name + ".wav", new byte[8]);
+        F2USoundManager sounds = F2UUIUtils.NewF2USoundManager();
+        List<string> done = new List<string>();
+
+        sounds.PlaySFX("f2u/sounds/a");
+        sounds.PlaySound("f2u/sounds/b");
+        Assert.Null(sounds.PlaySound("f2u/sounds/c", F2USoundManager.DEFAULT_SOUND_GROUP_NAME, F2USoundChannel.Priorities.Low));
+        Assert.Equal(new[] { "a", "b" }, Media.Playing());
+        sounds.PlaySound("f2u/sounds/c", F2USoundManager.DEFAULT_SOUND_GROUP_NAME, F2USoundChannel.Priorities.Highest);
+        sounds.PlaySoundScript("f2u/sounds/a,f2u/sounds/b", F2USoundManager.SFX_SOUND_GROUP_NAME, F2USoundChannel.Priorities.Normal, c => done.Add("script"));
+        Assert.Equal(new[] { "a", "a", "c" }, Media.Playing());
+        Engine.Run(1.1f);
+        Assert.Equal(new[] { "b" }, Media.Playing());
+        Engine.Run(1f);
+        Assert.Equal(new[] { "script" }, done);
+
+        sounds.GeneralVolume = 0.3f;
+        sounds.IsMuted = true;
+        PlayerPrefs.Save();
+        Engine.Reset();
+        sounds = F2UUIUtils.NewF2USoundManager();
+        Assert.True(sounds.IsMuted);
+        Assert.Equal(0.3f, PlayerPrefs.GetFloat("GlobalVolume"));
+        Assert.All(sounds.GetComponents<AudioSource>(), source => Assert.True(source.mute));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
