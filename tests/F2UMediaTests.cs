@@ -390,3 +390,35 @@ public class F2USoundTests
         Assert.Empty(Engine.Exceptions);
     }
 }
+
+public class F2UMusicTests
+{
+    [Fact]
+    public void TheBackgroundClipFadesInAndOutAtItsKeptVolume()
+    {
+        Media.Fresh();
+        Media.Write("f2u/sounds/theme.wav", new byte[8]);
+        PlayerPrefs.SetFloat("MusicVolume", 0.4f);
+        F2UMusicManager music = F2UMusicManager.Instance;
+        AudioSource source = music.GetComponent<AudioSource>();
+        List<string> done = new List<string>();
+
+        music.FadeIn(0.1f, (AudioClip)Resources.Load("f2u/sounds/theme", typeof(AudioClip)), m => done.Add("in"));
+        Assert.Equal(0f, source.volume);
+        Engine.Frame();
+        Assert.InRange(source.volume, 0.1f, 0.2f);
+        Engine.Run(0.5f);
+        Assert.Equal(0.4f, source.volume, 4);
+        music.FadeOut(0.2f, m => done.Add("out"));
+        Engine.Run(0.5f);
+        Assert.Equal(0f, source.volume);
+        Assert.True(source.isPlaying);
+        Assert.Equal(new[] { "in", "out" }, done);
+
+        music.Volume = 0.7f;
+        PlayerPrefs.Save();
+        Engine.Reset();
+        Assert.Equal(0.7f, F2UMusicManager.Instance.Volume);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
