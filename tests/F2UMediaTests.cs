@@ -422,3 +422,41 @@ public class F2UMusicTests
         Assert.Empty(Engine.Exceptions);
     }
 }
+
+public class F2USceneLoadingTests
+{
+    [Fact]
+    public void ScenesLoadSyncAsyncAdditiveAndBehindTheFadeTransition()
+    {
+        Media.Fresh();
+        Engine.RegisterLevel("menu", () => new GameObject("menu_root"));
+        Engine.RegisterLevel("game", () => new GameObject("game_root"));
+        List<string> calls = new List<string>();
+        F2USceneLoadingManager scenes = F2USceneLoadingManager.Instance;
+
+        scenes.LoadScene("menu", false, false, s => calls.Add("menu loaded"));
+        Engine.Run(0.5f);
+        scenes.LoadScene("game", true, true, s => calls.Add("game loaded"), s => calls.Add("progress " + s.LoadingProgress));
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { "menu loaded", "progress 0", "game loaded" }, calls);
+        Assert.Equal("menu", scenes.PreviousLoadedScene);
+        Assert.NotNull(GameObject.Find("menu_root"));
+        Assert.NotNull(GameObject.Find("game_root"));
+
+        GameObject prefab = new GameObject("loading_transition");
+        prefab.SetActive(false);
+        prefab.AddComponent<F2UAnimation>().AnimationBinary = new TextAsset(Media.Animation(6, new object[] { 0, "fade_in", 3, "fade_out" },
+            new object[] { 2, 0, 0, 5, 0, 0 }, new object[0]));
+        prefab.AddComponent<F2ULoadingUIAnimationController>();
+        Resources.AddAsset(F2UBuildSettings.Instance.LoadingTransitionPrefabPath, prefab);
+        F2USceneLoadingUIManager.Instance.LoadScene("menu");
+        F2UAnimation fade = F2ULoadingTransitionManager.Instance.AnimationController.Animation;
+        Assert.Equal("fade_in", fade.GetCurrentLabel());
+        Engine.Run(1f);
+        Assert.Equal("fade_out", fade.GetCurrentLabel());
+        Assert.False(fade.IsPlaying);
+        Assert.Equal("menu", Application.loadedLevelName);
+        Assert.True(GameObject.Find("game_root") == null);
+        Assert.Empty(Engine.Exceptions);
+    }
+}

@@ -297,7 +297,8 @@ namespace UnityEngine
 				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been registered by the host.");
 				return;
 			}
-			if (s_InFrame) { s_PendingLevel = name; s_PendingAdditive = additive; s_PendingOperation = op; }
+			// An async load always waits for the end of a frame, so at least one frame sees it loading.
+			if (s_InFrame || op != null) { s_PendingLevel = name; s_PendingAdditive = additive; s_PendingOperation = op; }
 			else DoLoadLevel(name, additive, op);
 		}
 
