@@ -15,7 +15,7 @@ static class Media
     {
         Engine.Reset();
         if (s_Shipped == null) s_Shipped = Resources.rootPath;
-        string root = Path.Combine(Path.GetTempPath(), "f2u-media-tests");
+        string root = Path.Combine(Path.GetTempPath(), "f2u-media-tests-" + Environment.ProcessId);
         if (Directory.Exists(root)) Directory.Delete(root, true);
         foreach (string file in Directory.GetFiles(s_Shipped, "*", SearchOption.AllDirectories))
             Write(Path.Combine(root, Path.GetRelativePath(s_Shipped, file)), File.ReadAllBytes(file));
