@@ -1,0 +1,149 @@
+// The start: builds the game scene, then plays the device's screen and touch from standard input,
+// one command a line (look, tap PATH, key NAME, wait SECONDS, rotate, quit).
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+public static class Host
+{
+    public static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i++)
+            if (args[i] == "--data")
+                Application.persistentDataPath = System.IO.Directory.CreateDirectory(args[i + 1]).FullName;
+        Scene.Build();
+        string line;
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit" && !Application.isQuitRequested)
+            Console.Write(Run(line));
+        return 0;
+    }
+
+    /// <summary>Runs one command and returns what it prints.</summary>
+    public static string Run(string line)
+    {
+        string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "":
+            case "quit":
+                return "";
+            case "look":
+                return Look();
+            case "tap":
+                Transform target = Find(arg);
+                if (target == null)
+                    return "no " + arg + "\n";
+                Vector3 screen = Camera.main.WorldToScreenPoint(target.position);
+                Input.Tap(new Vector2(screen.x, screen.y));
+                break;
+            case "key":
+                KeyCode key;
+                if (!Enum.TryParse(arg, true, out key))
+                    return "no key " + arg + "\n";
+                Input.PressKey(key);
+                break;
+            case "wait":
+                Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                return "";
+            case "rotate":
+                bool land = Screen.width > Screen.height;
+                Screen.SetDeviceOrientation(land ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft);
+                break;
+            default:
+                return "commands: look, tap PATH, key NAME, wait SECONDS, rotate, quit\n";
+        }
+        do
+            Engine.Frame();
+        while (Input.HasQueuedInput);
+        return "";
+    }
+
+    /// <summary>What is on screen: each active text, button, card and open popup, with the path that tap takes.</summary>
+    public static string Look()
+    {
+        StringBuilder sb = new StringBuilder();
+        Look(GameObject.Find("table").transform, "table", sb);
+        return sb.ToString();
+    }
+
+    static void Look(Transform t, string path, StringBuilder sb)
+    {
+        if (!t.gameObject.activeInHierarchy)
+            return;
+        F2UUIAnimatedPopup popup = t.GetComponent<F2UUIAnimatedPopup>();
+        if (popup != null && popup.State != F2UUIAnimatedPopup.PopupState.Hidden)
+            sb.Append("popup ").Append(path).Append(": ").Append(popup.State.ToString().ToLower()).Append('\n');
+        F2UUIComponent button = (F2UUIComponent)t.GetComponent<F2UUIBaseButton>() ?? t.GetComponent<F2UUICheckBox>();
+        if (button != null)
+        {
+            F2UText label = t.GetComponent<F2UUIBaseButton>() != null ? t.GetComponent<F2UUIBaseButton>().Text : t.Find("text").GetComponent<F2UText>();
+            sb.Append("button ").Append(path).Append(": ").Append(label != null ? label.Text : "");
+            if (button is F2UUICheckBox && ((F2UUICheckBox)button).IsChecked)
+                sb.Append(" [checked]");
+            if (button.IsDisabled)
+                sb.Append(" [disabled]");
+            sb.Append('\n');
+            return;
+        }
+        F2UText text = t.GetComponent<F2UText>();
+        if (text != null && !string.IsNullOrEmpty(text.Text))
+            sb.Append("text ").Append(path).Append(": ").Append(text.Text.Replace("\n", " ")).Append('\n');
+        List<string> cards = new List<string>(), symbols = new List<string>();
+        int faceDown = 0;
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform c = t.GetChild(i);
+            if (!c.gameObject.activeInHierarchy)
+                continue;
+            GRCard card = c.GetComponent<GRCard>();
+            GRCardSymbol symbol = c.GetComponent<GRCardSymbol>();
+            if (card != null && card.isFlipped)
+                cards.Add(Code(card.Data));
+            else if (card != null)
+                faceDown++;
+            else if (symbol != null)
+                symbols.Add(Code(symbol.GetComponent<F2UAnimation>().CurrentFrame));
+            else
+                Look(c, path + "/" + c.name, sb);
+        }
+        if (cards.Count + faceDown > 0)
+            sb.Append("cards ").Append(path).Append(": ").Append(string.Join(" ", cards)).Append(faceDown > 0 ? (cards.Count > 0 ? " + " : "") + faceDown + " face down" : "").Append('\n');
+        if (symbols.Count > 0)
+            sb.Append("symbols ").Append(path).Append(": ").Append(string.Join(" ", symbols)).Append('\n');
+    }
+
+    /// <summary>A card as rank and suit letters, e.g. TH for the ten of hearts.</summary>
+    public static string Code(GRCardData data)
+    {
+        return data == null ? "?" : "A23456789TJQK"[(int)data.Rank - 1] + "" + "HSDC"[(int)data.Suit - 1];
+    }
+
+    // The symbol animations' frames: a suit every 13 frames from 1, in rank order.
+    static string Code(int frame)
+    {
+        return frame < 1 || frame > 52 ? "?" : Code(new GRCardData((GRCardData.CardSuit)((frame - 1) / 13 + 1), (GRCardData.CardRank)((frame - 1) % 13 + 1)));
+    }
+
+    /// <summary>The active object at a path of names; a face-up card also answers to its code, and the last match is the one on top.</summary>
+    public static Transform Find(string path)
+    {
+        GameObject root = GameObject.Find(path.Split('/')[0]);
+        Transform t = root != null ? root.transform : null;
+        string[] names = path.Split('/');
+        for (int n = 1; n < names.Length && t != null; n++)
+        {
+            Transform found = null;
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform c = t.GetChild(i);
+                GRCard card = c.GetComponent<GRCard>();
+                if (c.gameObject.activeInHierarchy && (c.name == names[n] || (card != null && card.isFlipped && Code(card.Data) == names[n])))
+                    found = c;
+            }
+            t = found;
+        }
+        return t;
+    }
+}
