@@ -35,6 +35,11 @@ public static class Host
                 Transform target = Find(arg);
                 if (target == null)
                     return "no " + arg + "\n";
+                // A pile (the deck) is touched on its top card, the one nearest the camera.
+                if (target.GetComponent<F2UUIComponent>() == null)
+                    foreach (GRCard card in target.GetComponentsInChildren<GRCard>(false))
+                        if (target.GetComponent<GRCard>() == null || card.transform.position.z < target.position.z)
+                            target = card.transform;
                 Vector3 screen = Camera.main.WorldToScreenPoint(target.position);
                 Input.Tap(new Vector2(screen.x, screen.y));
                 break;

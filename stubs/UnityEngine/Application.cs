@@ -167,8 +167,8 @@ namespace UnityEngine
 
 		static void Load()
 		{
-			s_Values = new Dictionary<string, object>();
 			string path = FilePath;
+			s_Values = new Dictionary<string, object>();
 			if (!File.Exists(path)) return;
 			foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
 			{

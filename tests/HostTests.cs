@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// Each job played through the host's own scene and commands.
+public class HostTests : IDisposable
+{
+    const string T = "table/portrait_screen/";
+
+    // Ends the scene, and with it the GameBoost session, for the tests that follow.
+    public void Dispose() { Engine.Reset(); }
+
+    static string Do(params string[] lines) { return string.Concat(lines.Select(Host.Run)); }
+
+    // The value of one line of look, e.g. Line("player_cards") = "TD 6D ...".
+    static string Line(string path) { return Regex.Match(Host.Look(), "^\\w+ " + T + path + ": (.*)$", RegexOptions.Multiline).Groups[1].Value; }
+
+    static string[] Hand() { return Line("player_cards").Split(' '); }
+
+    // A fresh table where the bot deals, so the player draws first; with cards given, the next deal gives
+    // the player's ten, the bot's ten, the discard pile's card, then the stock from the top.
+    static GinRummyController Table(string player = null, string bot = null, string pile = null, string stock = "")
+    {
+        UnityEngine.Random.seed = 1;
+        string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gin-host-tests");
+        if (System.IO.Directory.Exists(data))
+            System.IO.Directory.Delete(data, true);
+        Application.persistentDataPath = System.IO.Directory.CreateDirectory(data).FullName;
+        GinRummyController gin = Scene.Build();
+        GinRummyLogic.Instance.currentSeat = gin.seats[1].Data;
+        if (player != null)
+        {
+            string[] p = player.Split(' '), b = bot.Split(' ');
+            List<string> order = new List<string>();
+            for (int i = 0; i < 10; i++)
+                order.AddRange(new[] { p[i], b[i] });
+            order.Add(pile);
+            order.AddRange(stock.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            List<GRCardData> cards = GinRummyLogic.Instance.deck.Cards;
+            List<GRCardData> top = order.Select(c => cards.First(d => Host.Code(d) == c)).ToList();
+            cards.RemoveAll(top.Contains);
+            top.Reverse();
+            cards.AddRange(top);
+            Do("tap " + T + "deal_button", "wait 4");
+        }
+        return gin;
+    }
+
+    [Fact]
+    public void TheTableAsksForADealAndATapOnTheDeckDealsTenCardsEachAndOpensThePile()
+    {
+        Table();
+        Assert.Equal("TAP THE DECK OR PRESS DEAL TO START THE GAME", Line("message"));
+        Assert.Equal("52 face down", Line("deck"));
+        Do("tap " + T + "deck", "wait 4");
+        Assert.Equal(10, Hand().Length);
+        Assert.Equal("10 face down", Line("bot_cards"));
+        Assert.Matches("^[A2-9TJQK][HSDC]$", Line("discard_pile"));
+        Assert.Equal("31 face down", Line("deck"));
+        Assert.Equal("YOUR TURN. DRAW A CARD!", Line("message"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    const string Player = "2H 3H 4H 9S 9D 9C KS QD 5C 7D", Bot = "AS 2S 3S 6H 6D 6C JH JC 8S 4D";
+
+    [Fact]
+    public void ThePlayerDrawsFromTheDeckOrThePileThenDiscardsButNotTheCardJustTakenFromThePile()
+    {
+        Table(Player, Bot, "TC", "8H");
+        Do("tap " + T + "deck", "wait 2");
+        Assert.Equal("8H", Hand().Last());
+        Assert.Equal("YOUR TURN. DISCARD A CARD FROM YOUR HAND.", Line("message"));
+        Do("tap " + T + "player_cards/KS", "wait 1.5");
+        Assert.EndsWith("KS", Line("discard_pile"));
+        Assert.Equal(10, Hand().Length);
+
+        Table(Player, Bot, "TC");
+        Do("tap " + T + "discard_pile/TC", "wait 2");
+        Assert.Equal("TC", Hand().Last());
+        Assert.Equal("", Line("discard_pile"));
+        Do("tap " + T + "player_cards/TC", "wait 1.5");
+        Assert.Contains("TC", Hand());
+        Do("tap " + T + "player_cards/QD", "wait 1.5");
+        Assert.Equal("QD", Line("discard_pile"));
+        Assert.DoesNotContain("QD", Hand());
+    }
+
+    [Fact]
+    public void TheBotDrawsAndDiscardsOnItsTurn()
+    {
+        Table(Player, Bot, "TC", "8H KH");
+        Do("tap " + T + "deck", "wait 2", "tap " + T + "player_cards/KS", "wait 1.5");
+        Do("wait 6");
+        Assert.Equal("10 face down", Line("bot_cards"));
+        Assert.Equal("29 face down", Line("deck"));
+        Assert.Equal(3, Line("discard_pile").Split(' ').Length);
+        Assert.Equal("YOUR TURN. DRAW A CARD!", Line("message"));
+    }
+}
