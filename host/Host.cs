@@ -96,22 +96,30 @@ public static class Host
         if (text != null && !string.IsNullOrEmpty(text.Text))
             sb.Append("text ").Append(path).Append(": ").Append(text.Text.Replace("\n", " ")).Append('\n');
         List<string> cards = new List<string>(), symbols = new List<string>();
-        int faceDown = 0;
+        List<Transform> seen = new List<Transform>();
         for (int i = 0; i < t.childCount; i++)
         {
             Transform c = t.GetChild(i);
+            GRCardSymbol symbol = c.GetComponent<GRCardSymbol>();
             if (!c.gameObject.activeInHierarchy)
                 continue;
-            GRCard card = c.GetComponent<GRCard>();
-            GRCardSymbol symbol = c.GetComponent<GRCardSymbol>();
-            if (card != null && card.isFlipped)
-                cards.Add(Code(card.Data));
-            else if (card != null)
-                faceDown++;
+            else if (c.GetComponent<GRCard>() != null)
+                seen.Add(c);
             else if (symbol != null)
                 symbols.Add(Code(symbol.GetComponent<F2UAnimation>().CurrentFrame));
             else
                 Look(c, path + "/" + c.name, sb);
+        }
+        // Cards in the order they are seen: left to right, then back to front.
+        seen.Sort((a, b) => a.localPosition.x != b.localPosition.x ? a.localPosition.x.CompareTo(b.localPosition.x) : b.localPosition.z.CompareTo(a.localPosition.z));
+        int faceDown = 0;
+        foreach (Transform c in seen)
+        {
+            GRCard card = c.GetComponent<GRCard>();
+            if (card.isFlipped)
+                cards.Add(Code(card.Data));
+            else
+                faceDown++;
         }
         if (cards.Count + faceDown > 0)
             sb.Append("cards ").Append(path).Append(": ").Append(string.Join(" ", cards)).Append(faceDown > 0 ? (cards.Count > 0 ? " + " : "") + faceDown + " face down" : "").Append('\n');

@@ -99,4 +99,27 @@ public class HostTests : IDisposable
         Assert.Equal(3, Line("discard_pile").Split(' ').Length);
         Assert.Equal("YOUR TURN. DRAW A CARD!", Line("message"));
     }
+
+    [Fact]
+    public void MeldsAndDeadwoodFollowTheHandSortSwitchesOrderAndADragReordersIt()
+    {
+        Table(Player, Bot, "TC", "5H");
+        Assert.Equal("2H 3H 4H 9S 9D 9C", Line("melds"));
+        Assert.Equal("KS 7D QD 5C", Line("deadwood"));
+        Assert.Equal("(32)", Line("deadwood_points"));
+        Do("tap " + T + "deck", "wait 2");
+        Assert.Equal("2H 3H 4H 5H 9S 9D 9C", Line("melds"));
+        Do("tap " + T + "player_sort_button", "wait 1");
+        Assert.Equal("2H 3H 4H 5H 9S KS 7D 9D QD 5C 9C", Line("player_cards"));
+        Do("tap " + T + "player_sort_button", "wait 1");
+        Assert.Equal("2H 3H 4H 5H 9S 9D 9C KS 7D QD 5C", Line("player_cards"));
+        Vector3 from = Camera.main.WorldToScreenPoint(Host.Find(T + "player_cards/2H").position);
+        foreach (float dx in new[] { 0f, 50f, 150f, 300f, 300f })
+        {
+            Input.SetTouches(new Touch(0, new Vector2(from.x + dx, from.y), dx == 0f ? TouchPhase.Began : dx < 300f ? TouchPhase.Moved : TouchPhase.Ended));
+            Engine.Frame();
+        }
+        Do("wait 1");
+        Assert.Equal("3H 4H 5H 2H 9S 9D 9C KS 7D QD 5C", Line("player_cards"));
+    }
 }
