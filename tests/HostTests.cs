@@ -122,4 +122,57 @@ public class HostTests : IDisposable
         Do("wait 1");
         Assert.Equal("3H 4H 5H 2H 9S 9D 9C KS 7D QD 5C", Line("player_cards"));
     }
+
+    const string P = "round_score_popup/popup/";
+
+    // Draws the stock's top card, checks the knock button's label, taps it and waits for the results.
+    static void DrawAndKnock(string label)
+    {
+        Do("tap " + T + "deck", "wait 2");
+        Assert.Equal(label, Line("player_knock_button"));
+        Do("tap " + T + "player_knock_button", "wait 8");
+        Assert.Equal("shown", Line("round_score_popup"));
+    }
+
+    [Fact]
+    public void KnockWithTheBotsLayoffGinAndBigGinAreScoredInTheResultsPopup()
+    {
+        Table("2H 3H 4H 9S 9D 9C 5C 6C 7C KS", "AS 3S 5S 7S JH JC JD 8D 4D 5H", "TC", "AD");
+        DrawAndKnock("KNOCK");
+        Assert.Equal("TC KS", Line("discard_pile"));
+        Assert.Equal("JH JD JC AS 3S 5S 7S 8D 4D", Line("bot_cards"));
+        Assert.Equal("2H 3H 4H 5H 5C 6C 7C 9S 9D 9C AD", Line("player_cards"));
+        Assert.Equal("You WIN THIS ROUND", Line(P + "title_text"));
+        Assert.Equal("27", Line(P + "round_1/player_1_score"));
+        Assert.Equal("27", Line(P + "player_1_number_text"));
+        Assert.Equal("0", Line(P + "player_3_number_text"));
+
+        Table("2H 3H 4H 8S 8D 8C JS QS KS 5D", "AS 3S 5S 7S JH JC JD 9D 4D 6H", "TC", "5H");
+        DrawAndKnock("GIN");
+        Assert.Equal("TC 5D", Line("discard_pile"));
+        Assert.Equal("60", Line(P + "player_1_number_text"));
+
+        Table("2H 3H 4H 5H 8S 8D 8C JS QS KS", "AS 3S 5S 7S JH JC JD 9D 4D TD", "TC", "6H");
+        DrawAndKnock("BIG GIN");
+        Assert.Equal("TC", Line("discard_pile"));
+        Assert.Equal("71", Line(P + "player_1_number_text"));
+    }
+
+    [Fact]
+    public void AKnockOnMoreDeadwoodIsUndercutAndTwoCardsLeftInTheStockTie()
+    {
+        Table("2H 3H 4H 9S 9D 9C 5C 6C 7C 8D", "AS 2S 3S 6H 6D 6S JH QH KH 7D", "TC", "KD");
+        DrawAndKnock("KNOCK");
+        Assert.Equal("Bot WINS THIS ROUND", Line(P + "title_text"));
+        Assert.Equal("1", Line(P + "round_1/player_2_score"));
+        Assert.Equal("10", Line(P + "round_1/player_2_bonus"));
+        Assert.Equal("11", Line(P + "player_3_number_text"));
+
+        Table(Player, Bot, "TC");
+        GinRummyLogic.Instance.deck.SetForTie();
+        Do("tap " + T + "discard_pile/TC", "wait 2", "tap " + T + "player_cards/KS", "wait 8");
+        Assert.Equal("TIE ROUND", Line(P + "title_text"));
+        Assert.Equal("0", Line(P + "player_1_number_text"));
+        Assert.Equal("0", Line(P + "player_3_number_text"));
+    }
 }
