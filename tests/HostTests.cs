@@ -20,8 +20,7 @@ public class HostTests : IDisposable
 
     static string[] Hand() { return Line("player_cards").Split(' '); }
 
-    // A fresh table where the bot deals, so the player draws first; with cards given, the next deal gives
-    // the player's ten, the bot's ten, the discard pile's card, then the stock from the top.
+    // A fresh table where the bot deals, so the player draws first; with cards given, dealt as Deal does.
     static GinRummyController Table(string player = null, string bot = null, string pile = null, string stock = "")
     {
         UnityEngine.Random.seed = 1;
@@ -32,21 +31,27 @@ public class HostTests : IDisposable
         GinRummyController gin = Scene.Build();
         GinRummyLogic.Instance.currentSeat = gin.seats[1].Data;
         if (player != null)
-        {
-            string[] p = player.Split(' '), b = bot.Split(' ');
-            List<string> order = new List<string>();
-            for (int i = 0; i < 10; i++)
-                order.AddRange(new[] { p[i], b[i] });
-            order.Add(pile);
-            order.AddRange(stock.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
-            List<GRCardData> cards = GinRummyLogic.Instance.deck.Cards;
-            List<GRCardData> top = order.Select(c => cards.First(d => Host.Code(d) == c)).ToList();
-            cards.RemoveAll(top.Contains);
-            top.Reverse();
-            cards.AddRange(top);
-            Do("tap " + T + "deal_button", "wait 4");
-        }
+            Deal(player, bot, pile, stock);
         return gin;
+    }
+
+    // Arranges the hand about to be dealt (the bot deals) and deals it: the player's ten, the bot's ten,
+    // the discard pile's card, then the stock from the top.
+    static void Deal(string player, string bot, string pile, string stock)
+    {
+        GinRummyLogic.Instance.currentSeat = GinRummyController.Instance.seats[1].Data;
+        string[] p = player.Split(' '), b = bot.Split(' ');
+        List<string> order = new List<string>();
+        for (int i = 0; i < 10; i++)
+            order.AddRange(new[] { p[i], b[i] });
+        order.Add(pile);
+        order.AddRange(stock.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+        List<GRCardData> cards = GinRummyLogic.Instance.deck.Cards;
+        List<GRCardData> top = order.Select(c => cards.First(d => Host.Code(d) == c)).ToList();
+        cards.RemoveAll(top.Contains);
+        top.Reverse();
+        cards.AddRange(top);
+        Do("tap " + T + "deal_button", "wait 4");
     }
 
     [Fact]
@@ -126,12 +131,12 @@ public class HostTests : IDisposable
     const string P = "round_score_popup/popup/";
 
     // Draws the stock's top card, checks the knock button's label, taps it and waits for the results.
-    static void DrawAndKnock(string label)
+    static void DrawAndKnock(string label, string popup = "round_score_popup")
     {
         Do("tap " + T + "deck", "wait 2");
         Assert.Equal(label, Line("player_knock_button"));
         Do("tap " + T + "player_knock_button", "wait 8");
-        Assert.Equal("shown", Line("round_score_popup"));
+        Assert.Equal("shown", Line(popup));
     }
 
     [Fact]
@@ -174,5 +179,51 @@ public class HostTests : IDisposable
         Assert.Equal("TIE ROUND", Line(P + "title_text"));
         Assert.Equal("0", Line(P + "player_1_number_text"));
         Assert.Equal("0", Line(P + "player_3_number_text"));
+    }
+
+    const string Knocks = "2H 3H 4H 9S 9D 9C 5C 6C 7C KS", Loses = "AS 3S 5S 7S JH JC JD 8D 4D 5H";
+
+    [Fact]
+    public void TheResultsPopupStartsTheNextRoundOrANewGame()
+    {
+        Table(Knocks, Loses, "TC", "AD");
+        DrawAndKnock("KNOCK");
+        Do("tap " + T + P + "resume_button", "wait 3");
+        Assert.Equal("", Line("round_score_popup"));
+        Assert.Equal("TAP THE DECK OR PRESS DEAL TO START THE GAME", Line("message"));
+        Assert.Equal("52 face down", Line("deck"));
+        Deal(Knocks, Loses, "TC", "AD");
+        DrawAndKnock("KNOCK");
+        Assert.Equal("2", Line(P + "round_2/round"));
+        Assert.Equal("27", Line(P + "round_2/player_1_score"));
+        Assert.Equal("54", Line(P + "player_1_number_text"));
+
+        Do("tap " + T + P + "reset_button", "wait 3");
+        Assert.Equal("TAP THE DECK OR PRESS DEAL TO START THE GAME", Line("message"));
+        Deal(Knocks, Loses, "TC", "AD");
+        DrawAndKnock("KNOCK");
+        Assert.Equal("", Line(P + "round_2/round"));
+        Assert.Equal("27", Line(P + "player_1_number_text"));
+    }
+
+    [Fact]
+    public void TheGameEndsAt100WithTheFinalPopupAndItsNewGameButton()
+    {
+        GinRummyController gin = Table();
+        gin.seats[0].Data.AddRoundResult(GRRoundScoreData.RoundResult.Gin, 90, 0);
+        gin.seats[1].Data.AddRoundResult(GRRoundScoreData.RoundResult.None, 0, 0);
+        Deal(Knocks, Loses, "TC", "AD");
+        DrawAndKnock("KNOCK", "final_score_popup");
+        const string F = "final_score_popup/popup/";
+        Assert.Equal("You WIN THIS GAME", Line(F + "title_text"));
+        Assert.Equal("117", Line(F + "player_1_number_text"));
+        Assert.Equal("50", Line(F + "line_bonus_a"));
+        Assert.Equal("100", Line(F + "game_bonus_a"));
+        Assert.Equal("267", Line(F + "grand_total_a"));
+        Assert.Equal("0", Line(F + "grand_total_b"));
+        Do("tap " + T + F + "resume_button", "wait 3");
+        Assert.Equal("", Line("final_score_popup"));
+        Assert.Equal("TAP THE DECK OR PRESS DEAL TO START THE GAME", Line("message"));
+        Assert.Equal(0, gin.seats[0].Data.GetTotalRoundsPoints());
     }
 }
