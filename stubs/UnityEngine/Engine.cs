@@ -60,6 +60,7 @@ namespace UnityEngine
 				Broadcast("OnGUI", true);
 				ResumeCoroutines(Coroutine.Wait.EndOfFrame);
 				RunDestroys();
+				Screen.EndFrame();
 			}
 			finally
 			{

@@ -86,15 +86,20 @@ namespace UnityEngine
 
 		static bool IsLandscape(ScreenOrientation o) { return o == ScreenOrientation.LandscapeLeft || o == ScreenOrientation.LandscapeRight; }
 
+		// As on a device, the orientation reads back at once and the screen takes its new size at the end of the frame.
 		static void Apply(ScreenOrientation o)
 		{
-			if (IsLandscape(o) != IsLandscape(s_Current))
+			s_Current = o;
+		}
+
+		internal static void EndFrame()
+		{
+			if (IsLandscape(s_Current) != s_Width > s_Height)
 			{
 				int w = s_Width;
 				s_Width = s_Height;
 				s_Height = w;
 			}
-			s_Current = o;
 		}
 
 		internal static void Reset()
