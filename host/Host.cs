@@ -1,5 +1,5 @@
 // The start: builds the game scene, then plays the device's screen and touch from standard input,
-// one command a line (look, tap PATH, key NAME, wait SECONDS, rotate, quit).
+// one command a line (look, tap PATH, key NAME, wait SECONDS, rotate, pause, resume, quit).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -56,8 +56,13 @@ public static class Host
                 bool land = Screen.width > Screen.height;
                 Screen.SetDeviceOrientation(land ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft);
                 break;
+            case "pause":
+            case "resume":
+                // The app goes to the background or comes back.
+                Engine.SetApplicationPaused(parts[0] == "pause");
+                break;
             default:
-                return "commands: look, tap PATH, key NAME, wait SECONDS, rotate, quit\n";
+                return "commands: look, tap PATH, key NAME, wait SECONDS, rotate, pause, resume, quit\n";
         }
         do
             Engine.Frame();

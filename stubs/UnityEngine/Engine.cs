@@ -116,6 +116,7 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 			Application.Reset();
 			Screen.Reset();
+			WWW.requestedURLs.Clear();
 		}
 
 		// ---- registry ----

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine API: WWW (file:// reads the file; http and https do a real GET).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -10,7 +11,10 @@ namespace UnityEngine
 	/// <summary>
 	/// A download. A file:// URL is read at once; an http(s) URL is fetched with a GET in the
 	/// background, and isDone turns true when it ends. error is null on success, else the reason
-	/// (a status other than 2xx gives e.g. "404 Not Found").
+	/// (a status other than 2xx gives e.g. "404 Not Found"). Host names reserved for examples and
+	/// tests (.example, .invalid, .test, .localhost and example.com/net/org, RFC 2606) never
+	/// resolve, so they fail at once without a lookup, as a device would find. Every URL asked
+	/// for is kept in requestedURLs.
 	/// </summary>
 	public sealed class WWW : IDisposable
 	{
@@ -22,8 +26,12 @@ namespace UnityEngine
 		bool m_Done;
 		Texture2D m_Texture;
 
+		/// <summary>The URLs of every WWW made since the last Engine.Reset, for the host to inspect.</summary>
+		public static readonly List<string> requestedURLs = new List<string>();
+
 		public WWW(string url)
 		{
+			requestedURLs.Add(url);
 			try
 			{
 				Uri uri = new Uri(url);
@@ -31,6 +39,10 @@ namespace UnityEngine
 				{
 					m_Bytes = File.ReadAllBytes(uri.LocalPath);
 					m_Done = true;
+				}
+				else if ((uri.Scheme == "http" || uri.Scheme == "https") && IsReserved(uri.Host))
+				{
+					Fail("Couldn't resolve host name");
 				}
 				else if (uri.Scheme == "http" || uri.Scheme == "https")
 				{
@@ -42,6 +54,14 @@ namespace UnityEngine
 			{
 				Fail(e is FileNotFoundException || e is DirectoryNotFoundException ? "Couldn't open file " + url : e.Message);
 			}
+		}
+
+		static bool IsReserved(string host)
+		{
+			host = host.ToLowerInvariant().TrimEnd('.');
+			foreach (string name in new[] { "example", "invalid", "test", "localhost", "example.com", "example.net", "example.org" })
+				if (host == name && name.Contains(".") || host.EndsWith("." + name)) return true;
+			return false;
 		}
 
 		static async Task<byte[]> Get(Uri uri)
