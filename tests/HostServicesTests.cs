@@ -52,6 +52,51 @@ public class HostServicesTests : IDisposable
         Scene.Build();
     }
 
+    static string Line(string path) { return Regex.Match(Host.Look(), "^\\w+ " + T + path + ": (.*)$", RegexOptions.Multiline).Groups[1].Value; }
+
+    const string Ready = "TAP THE DECK OR PRESS DEAL TO START THE GAME";
+
+    // Deals a hand the player knocks on, knocks and waits for the results; then taps NEXT ROUND and
+    // runs frames until the next round asks for a deal. Returns the log of the round and of the
+    // frames until then.
+    static string RoundAndNext()
+    {
+        HostTests.Deal(HostTests.Knocks, HostTests.Loses, "TC", "AD");
+        string log = Do("tap " + T + "deck", "wait 2", "tap " + T + "player_knock_button", "wait 8");
+        Assert.Equal("shown", Line("round_score_popup"));
+        log += "results\n" + Do("tap " + T + "round_score_popup/popup/resume_button");
+        for (int frame = 0; frame < 30 && Line("message") != Ready; frame++)
+            log += Do("wait 0.034"); // one frame
+        Assert.Equal(Ready, Line("message"));
+        Do("wait 3");
+        return log;
+    }
+
+    [Fact]
+    public void AdsShowABannerAtStartAndAnInterstitialOnlyAfterTheFirstLaunchAndTheCooldownWhichTheResultsWaitFor()
+    {
+        Application.persistentDataPath = Data;
+        PlayerPrefs.SetInt(AdManager.ADS_COOLDOWN_SECONDS_KEY, 2);
+        PlayerPrefs.Save();
+        string log = Do("launch", "wait 1");
+        Assert.Contains("Ads stand-in: showing banner", log);
+        Assert.DoesNotContain("showing interstitial", log);
+
+        // The knock hides the banner; the next round brings it back after the interstitial closes.
+        log = RoundAndNext();
+        Assert.Matches("hiding banner(.|\n)*results(.|\n)*showing banner", log);
+        Assert.Matches("results(.|\n)*showing interstitial(.|\n)*closed interstitial", log);
+        Assert.DoesNotContain("showing interstitial", RoundAndNext());
+        System.Threading.Thread.Sleep(3000);
+        Assert.Contains("closed interstitial", RoundAndNext());
+
+        PlayerPrefs.SetInt("AdsEnabled", 0);
+        PlayerPrefs.Save();
+        log = Do("launch", "wait 1") + RoundAndNext();
+        Assert.DoesNotContain("Ads stand-in: showing", log);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // The session start that the last request sent, for the given visitor and launch count; returns its session id.
     static string SessionStart(string visitor, int count)
     {

@@ -37,7 +37,7 @@ public class HostTests : IDisposable
 
     // Arranges the hand about to be dealt (the bot deals) and deals it: the player's ten, the bot's ten,
     // the discard pile's card, then the stock from the top.
-    static void Deal(string player, string bot, string pile, string stock)
+    internal static void Deal(string player, string bot, string pile, string stock)
     {
         GinRummyLogic.Instance.currentSeat = GinRummyController.Instance.seats[1].Data;
         string[] p = player.Split(' '), b = bot.Split(' ');
@@ -181,7 +181,7 @@ public class HostTests : IDisposable
         Assert.Equal("0", Line(P + "player_3_number_text"));
     }
 
-    const string Knocks = "2H 3H 4H 9S 9D 9C 5C 6C 7C KS", Loses = "AS 3S 5S 7S JH JC JD 8D 4D 5H";
+    internal const string Knocks = "2H 3H 4H 9S 9D 9C 5C 6C 7C KS", Loses = "AS 3S 5S 7S JH JC JD 8D 4D 5H";
 
     [Fact]
     public void TheResultsPopupStartsTheNextRoundOrANewGame()
