@@ -97,6 +97,26 @@ public class HostServicesTests : IDisposable
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void GameBoostBeginsInTheDataFolderOffersANewerVersionSetsTheAdsCooldownPumpsEachFrameAndEndsWhenDisabled()
+    {
+        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"),
+                          "installed_version=1.0\nbest_version=1.1\nupdate_url=http://update.example/gin\nconfig.sc-ad-config={\"ads_frequency\":\"60\"}\n");
+        Assert.Contains("Adscooldown seconds set to: 60", Do("launch"));
+        Assert.Equal(60, PlayerPrefs.GetInt(AdManager.ADS_COOLDOWN_SECONDS_KEY));
+        Assert.Equal("UPDATE", Line("message_popup/popup/confirmation_title"));
+        Do("wait 1", "tap " + T + "message_popup/popup/accept_button", "wait 1");
+        Assert.Equal(new[] { "http://update.example/gin" }, Application.openedURLs);
+        Assert.Equal("", Line("message_popup"));
+
+        GameBoostSession.GameBoost_Test_QueueMessage("OnSecureConfigsFound:{\"fromNetwork\":1,\"values\":{\"sc-ad-config\":\"{\\\"ads_frequency\\\":\\\"30\\\"}\"}}");
+        Assert.Contains("Adscooldown seconds set to: 30", Do("wait 0.034"));
+
+        Host.Find("services/gameboost").GetComponent<GameBoostController>().enabled = false;
+        Assert.Equal("Not begun", Assert.Throws<InvalidOperationException>(() => GameBoostPlugin.Instance.NetworkRefresh()).Message);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // The session start that the last request sent, for the given visitor and launch count; returns its session id.
     static string SessionStart(string visitor, int count)
     {

@@ -12,6 +12,7 @@
  *   vault.KEY=VALUE                     a vault item (a number when VALUE is one)
  *   igm.EVENT=IMAGE;IMAGE...            the in-game message for an event, each image
  *                                       "file|width|height|backdropARGB(hex)|action|data"
+ * Without a best_version line or any config line, that answer is a DataAbsent error.
  * Sign-in accepts any principal and derives the player id and token from it; receipt redemption
  * is refused; nothing is ever pushed. GameBoost_Test_QueueMessage lets a test queue a message of
  * its own.
@@ -306,7 +307,10 @@ static void send_app_version(void)
 
 static void send_secure_configs(void)
 {
-    if (!serverLoaded)
+    Item *config = server;
+    while (config && strncmp(config->key, "config.", 7) != 0)
+        config = config->next;
+    if (!serverLoaded || !config)
     {
         queue_error("OnSecureConfigError", DATA_ABSENT);
         return;
