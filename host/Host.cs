@@ -75,6 +75,9 @@ public static class Host
     {
         StringBuilder sb = new StringBuilder();
         Look(GameObject.Find("table").transform, "table", sb);
+        // What scripts drew through GUI in the last frame, in screen pixels from the top left.
+        foreach (KeyValuePair<Rect, Color> d in GUI.drawn)
+            sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "gui {0}x{1} at {2},{3} alpha {4:0.00}\n", d.Key.width, d.Key.height, d.Key.x, d.Key.y, d.Value.a));
         return sb.ToString();
     }
 

@@ -52,6 +52,9 @@ public class HostServicesTests : IDisposable
         Scene.Build();
     }
 
+    // The lines of look for what was drawn through GUI in the last frame.
+    static string[] Gui() { return Host.Look().Split('\n').Where(line => line.StartsWith("gui ")).ToArray(); }
+
     static string Line(string path) { return Regex.Match(Host.Look(), "^\\w+ " + T + path + ": (.*)$", RegexOptions.Multiline).Groups[1].Value; }
 
     const string Ready = "TAP THE DECK OR PRESS DEAL TO START THE GAME";
@@ -114,6 +117,38 @@ public class HostServicesTests : IDisposable
 
         Host.Find("services/gameboost").GetComponent<GameBoostController>().enabled = false;
         Assert.Equal("Not begun", Assert.Throws<InvalidOperationException>(() => GameBoostPlugin.Instance.NetworkRefresh()).Message);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnInGameMessageLoadsItsImageFadesInGivesItsActionOnATapThenFadesOutAndCloses()
+    {
+        File.WriteAllBytes(Path.Combine(Data, "offer.png"), new Texture2D(640, 400).EncodeToPNG());
+        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"), "igm.level_up=offer.png|640|400|80000000|show_shop|gems\n");
+        Do("launch");
+        InGameMessageHelper messages = Host.Find("managers/in_game_messages").GetComponent<InGameMessageHelper>();
+        List<string> seen = new List<string>();
+        messages.MessageDisplayed += () => seen.Add("displayed");
+        messages.ActionSelected += (action, data) => seen.Add(action + " " + data);
+        messages.MessageClosed += () => seen.Add("closed");
+
+        // The game raises no events of its own; the test plays the app's part.
+        messages.NotifyEventOccurred("level_up");
+        Do("wait 0.5");
+        Assert.Contains("file://" + Path.Combine(Data, "offer.png"), WWW.requestedURLs);
+        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 0.50", "gui 640x400 at 40,440 alpha 0.50" }, Gui());
+        Do("wait 1");
+        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 1.00", "gui 640x400 at 40,440 alpha 1.00" }, Gui());
+
+        // A tap on the message's centre.
+        Input.Tap(new Vector2(360, 640));
+        Do("wait 0.5");
+        Assert.Equal(new[] { "displayed", "show_shop gems" }, seen);
+        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 0.53", "gui 640x400 at 40,440 alpha 0.53" }, Gui());
+        Do("wait 1");
+        Assert.Empty(Gui());
+        Assert.Equal(new[] { "displayed", "show_shop gems", "closed" }, seen);
+        Assert.False(messages.IsShowingMessage());
         Assert.Empty(Engine.Exceptions);
     }
 

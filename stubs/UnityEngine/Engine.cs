@@ -57,6 +57,7 @@ namespace UnityEngine
 				Broadcast("Update", true);
 				ResumeCoroutines(Coroutine.Wait.Frame);
 				Broadcast("LateUpdate", true);
+				GUI.drawn.Clear();
 				Broadcast("OnGUI", true);
 				ResumeCoroutines(Coroutine.Wait.EndOfFrame);
 				RunDestroys();

@@ -385,13 +385,16 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Immediate-mode GUI; drawing does nothing.</summary>
+	/// <summary>Immediate-mode GUI; nothing is drawn, but the last frame's DrawTexture calls are kept in drawn.</summary>
 	public static class GUI
 	{
 		public static Color color { get; set; } = Color.white;
 		public static int depth { get; set; }
 
-		public static void DrawTexture(Rect position, Texture image) { }
+		/// <summary>What the last frame's OnGUI drew: each texture's screen rectangle (origin top left) and GUI.color.</summary>
+		public static readonly List<KeyValuePair<Rect, Color>> drawn = new List<KeyValuePair<Rect, Color>>();
+
+		public static void DrawTexture(Rect position, Texture image) { drawn.Add(new KeyValuePair<Rect, Color>(position, color)); }
 	}
 
 	/// <summary>Editor gizmos; drawing does nothing.</summary>

@@ -11,7 +11,9 @@
  *   config.NAME=JSON                    a secure config
  *   vault.KEY=VALUE                     a vault item (a number when VALUE is one)
  *   igm.EVENT=IMAGE;IMAGE...            the in-game message for an event, each image
- *                                       "file|width|height|backdropARGB(hex)|action|data"
+ *                                       "file|width|height|backdropARGB(hex)|action|data";
+ *                                       a click inside an image gives its action and data
+ *                                       and queues OnInGameMessagingMessageClosing
  * Without a best_version line or any config line, that answer is a DataAbsent error.
  * Sign-in accepts any principal and derives the player id and token from it; receipt redemption
  * is refused; nothing is ever pushed. GameBoost_Test_QueueMessage lets a test queue a message of
@@ -913,6 +915,8 @@ ClickResult *GameBoost_InGameMessaging_NotifyImageClicked(int imageIndex, int x,
     {
         action = imageActions[imageIndex];
         data = imageData[imageIndex];
+        /* The message has served its purpose: the library asks the app to close it. */
+        queue_text(strdup("OnInGameMessagingMessageClosing:"));
     }
     result->action = strdup(action);
     result->actionLength = (int)strlen(action);
