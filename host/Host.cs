@@ -14,8 +14,9 @@ public static class Host
                 Application.persistentDataPath = System.IO.Directory.CreateDirectory(args[i + 1]).FullName;
         Scene.Build();
         string line;
-        while ((line = Console.ReadLine()) != null && line.Trim() != "quit" && !Application.isQuitRequested)
+        while (!Application.isQuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
             Console.Write(Run(line));
+        Run("quit");
         return 0;
     }
 
@@ -27,7 +28,10 @@ public static class Host
         switch (parts[0])
         {
             case "":
+                return "";
             case "quit":
+                // The app closes: Unity writes PlayerPrefs as it ends.
+                PlayerPrefs.Save();
                 return "";
             case "look":
                 return Look();

@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// The settings, help, quit, rotation and remove-ads jobs played through the host's own scene and commands.
+public class HostUITests : IDisposable
+{
+    const string T = "table/portrait_screen/", S = T + "settings_popup/popup/";
+
+    public void Dispose() { Engine.Reset(); }
+
+    static void Do(params string[] lines) { foreach (string line in lines) Host.Run(line); }
+
+    // The value of one line of look, e.g. Line("settings_popup") = "shown"; "" when it is not on screen.
+    static string Line(string path, string screen = T) { return Regex.Match(Host.Look(), "^\\w+ " + screen + path + ": (.*)$", RegexOptions.Multiline).Groups[1].Value; }
+
+    // Starts the game on a fresh data folder, as a first launch.
+    static void Start()
+    {
+        string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gin-host-ui-tests");
+        if (System.IO.Directory.Exists(data))
+            System.IO.Directory.Delete(data, true);
+        Application.persistentDataPath = System.IO.Directory.CreateDirectory(data).FullName;
+        Scene.Build();
+    }
+
+    [Fact]
+    public void TheSettingsOpenAndCloseMuteAndStopPushAcrossARestartAndLeadToHowToPlayAndRemoveAds()
+    {
+        Start();
+        Do("tap " + T + "settings_button", "wait 1");
+        Assert.Equal("shown", Line("settings_popup"));
+        Do("tap " + S + "sound_checkbox", "wait 1", "tap " + S + "notifications_checkbox", "wait 1", "tap " + S + "close_button", "wait 1");
+        Assert.Equal("", Line("settings_popup"));
+        Assert.True(F2USoundManager.Instance.IsMuted);
+        Assert.False(UAirship.IsPushEnabled);
+
+        Do("quit");
+        Scene.Build();
+        Assert.True(F2USoundManager.Instance.IsMuted);
+        Assert.False(UAirship.IsPushEnabled);
+        Do("tap " + T + "settings_button", "wait 1");
+        Assert.Equal("SOUND OFF [checked]", Line("sound_checkbox", S));
+        Assert.Equal("NOTIFICATIONS OFF [checked]", Line("notifications_checkbox", S));
+        Do("tap " + S + "sound_checkbox", "wait 1", "tap " + S + "notifications_checkbox", "wait 1");
+        Assert.False(F2USoundManager.Instance.IsMuted);
+        Assert.True(UAirship.IsPushEnabled);
+
+        Do("tap " + S + "how_to_play_button", "wait 1");
+        Assert.Equal("", Line("settings_popup"));
+        Assert.Equal("shown", Line("how_to_play_popup"));
+        Do("tap " + T + "how_to_play_popup/popup/close_button", "wait 1", "tap " + T + "settings_button", "wait 1", "tap " + S + "remove_ads_button", "wait 1");
+        Assert.Equal("", Line("settings_popup"));
+        Assert.Equal("shown", Line("confirm_purchase_popup"));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
