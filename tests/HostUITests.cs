@@ -56,4 +56,26 @@ public class HostUITests : IDisposable
         Assert.Equal("shown", Line("confirm_purchase_popup"));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void HowToPlayPagesOnAndBackWithItsCounterAndCloses()
+    {
+        const string H = T + "how_to_play_popup/popup/";
+        Start();
+        Do("tap " + T + "settings_button", "wait 1", "tap " + S + "how_to_play_button", "wait 1");
+        Assert.Equal("1/9", Line("page_counter_text", H));
+        Assert.StartsWith("Your goal in Gin Rummy", Line("main_text", H).Trim());
+        Assert.Equal("BACK [disabled]", Line("back_button", H));
+        for (int page = 2; page <= 9; page++)
+            Do("tap " + H + "next_button", "wait 0.5");
+        Assert.Equal("9/9", Line("page_counter_text", H));
+        Assert.StartsWith("The first player to reach 100 points", Line("main_text", H).Trim());
+        Assert.Equal("NEXT [disabled]", Line("next_button", H));
+        Do("tap " + H + "back_button", "wait 0.5");
+        Assert.Equal("8/9", Line("page_counter_text", H));
+        Assert.Equal("NEXT", Line("next_button", H));
+        Assert.Equal("BACK", Line("back_button", H));
+        Do("tap " + H + "close_button", "wait 1");
+        Assert.Equal("", Line("how_to_play_popup"));
+    }
 }
