@@ -23,6 +23,8 @@ public class HostUITests : IDisposable
         if (System.IO.Directory.Exists(data))
             System.IO.Directory.Delete(data, true);
         Application.persistentDataPath = System.IO.Directory.CreateDirectory(data).FullName;
+        // As in a fresh process: no winner kept from an earlier test's game leads the first hand.
+        GinRummyLogic.Instance.winnerSeat = null;
         Scene.Build();
     }
 
@@ -77,5 +79,37 @@ public class HostUITests : IDisposable
         Assert.Equal("BACK", Line("back_button", H));
         Do("tap " + H + "close_button", "wait 1");
         Assert.Equal("", Line("how_to_play_popup"));
+    }
+
+    [Fact]
+    public void EscapeAsksToQuitYesEndsTheHostNoGoesBackAndEscapeClosesThePopups()
+    {
+        const string M = T + "message_popup/popup/";
+        Start();
+        System.IO.TextWriter stdout = Console.Out;
+        System.IO.StringWriter output = new System.IO.StringWriter();
+        Console.SetIn(new System.IO.StringReader("key Escape\nwait 1\nlook\ntap " + M + "accept_button\nwait 1\nlook\n"));
+        Console.SetOut(output);
+        try { Host.Main(new[] { "--data", Application.persistentDataPath }); }
+        finally { Console.SetOut(stdout); }
+        string shown = output.ToString();
+        Assert.Contains("text " + M + "confirmation_text: ARE YOU SURE TO QUIT THE GAME?", shown);
+        Assert.EndsWith("Application.Quit\n", shown);
+
+        Scene.Build();
+        Do("key Escape", "wait 1", "tap " + M + "cancel_button", "wait 1");
+        Assert.Equal("", Line("message_popup"));
+        Assert.Equal("TAP THE DECK OR PRESS DEAL TO START THE GAME", Line("message"));
+
+        Do("tap " + T + "settings_button", "wait 1", "key Escape", "wait 1");
+        Assert.Equal("", Line("settings_popup"));
+        Do("tap " + T + "settings_button", "wait 1", "tap " + S + "how_to_play_button", "wait 1", "key Escape", "wait 1");
+        Assert.Equal("", Line("how_to_play_popup"));
+        // The popup a completed purchase shows.
+        GRPopupsController.Instance.ShowCompletePurchasePopup();
+        Do("wait 1", "key Escape", "wait 1");
+        Assert.Equal("", Line("complete_purchase_popup"));
+        Assert.Equal("", Line("message_popup"));
+        Assert.Empty(Engine.Exceptions);
     }
 }
