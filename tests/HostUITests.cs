@@ -112,4 +112,28 @@ public class HostUITests : IDisposable
         Assert.Equal("", Line("message_popup"));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void RotationSwitchesTheLayoutWithTheTableAPopupAndTheMessageAndReloadsTheAds()
+    {
+        Start();
+        Do("tap " + T + "deck", "wait 12");
+        string portrait = Host.Look();
+        Assert.Contains("cards " + T + "player_cards: ", portrait);
+        System.IO.TextWriter stdout = Console.Out;
+        System.IO.StringWriter output = new System.IO.StringWriter();
+        Console.SetOut(output);
+        try { Do("rotate", "wait 1"); }
+        finally { Console.SetOut(stdout); }
+        Assert.True(GRScreenLayoutController.Instance.IsScreenLandscape());
+        Assert.Equal(portrait.Replace("portrait_screen", "landscape_screen"), Host.Look());
+        Assert.Matches("destroyed banner(.|\n)*created banner(.|\n)*showing banner", output.ToString());
+
+        Do("tap table/landscape_screen/settings_button", "wait 1");
+        string landscape = Host.Look();
+        Assert.Contains("popup table/landscape_screen/settings_popup: shown", landscape);
+        Do("rotate", "wait 1");
+        Assert.Equal(landscape.Replace("landscape_screen", "portrait_screen"), Host.Look());
+        Assert.Empty(Engine.Exceptions);
+    }
 }
