@@ -9,7 +9,11 @@ public class HostUITests : IDisposable
 {
     const string T = "table/portrait_screen/", S = T + "settings_popup/popup/";
 
-    public void Dispose() { Engine.Reset(); }
+    public void Dispose()
+    {
+        Engine.Reset();
+        GoogleIAB.SetOwnedForTest(null);
+    }
 
     static void Do(params string[] lines) { foreach (string line in lines) Host.Run(line); }
 
@@ -134,6 +138,39 @@ public class HostUITests : IDisposable
         Assert.Contains("popup table/landscape_screen/settings_popup: shown", landscape);
         Do("rotate", "wait 1");
         Assert.Equal(landscape.Replace("landscape_screen", "portrait_screen"), Host.Look());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void RemoveAdsAsksToBuyAnUnpaidBuyFailsAnOwnedProductRemovesTheAdsThereAndAtFirstLaunch()
+    {
+        const string C = T + "confirm_purchase_popup/popup/", AdsOff = "com.valdefen.gin.adsoff";
+        Start();
+        Do("tap " + T + "settings_button", "wait 1", "tap " + S + "remove_ads_button", "wait 1");
+        Assert.Equal("CONFIRM YOUR PURCHASE", Line("confirmation_title", C));
+        Do("tap " + C + "accept_button", "wait 1");
+        Assert.Equal("shown", Line("confirm_purchase_popup"));
+        Assert.True(AdManager.Instance.AdsEnabled);
+        Do("tap " + C + "cancel_button", "wait 1");
+        Assert.Equal("", Line("confirm_purchase_popup"));
+
+        GoogleIAB.SetOwnedForTest(AdsOff);
+        Do("tap " + T + "settings_button", "wait 1", "tap " + S + "remove_ads_button", "wait 1");
+        Assert.False(AdManager.Instance.AdsEnabled);
+        Assert.Equal("shown", Line("complete_purchase_popup"));
+        Do("tap " + T + "complete_purchase_popup/popup/ok_button", "wait 1", "tap " + T + "settings_button", "wait 1");
+        Assert.Equal("", Line("complete_purchase_popup"));
+        Assert.Equal(" [disabled]", Line("remove_ads_button", S));
+
+        System.IO.TextWriter stdout = Console.Out;
+        System.IO.StringWriter output = new System.IO.StringWriter();
+        Console.SetOut(output);
+        try { Start(); Do("wait 2"); }
+        finally { Console.SetOut(stdout); }
+        Assert.False(AdManager.Instance.AdsEnabled);
+        Assert.DoesNotContain("Ads stand-in:", output.ToString());
+        Do("tap " + T + "settings_button", "wait 1");
+        Assert.Equal(" [disabled]", Line("remove_ads_button", S));
         Assert.Empty(Engine.Exceptions);
     }
 }
