@@ -13,15 +13,15 @@ public class HostTests : IDisposable
     // Ends the scene, and with it the GameBoost session, for the tests that follow.
     public void Dispose() { Engine.Reset(); }
 
-    static string Do(params string[] lines) { return string.Concat(lines.Select(Host.Run)); }
+    internal static string Do(params string[] lines) { return string.Concat(lines.Select(Host.Run)); }
 
     // The value of one line of look, e.g. Line("player_cards") = "TD 6D ...".
-    static string Line(string path) { return Regex.Match(Host.Look(), "^\\w+ " + T + path + ": (.*)$", RegexOptions.Multiline).Groups[1].Value; }
+    internal static string Line(string path) { return Regex.Match(Host.Look(), "^\\w+ " + T + path + ": (.*)$", RegexOptions.Multiline).Groups[1].Value; }
 
     static string[] Hand() { return Line("player_cards").Split(' '); }
 
     // A fresh table where the bot deals, so the player draws first; with cards given, dealt as Deal does.
-    static GinRummyController Table(string player = null, string bot = null, string pile = null, string stock = "")
+    internal static GinRummyController Table(string player = null, string bot = null, string pile = null, string stock = "")
     {
         UnityEngine.Random.seed = 1;
         string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gin-host-tests");

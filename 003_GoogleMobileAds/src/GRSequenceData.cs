@@ -253,7 +253,7 @@ public class GRSequenceData : GRMeldData
 			for (int i = 0; i < _cards.Count; i++)
 			{
 				GRCardData card = _cards[i];
-				if(_cards.Contains(card))
+				if(other.Cards.Contains(card))
 				{
 					return true;
 				}
