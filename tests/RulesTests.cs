@@ -24,4 +24,16 @@ public class RulesTests : System.IDisposable
         Assert.Contains(seat.melds, m => m.Cards.Count == 4);
         Assert.Equal(0, seat.allDeadWood.Count);
     }
+
+    // The player draws 8D and throws it; the bot draws the stock's next card and discards.
+    [Theory]
+    [InlineData("2C 3C 4C 7H 8H 9H 7S 7D KS KC", "5C", "K[SC]")]  // its one partial meld
+    [InlineData("TH JH QH KH KS KD 2C 3C 2S 2D", "4C", "KH")]     // its one run of four
+    [InlineData("9C JC JS JD 9S 9D KH KS KD KC", "TC", "KH")]     // its one group of four
+    public void TheBotDiscardsFromItsOnlyCandidateRatherThanBreakAMeld(string bot, string draws, string discard)
+    {
+        Table("AH 3H 5H 5S 6S 8S QS QD 6D AD", bot, "TD", "8D " + draws);
+        Do("tap " + T + "deck", "wait 2", "tap " + T + "player_cards/8D", "wait 8");
+        Assert.Matches("^TD 8D " + discard + "$", Line("discard_pile"));
+    }
 }

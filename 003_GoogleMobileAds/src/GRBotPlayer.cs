@@ -330,13 +330,13 @@ public class GRBotPlayer : GRBasePlayer
             auxList.Add(meldData.GetHighestCard(card));
         }
 
-        // Candidates are ordered by Rank, highest first. With one partial meld or none, the result
-        // is null.
+        // Candidates are ordered by Rank, highest first. With no partial meld, the result is
+        // null.
         auxList = auxList.OrderByDescending(c => c.Rank).ToList();
 
         GRCardData result = null;
 
-        if (auxList.Count > 1)
+        if (auxList.Count > 0)
         {
             result = auxList[0];
         }
@@ -364,7 +364,7 @@ public class GRBotPlayer : GRBasePlayer
 
         GRCardData result = null;
 
-        if (auxList.Count > 1)
+        if (auxList.Count > 0)
         {
             result = auxList[0];
         }
@@ -392,7 +392,7 @@ public class GRBotPlayer : GRBasePlayer
 
         auxList = auxList.OrderByDescending(c => c.Rank).ToList();
 
-        if (auxList.Count > 1)
+        if (auxList.Count > 0)
         {
             result = auxList[0];
         }
