@@ -36,4 +36,14 @@ public class RulesTests : System.IDisposable
         Do("tap " + T + "deck", "wait 2", "tap " + T + "player_cards/8D", "wait 8");
         Assert.Matches("^TD 8D " + discard + "$", Line("discard_pile"));
     }
+
+    [Fact]
+    public void ThePlayerDrawsOneCardEvenWhenTappingThePileWhileTheDecksCardIsMoving()
+    {
+        Table(Knocks, Loses, "TC", "AD");
+        Do("tap " + T + "deck", "tap " + T + "discard_pile/TC", "wait 2");
+        Assert.Equal("AD", Line("player_cards").Split(' ').Last());
+        Assert.Equal(11, Line("player_cards").Split(' ').Length);
+        Assert.Equal("TC", Line("discard_pile"));
+    }
 }

@@ -49,6 +49,7 @@ public class GRPlayer : GRBasePlayer
             return;
         }
 
+        GinRummyController.Instance.discardPile.GetTopCard(false).OnCardTapped = null;
         seat.AdjustCardsForDrawing();
         // Visual and logical stock are popped together so both stay in step.
         card = GinRummyController.Instance.deck.GetTopCard(true);
