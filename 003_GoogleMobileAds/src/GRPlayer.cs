@@ -440,8 +440,8 @@ public class GRPlayer : GRBasePlayer
 
     private GRCard SelectDiscardCardToKnock()
     {
-        // Knocking discards the highest deadwood card to lower the remaining count.
-        GRCardData cardData = seat.Data.allDeadWood.GetHighestCard(null);
+        // Knocking discards the highest deadwood card but the one just taken from the discard pile.
+        GRCardData cardData = seat.Data.allDeadWood.GetHighestCard(seat.Data.lastFromDiscard);
         return GetCardByData(cardData);
     }
     #endregion

@@ -266,7 +266,7 @@ public class GRSeatData
 	public void UpdateDrawResult()
 	{
 		// Result comes from deadwood count and points: 0 cards gives BigGin, 1 card gives Gin,
-		// otherwise Knock if deadwood minus its highest card is at most 10.
+		// otherwise Knock if deadwood minus its highest card (not lastFromDiscard) is at most 10.
 		drawResult = GinRummyLogic.Result.None;
 
 		if (allDeadWood.Count == 0)
@@ -279,7 +279,7 @@ public class GRSeatData
 		}
 		else
 		{
-			GRCardData card = allDeadWood.GetHighestCard(null);
+			GRCardData card = allDeadWood.GetHighestCard(lastFromDiscard);
 
 			// The highest card is left out because it is the one to be discarded; for example
 			// 3+4+9 = 16 minus 9 leaves 7, which allows a knock.
