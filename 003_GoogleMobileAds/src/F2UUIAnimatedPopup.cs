@@ -89,6 +89,7 @@ public class F2UUIAnimatedPopup : F2UUIBasePopup
 	{
 		_animation.GotoAndPlay(HIDE_LABEL,false);
 		SetPopupState(PopupState.Hidden);
+		if(onHideCompleted!=null) onHideCompleted(_animation as F2UAdvancedAnimation);
 	}
 	public void GotoShow()
 	{
