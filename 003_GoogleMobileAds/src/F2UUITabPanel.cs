@@ -28,12 +28,12 @@ public class F2UUITabPanel : F2UUICheckBoxGroup
 
     public override void OnSelected()
     {
-        // Without an animation, selecting the panel runs the deselect behaviour.
+        // With or without an animation, selecting the panel runs the base selection behaviour.
         if (_animation != null)
         {
             base.OnSelected();
         }
         else
-            base.OnDeselected();
+            base.OnSelected();
     }
 }
