@@ -340,7 +340,6 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
                 break;
             case F2UUIMultiGesture.DragConstraints.Both:
                 //Constrain to dragging in both axis, both axis are not affected.
-                mousePosition = (Vector2) transform.position;
                 break;
         }
         return mousePosition;
