@@ -110,6 +110,7 @@ namespace UnityEngine
 			loadedLevelName = "";
 			isQuitRequested = false;
 			openedURLs.Clear();
+			Debug.isDebugBuild = true;
 		}
 	}
 
@@ -127,7 +128,8 @@ namespace UnityEngine
 	/// <summary>Writes to standard output: Log as is, warnings and errors with a prefix.</summary>
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
+		/// <summary>True unless the host plays a release build (reset to true by Engine.Reset).</summary>
+		public static bool isDebugBuild { get; set; } = true;
 
 		public static void Log(object message) { Console.Out.WriteLine(message); }
 

@@ -146,7 +146,8 @@ namespace UnityEngine
 					list.Add(c);
 				}
 			}
-			list.AddRange(Resources.LoadedAssets(type));
+			// Loaded assets only for FindObjectsOfTypeAll; Unity's FindObjectsOfType returns none.
+			if (includeInactive) list.AddRange(Resources.LoadedAssets(type));
 			// Typed like Unity's result, so that "as T[]" works.
 			Object[] result = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, list.Count) : new Object[list.Count];
 			list.CopyTo(result);
