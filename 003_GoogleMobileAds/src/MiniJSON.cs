@@ -1,9 +1,5 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
-using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
@@ -21,19 +17,14 @@ public static class MiniJSON
 
     /// <summary>
     /// Encodes dictionaries as objects, other collections as arrays, numbers, bools, strings and
-    /// null; any other value is encoded as its string.
+    /// null.
     /// </summary>
     public static string jsonEncode(object json)
     {
-        using (MemoryStream stream = new MemoryStream())
-        {
-            using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-            {
-                WriteValue(writer, json);
-            }
-            return Encoding.UTF8.GetString(stream.ToArray());
-        }
+        return JsonSerializer.Serialize(json, EncodeOptions);
     }
+
+    private static readonly JsonSerializerOptions EncodeOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
     private static object ToHashtableAndArrayList(object value)
     {
@@ -60,56 +51,5 @@ public static class MiniJSON
         }
 
         return value;
-    }
-
-    private static void WriteValue(Utf8JsonWriter writer, object value)
-    {
-        if (value == null)
-        {
-            writer.WriteNullValue();
-        }
-        else if (value is string || value is char)
-        {
-            writer.WriteStringValue(value.ToString());
-        }
-        else if (value is bool)
-        {
-            writer.WriteBooleanValue((bool)value);
-        }
-        else if (value is IDictionary)
-        {
-            writer.WriteStartObject();
-            foreach (DictionaryEntry entry in (IDictionary)value)
-            {
-                writer.WritePropertyName(Convert.ToString(entry.Key, CultureInfo.InvariantCulture));
-                WriteValue(writer, entry.Value);
-            }
-            writer.WriteEndObject();
-        }
-        else if (value is IEnumerable)
-        {
-            writer.WriteStartArray();
-            foreach (object item in (IEnumerable)value)
-            {
-                WriteValue(writer, item);
-            }
-            writer.WriteEndArray();
-        }
-        else if (value is float || value is double || value is decimal)
-        {
-            writer.WriteNumberValue(Convert.ToDouble(value, CultureInfo.InvariantCulture));
-        }
-        else if (value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long)
-        {
-            writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
-        }
-        else if (value is ulong)
-        {
-            writer.WriteNumberValue((ulong)value);
-        }
-        else
-        {
-            writer.WriteStringValue(Convert.ToString(value, CultureInfo.InvariantCulture));
-        }
     }
 }
