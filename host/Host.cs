@@ -1,5 +1,5 @@
 // The start: builds the game scene, then plays the device's screen and touch from standard input,
-// one command a line (look, tap PATH, key NAME, wait SECONDS, rotate, pause, resume, quit).
+// one command a line (look, tap PATH, drag PATH TOPATH, key NAME, wait SECONDS, rotate, pause, resume, quit).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -36,17 +36,26 @@ public static class Host
             case "look":
                 return Look();
             case "tap":
-                Transform target = Find(arg);
+                Transform target = Target(arg);
                 if (target == null)
                     return "no " + arg + "\n";
-                // A pile (the deck) is touched on its top card, the one nearest the camera.
-                if (target.GetComponent<F2UUIComponent>() == null)
-                    foreach (GRCard card in target.GetComponentsInChildren<GRCard>(false))
-                        if (target.GetComponent<GRCard>() == null || card.transform.position.z < target.position.z)
-                            target = card.transform;
                 Vector3 screen = Camera.main.WorldToScreenPoint(target.position);
                 Input.Tap(new Vector2(screen.x, screen.y));
                 break;
+            case "drag":
+                string[] paths = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                Transform from = paths.Length == 2 ? Target(paths[0]) : null, to = paths.Length == 2 ? Target(paths[1]) : null;
+                if (from == null || to == null)
+                    return "no " + arg + "\n";
+                Vector3 a = Camera.main.WorldToScreenPoint(from.position), b = Camera.main.WorldToScreenPoint(to.position);
+                // A touch begins on PATH, moves there over three frames and ends on TOPATH.
+                for (int step = 0; step <= 4; step++)
+                {
+                    Vector3 at = Vector3.Lerp(a, b, step / 3f);
+                    Input.SetTouches(new Touch(0, new Vector2(at.x, at.y), step == 0 ? TouchPhase.Began : step < 4 ? TouchPhase.Moved : TouchPhase.Ended));
+                    Engine.Frame();
+                }
+                return "";
             case "key":
                 KeyCode key;
                 if (!Enum.TryParse(arg, true, out key))
@@ -66,7 +75,7 @@ public static class Host
                 Engine.SetApplicationPaused(parts[0] == "pause");
                 break;
             default:
-                return "commands: look, tap PATH, key NAME, wait SECONDS, rotate, pause, resume, quit\n";
+                return "commands: look, tap PATH, drag PATH TOPATH, key NAME, wait SECONDS, rotate, pause, resume, quit\n";
         }
         do
             Engine.Frame();
@@ -149,6 +158,17 @@ public static class Host
     static string Code(int frame)
     {
         return frame < 1 || frame > 52 ? "?" : Code(new GRCardData((GRCardData.CardSuit)((frame - 1) / 13 + 1), (GRCardData.CardRank)((frame - 1) % 13 + 1)));
+    }
+
+    /// <summary>What a touch on a path lands on: a pile (the deck) is touched on its top card, the one nearest the camera.</summary>
+    static Transform Target(string path)
+    {
+        Transform target = Find(path);
+        if (target != null && target.GetComponent<F2UUIComponent>() == null)
+            foreach (GRCard card in target.GetComponentsInChildren<GRCard>(false))
+                if (target.GetComponent<GRCard>() == null || card.transform.position.z < target.position.z)
+                    target = card.transform;
+        return target;
     }
 
     /// <summary>The active object at a path of names; a face-up card also answers to its code, and the last match is the one on top.</summary>

@@ -118,12 +118,7 @@ public class HostTests : IDisposable
         Assert.Equal("2H 3H 4H 5H 9S KS 7D 9D QD 5C 9C", Line("player_cards"));
         Do("tap " + T + "player_sort_button", "wait 1");
         Assert.Equal("2H 3H 4H 5H 9S 9D 9C KS 7D QD 5C", Line("player_cards"));
-        Vector3 from = Camera.main.WorldToScreenPoint(Host.Find(T + "player_cards/2H").position);
-        foreach (float dx in new[] { 0f, 50f, 150f, 300f, 300f })
-        {
-            Input.SetTouches(new Touch(0, new Vector2(from.x + dx, from.y), dx == 0f ? TouchPhase.Began : dx < 300f ? TouchPhase.Moved : TouchPhase.Ended));
-            Engine.Frame();
-        }
+        Do("drag " + T + "player_cards/2H " + T + "player_cards/9S");
         Do("wait 1");
         Assert.Equal("3H 4H 5H 2H 9S 9D 9C KS 7D QD 5C", Line("player_cards"));
     }

@@ -38,13 +38,24 @@ public class RulesTests : System.IDisposable
     }
 
     [Fact]
-    public void ThePlayerDrawsOneCardEvenWhenTappingThePileWhileTheDecksCardIsMoving()
+    public void ThePlayerDrawsOneCardEvenWhenTappingTheOtherPileWhileTheFirstCardIsMoving()
     {
         Table(Knocks, Loses, "TC", "AD");
         Do("tap " + T + "deck", "tap " + T + "discard_pile/TC", "wait 2");
         Assert.Equal("AD", Line("player_cards").Split(' ').Last());
         Assert.Equal(11, Line("player_cards").Split(' ').Length);
         Assert.Equal("TC", Line("discard_pile"));
+
+        // The pile first: with its one card on the move, and after the bot's turn with more under it.
+        foreach (bool bottomCardsLeft in new[] { false, true })
+        {
+            Table(Knocks, Loses, "TC", "AD 6H");
+            if (bottomCardsLeft)
+                Do("tap " + T + "deck", "wait 2", "tap " + T + "player_cards/AD", "wait 8");
+            Do("tap " + T + "discard_pile/" + Line("discard_pile").Split(' ').Last(), "tap " + T + "deck", "wait 2");
+            Assert.Equal(11, Line("player_cards").Split(' ').Length);
+            Assert.Empty(UnityEngine.Engine.Exceptions);
+        }
     }
 
     // Taken from the pile, KD is the highest deadwood: the knock may neither throw it back nor count on doing so.

@@ -72,6 +72,7 @@ public class GRPlayer : GRBasePlayer
             return;
         }
 
+        GinRummyController.Instance.deck.GetTopCard(false).OnCardTapped = null;
         seat.AdjustCardsForDrawing();
         card = GinRummyController.Instance.discardPile.GetTopCard(true);
         GRCardData cardData = GinRummyLogic.Instance.discardPile.GetTopCard(true);

@@ -14,7 +14,7 @@ namespace UnityEngine
 	/// (a status other than 2xx gives e.g. "404 Not Found"). Host names reserved for examples and
 	/// tests (.example, .invalid, .test, .localhost and example.com/net/org, RFC 2606) never
 	/// resolve, so they fail at once without a lookup, as a device would find. Every URL asked
-	/// for is kept in requestedURLs.
+	/// for is kept in requestedURLs and printed to standard output.
 	/// </summary>
 	public sealed class WWW : IDisposable
 	{
@@ -32,6 +32,7 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			requestedURLs.Add(url);
+			Console.Out.WriteLine("WWW: " + url);
 			try
 			{
 				Uri uri = new Uri(url);
