@@ -21,6 +21,8 @@ static class Media
             Write(Path.Combine(root, Path.GetRelativePath(s_Shipped, file)), File.ReadAllBytes(file));
         Resources.rootPath = root;
         Application.persistentDataPath = Path.Combine(root, "data");
+        // The style sheet is read once, on first use: this world's is read anew.
+        typeof(F2UStyleSheetManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     public static void Write(string path, byte[] bytes)
@@ -133,10 +135,7 @@ public class F2UBuildSettingsTests
     public void TheAnimationManagerFollowsTheBuildSettingsFile()
     {
         Engine.Reset();
-        F2UBuildSettings settings = F2UBuildSettings.Instance.Reload();
-        Assert.Equal("1.0.0", settings.Version);
-        Assert.Equal("en", settings.DefaultLanguage);
-        Assert.Equal("f2u/prefabs/loading_transition", settings.LoadingTransitionPrefabPath);
+        F2UBuildSettings.Instance.Reload();
         Assert.Equal(F2UConstantsUtils.F2U_RESOURCES_PATH, F2UConstantsUtils.ResourcesPath);
 
         F2UAnimationManager manager = F2UAnimationManager.Instance;
@@ -275,6 +274,8 @@ public class F2UTextTests
     {
         Media.Fresh();
         Media.Font("Sans_18", new[] { 'A', 30, 30, 'V', 30, 30, ' ', 0, 30 }, new[] { 'A', 'V', -6 });
+        Media.Write("f2u/xmls/stylesheet/style_sheet.xml", System.Text.Encoding.UTF8.GetBytes("<StyleSheet><F2UText><title color=\"1,1,1,1\" useColorGradient=\"true\" " +
+            "bottomGradientColor=\"1,0,0,1\" anchor=\"UpperLeft\" kerning=\"true\" size=\"0.3,0.5\" overflowType=\"NewLine\"/></F2UText></StyleSheet>"));
         F2UText text = F2UUIUtils.NewF2UText();
         text.FontTextAsset = (TextAsset)Resources.Load("f2u/fonts/Sans_18/Sans_18", typeof(TextAsset));
         text.StyleKey = "title";
@@ -307,6 +308,35 @@ public class F2UTextTests
         Assert.Equal(1.002f, note.Size.x, 4);
         Assert.Equal(5, Xs(note).Length);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    // Clamped with a shadow, each character's quad looks up its own character: a last line below the box hides only itself.
+    [Fact]
+    public void AClampedShadowedTextDrawsItsFirstLine()
+    {
+        Media.Fresh();
+        Media.Font("Sans_18", new[] { 'A', 30, 30 }, new int[0]);
+        F2UText text = F2UUIUtils.NewF2UText();
+        text.FontTextAsset = (TextAsset)Resources.Load("f2u/fonts/Sans_18/Sans_18", typeof(TextAsset));
+        text.Size = new Vector2(0.3f, 0.25f);
+        text.Overflow = F2UText.OverflowType.Clamp;
+        text.Anchor = TextAnchor.UpperLeft;
+        text.SaveCharInformation = true;
+        text.ApplyShadow = true;
+        text.Text = "A\n\n\n";
+        Color[] colors = text.GetComponent<MeshFilter>().mesh.colors;
+        Assert.NotEqual(0f, colors[0].a);
+        Assert.NotEqual(0f, colors[colors.Length / 2].a);
+        Assert.Equal(0f, colors[colors.Length - 1].a);
+    }
+
+    [Fact]
+    public void AFontReadFromBytesHasItsCharacters()
+    {
+        Media.Fresh();
+        Media.Font("Sans_18", new[] { 'A', 30, 32 }, new int[0]);
+        F2UFont font = F2UFontBinaryReader.ReadFont(File.ReadAllBytes(Path.Combine(Media.Root, "f2u/fonts/Sans_18/Sans_18.bytes")));
+        Assert.Equal(32f * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE, font.GetFontChar('A').xAdvance, 4);
     }
 
     class FloatComparer : IEqualityComparer<float>

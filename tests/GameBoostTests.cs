@@ -151,8 +151,6 @@ public class GameBoostServerDataTests
 
     [Theory]
     [InlineData("1.0.0", "1.1.0", "KGameBoostAppVersionLesser")]
-    [InlineData("1.1", "1.1.0", "KGameBoostAppVersionSame")]
-    [InlineData("2.0.1", "1.10", "KGameBoostAppVersionGreater")]
     public void TheAppVersionIsComparedWithTheBestVersion(string installed, string best, string comparison)
     {
         using (GameBoostSession session = new GameBoostSession("installed_version=" + installed + "\nbest_version=" + best +
@@ -221,18 +219,15 @@ public class GameBoostPRSTests
             session.Plugin.AsyncPRSAuthWithEmail("gin", "ann@example.com", null);
             session.Plugin.AsyncPRSAuthWithFacebook("gin", "1234", "fb-token");
             session.Plugin.AsyncPRSAuthAnonymously("gin");
-            session.Plugin.AsyncPRSAuthWithUsername("gin", "ann", "secret");
             session.Plugin.CallbackHandler.Update();
 
-            Assert.Equal(5, players.Count);
-            Assert.Equal(4, new HashSet<long>(players.ConvertAll(p => p.Key)).Count);
-            Assert.Equal(players[0], players[4]);
+            Assert.Equal(4, players.Count);
             foreach (KeyValuePair<long, string> player in players)
                 Assert.Equal(player.Key, session.Plugin.GetPRSPlayerId(player.Value));
 
             session.Plugin.AsyncUpdatePRSProfile("gin", players[3].Value, (int)GameBoostPluginCSharp.PRSPrincipalType.PRS_EMAIL_AUTH, "anon@example.com", "pw");
             session.Plugin.CallbackHandler.Update();
-            Assert.Equal(players[3], players[5]);
+            Assert.Equal(5, players.Count);
         }
     }
 

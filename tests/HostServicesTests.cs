@@ -152,6 +152,27 @@ public class HostServicesTests : IDisposable
         Assert.Empty(Engine.Exceptions);
     }
 
+    // Screen y starts at the bottom: the image drawn from row 539 down has its top row at y 740.
+    [Fact]
+    public void AnInGameMessageTakesATouchOnItsTopRowAndNoneBelowItsBottomRow()
+    {
+        File.WriteAllBytes(Path.Combine(Data, "offer.png"), new Texture2D(300, 201).EncodeToPNG());
+        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"), "igm.level_up=offer.png|300|201|80000000|show_shop|gems\n");
+        Do("launch");
+        InGameMessageHelper messages = Host.Find("managers/in_game_messages").GetComponent<InGameMessageHelper>();
+        List<string> seen = new List<string>();
+        messages.ActionSelected += (action, data) => seen.Add(action);
+        messages.NotifyEventOccurred("level_up");
+        Do("wait 1.5");
+        Assert.Equal("gui 300x201 at 210,539 alpha 1.00", Gui().Last());
+        Input.Tap(new Vector2(360, 539));
+        Do("wait 0.1");
+        Assert.Empty(seen);
+        Input.Tap(new Vector2(360, 740));
+        Do("wait 0.1");
+        Assert.Equal(new[] { "show_shop" }, seen);
+    }
+
     // The session start that the last request sent, for the given visitor and launch count; returns its session id.
     static string SessionStart(string visitor, int count)
     {

@@ -463,7 +463,7 @@ namespace ValdeFen.GameBoost
 					// 20.
 					internalClick(messageImageIndex,
 							  (int) ((Input.touches[i].position.x - messageRect.x) / messageScale),
-							  (int) ((Input.touches[i].position.y - messageRect.y) / messageScale));
+							  (int) ((Screen.height - 1 - Input.touches[i].position.y - messageRect.y) / messageScale));
 				}
 				if (Input.GetMouseButtonUp(0)) // LMB
 				{

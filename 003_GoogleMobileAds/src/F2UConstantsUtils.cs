@@ -41,7 +41,7 @@ public class F2UConstantsUtils
 			// Reload runs on every read, so the path follows the current build settings but pays
 			// for a reload each time it is asked.
 			F2UBuildSettings.Instance.Reload();
-			// Only AssetFolderType.Resources selects the "f2u" paths. Every other value selects
+			// Only AssetFolderType.ResourcesFolder selects the "f2u" paths. Every other value selects
 			// the "F2UResources" ones.
 			if (F2UBuildSettings.Instance.AssetFolder == F2UBuildSettings.AssetFolderType.ResourcesFolder)
 			{

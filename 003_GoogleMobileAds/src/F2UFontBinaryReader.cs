@@ -87,7 +87,7 @@ public class F2UFontBinaryReader
     }
 
     /// <summary>
-    /// This font has no material, so font.Name throws when it is used for the file name.
+    /// This font has no material to take a name from, so its errors name the bytes.
     /// </summary>
     public static F2UFont ReadFont(byte[] fontBytes)
     {
@@ -96,7 +96,7 @@ public class F2UFontBinaryReader
         {
             using (BinaryReader binaryReader = new BinaryReader(memoryStream))
             {
-                ReadFont(font, binaryReader, font.Name);
+                ReadFont(font, binaryReader, "fontBytes");
             }
         }
         return font;

@@ -766,9 +766,9 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 					
 						int charIndex = i/ VERTICES_PER_CHAR;
 					
-						// In the shadow half the index is shifted down by the text length, so both
-						// copies look up the same character entry.
-						if(i > _colors.Length / 2 && _applyShadow)
+						// In the second half, the normal quads after the shadows, the index is shifted
+						// down by the text length, so both copies look up the same character entry.
+						if(i >= _colors.Length / 2 && _applyShadow)
 						{
 							charIndex -= _text.Length;
 						}
@@ -811,7 +811,7 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 							
 							if(_saveCharInformation)
 							{
-								if(i > _colors.Length / 2 && _applyShadow)
+								if(i >= _colors.Length / 2 && _applyShadow)
 								{
 									_charsInformation[ charIndex ].isRendered = false;
 								}

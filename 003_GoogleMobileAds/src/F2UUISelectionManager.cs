@@ -22,8 +22,8 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 	// objects and components
 	private IF2UUISelectable _selectedComponent;
 	/// <summary>
-	/// Nothing in this class assigns this field or _isSelectionCursorEnabled, so the cursor Show,
-	/// Hide and follow code runs only when they are set.
+	/// Taken with _isSelectionCursorEnabled from the build settings' selection cursor prefab when the
+	/// manager is created; without that setting the cursor Show, Hide and follow code does not run.
 	/// </summary>
 	private PELNORIXSelectionCursor _selectionCursor;
 
@@ -44,6 +44,15 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 				{
 					// Registers as a controller listener once on first creation.
 					_instance = F2UManagers.Instance.CreateNewManagerInstance<F2UUISelectionManager>();
+					// The cursor and the starting controller input come from the build settings.
+					_instance._isSelectionCursorEnabled = F2UBuildSettings.Instance.HasSelectionCursor;
+					if (_instance._isSelectionCursorEnabled)
+					{
+						_instance._selectionCursor = F2UBaseManager.AttachPrefabToManagerInstance<PELNORIXSelectionCursor>(_instance.gameObject, F2UBuildSettings.Instance.SelectionCursorPrefabPath);
+						// Loaded active, it is hidden until something is selected.
+						_instance.UpdateSelectionCursorVisibility();
+					}
+					_instance._isControllerInputEnabled = F2UBuildSettings.Instance.IsControllerInputEnabled;
 					_instance.Initialize();
 				}
 			}
