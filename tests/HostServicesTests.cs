@@ -123,8 +123,8 @@ public class HostServicesTests : IDisposable
     [Fact]
     public void AnInGameMessageLoadsItsImageFadesInGivesItsActionOnATapThenFadesOutAndCloses()
     {
-        File.WriteAllBytes(Path.Combine(Data, "offer.png"), new Texture2D(640, 400).EncodeToPNG());
-        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"), "igm.level_up=offer.png|640|400|80000000|show_shop|gems\n");
+        File.WriteAllBytes(Path.Combine(Data, "offer.png"), new Texture2D(300, 201).EncodeToPNG());
+        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"), "igm.level_up=offer.png|300|201|80000000|show_shop|gems\n");
         Do("launch");
         InGameMessageHelper messages = Host.Find("managers/in_game_messages").GetComponent<InGameMessageHelper>();
         List<string> seen = new List<string>();
@@ -136,41 +136,24 @@ public class HostServicesTests : IDisposable
         messages.NotifyEventOccurred("level_up");
         Do("wait 0.5");
         Assert.Contains("file://" + Path.Combine(Data, "offer.png"), WWW.requestedURLs);
-        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 0.50", "gui 640x400 at 40,440 alpha 0.50" }, Gui());
+        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 0.50", "gui 300x201 at 210,539 alpha 0.50" }, Gui());
         Do("wait 1");
-        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 1.00", "gui 640x400 at 40,440 alpha 1.00" }, Gui());
+        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 1.00", "gui 300x201 at 210,539 alpha 1.00" }, Gui());
 
-        // A tap on the message's centre.
-        Input.Tap(new Vector2(360, 640));
+        // Screen y starts at the bottom: the image drawn from row 539 down has its top row at y 740
+        // (taps at its right, clear of the table's buttons and deck).
+        Input.Tap(new Vector2(500, 539));
+        Do("wait 0.1");
+        Assert.Equal(new[] { "displayed" }, seen);
+        Input.Tap(new Vector2(500, 740));
         Do("wait 0.5");
         Assert.Equal(new[] { "displayed", "show_shop gems" }, seen);
-        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 0.53", "gui 640x400 at 40,440 alpha 0.53" }, Gui());
+        Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 0.53", "gui 300x201 at 210,539 alpha 0.53" }, Gui());
         Do("wait 1");
         Assert.Empty(Gui());
         Assert.Equal(new[] { "displayed", "show_shop gems", "closed" }, seen);
         Assert.False(messages.IsShowingMessage());
         Assert.Empty(Engine.Exceptions);
-    }
-
-    // Screen y starts at the bottom: the image drawn from row 539 down has its top row at y 740.
-    [Fact]
-    public void AnInGameMessageTakesATouchOnItsTopRowAndNoneBelowItsBottomRow()
-    {
-        File.WriteAllBytes(Path.Combine(Data, "offer.png"), new Texture2D(300, 201).EncodeToPNG());
-        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"), "igm.level_up=offer.png|300|201|80000000|show_shop|gems\n");
-        Do("launch");
-        InGameMessageHelper messages = Host.Find("managers/in_game_messages").GetComponent<InGameMessageHelper>();
-        List<string> seen = new List<string>();
-        messages.ActionSelected += (action, data) => seen.Add(action);
-        messages.NotifyEventOccurred("level_up");
-        Do("wait 1.5");
-        Assert.Equal("gui 300x201 at 210,539 alpha 1.00", Gui().Last());
-        Input.Tap(new Vector2(360, 539));
-        Do("wait 0.1");
-        Assert.Empty(seen);
-        Input.Tap(new Vector2(360, 740));
-        Do("wait 0.1");
-        Assert.Equal(new[] { "show_shop" }, seen);
     }
 
     // The session start that the last request sent, for the given visitor and launch count; returns its session id.
