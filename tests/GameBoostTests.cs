@@ -62,6 +62,9 @@ public class GameBoostSessionTests
             session.Begin();
             Assert.Contains("log: Session begun in " + session.Directory + " for YOUR_CLIENT_KEY", session.Logger.Lines);
             Assert.Throws<InvalidOperationException>(() => session.Begin());
+            // A callback still pending at the end reaches its handler while the session lives.
+            session.Plugin.CallbackHandler.AdvertisingIDFoundEvent += id => session.Plugin.NetworkRefresh();
+            GameBoostSession.GameBoost_Test_QueueMessage("OnAdvertisingIDFound:ab");
             session.Plugin.EndSession();
             Assert.Contains("log: Session ended", session.Logger.Lines);
         }

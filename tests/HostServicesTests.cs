@@ -114,6 +114,9 @@ public class HostServicesTests : IDisposable
 
         GameBoostSession.GameBoost_Test_QueueMessage("OnSecureConfigsFound:{\"fromNetwork\":1,\"values\":{\"sc-ad-config\":\"{\\\"ads_frequency\\\":\\\"30\\\"}\"}}");
         Assert.Contains("Adscooldown seconds set to: 30", Do("wait 0.034"));
+        // A config of more keys, its number unquoted.
+        GameBoostSession.GameBoost_Test_QueueMessage("OnSecureConfigsFound:{\"fromNetwork\":1,\"values\":{\"sc-ad-config\":\"{\\\"ads_frequency\\\":45,\\\"reward\\\":\\\"gems\\\"}\"}}");
+        Assert.Contains("Adscooldown seconds set to: 45", Do("wait 0.034"));
 
         Host.Find("services/gameboost").GetComponent<GameBoostController>().enabled = false;
         Assert.Equal("Not begun", Assert.Throws<InvalidOperationException>(() => GameBoostPlugin.Instance.NetworkRefresh()).Message);
@@ -124,7 +127,8 @@ public class HostServicesTests : IDisposable
     public void AnInGameMessageLoadsItsImageFadesInGivesItsActionOnATapThenFadesOutAndCloses()
     {
         File.WriteAllBytes(Path.Combine(Data, "offer.png"), new Texture2D(300, 201).EncodeToPNG());
-        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"), "igm.level_up=offer.png|300|201|80000000|show_shop|gems\n");
+        File.WriteAllText(Path.Combine(Data, "gameboost-server.txt"), "igm.level_up=offer.png|300|201|80000000|show_shop|gems\n" +
+                          "igm.lost=missing.png|300|201|80000000|none|none\n");
         Do("launch");
         InGameMessageHelper messages = Host.Find("managers/in_game_messages").GetComponent<InGameMessageHelper>();
         List<string> seen = new List<string>();
@@ -132,7 +136,12 @@ public class HostServicesTests : IDisposable
         messages.ActionSelected += (action, data) => seen.Add(action + " " + data);
         messages.MessageClosed += () => seen.Add("closed");
 
-        // The game raises no events of its own; the test plays the app's part.
+        // The game raises no events of its own; the test plays the app's part. An image that fails
+        // to load closes its message, and the next message loads its own.
+        messages.NotifyEventOccurred("lost");
+        Do("wait 0.1");
+        Assert.Equal(new[] { "displayed", "closed" }, seen);
+        seen.Clear();
         messages.NotifyEventOccurred("level_up");
         Do("wait 0.5");
         Assert.Contains("file://" + Path.Combine(Data, "offer.png"), WWW.requestedURLs);
@@ -145,7 +154,11 @@ public class HostServicesTests : IDisposable
         Input.Tap(new Vector2(500, 539));
         Do("wait 0.1");
         Assert.Equal(new[] { "displayed" }, seen);
-        Input.Tap(new Vector2(500, 740));
+        // A held touch acts once, as it is lifted.
+        Input.SetTouches(new Touch(0, new Vector2(500, 740), TouchPhase.Began));
+        Do("wait 0.1");
+        Assert.Equal(new[] { "displayed" }, seen);
+        Input.SetTouches(new Touch(0, new Vector2(500, 740), TouchPhase.Ended));
         Do("wait 0.5");
         Assert.Equal(new[] { "displayed", "show_shop gems" }, seen);
         Assert.Equal(new[] { "gui 720x1280 at 0,0 alpha 0.53", "gui 300x201 at 210,539 alpha 0.53" }, Gui());

@@ -317,7 +317,15 @@ namespace ValdeFen.GameBoost
 		private void InternalClose()
 		{
 			messageImageIndex = -1;
+			if (messageTextures != null)
+			{
+				foreach (Texture2D texture in messageTextures)
+				{
+					Destroy(texture);
+				}
+			}
 			messageTextures = null;
+			Destroy(messageBackdropTexture);
 			messageBackdropTexture = null;
 			messageImages = null;
 
@@ -367,7 +375,9 @@ namespace ValdeFen.GameBoost
 					Debug.LogError("\"The security sandbox present in web-player builds prevents you from accessing content not hosted");
 					Debug.LogError("the server where the webplayer is hosted.\" - http://docs.unity3d.com/Documentation/ScriptReference/WWW.html");
 
-					// A single failed image abandons the whole message.
+					// A single failed image abandons the whole message; the failed request is dropped
+					// so the next message loads afresh.
+					www = null;
 					InternalClose();
 					return;
 				}
@@ -458,6 +468,11 @@ namespace ValdeFen.GameBoost
 			{
 				for (int i = 0; i < Input.touchCount; i ++)
 				{
+					// A touch clicks once, as it is lifted, as the mouse does on button up.
+					if (Input.touches[i].phase != TouchPhase.Ended)
+					{
+						continue;
+					}
 					// Screen points are mapped to image pixels by removing the draw offset and
 					// dividing by the scale. At scale 0.5, an offset of 10 px maps to image pixel
 					// 20.

@@ -298,8 +298,9 @@ namespace ValdeFen.GameBoost
         {
             if (!PlatformSupported) return;
 
-            // The native session is ended first, so the Update below delivers callbacks that
-            // ending the session produced.
+            // Pending callbacks are delivered while the native state is still valid; the session is
+            // then ended, and the Update below delivers callbacks that ending the session produced.
+            CallbackHandler.Update();
             int resultCode = NativeMethodsHelper.Instance.GameBoost_Unity_EndSession();
 
             // Call update so all pending callbacks are delivered.
@@ -493,11 +494,11 @@ namespace ValdeFen.GameBoost
         }
 
         /// <summary>
-        /// There is no PlatformSupported check here, so calling this without the native library
-        /// will throw from the native call.
+        /// Without the native library this returns 0, as the other calls return their defaults.
         /// </summary>
         public long GetPRSPlayerId(string prsAuthToken)
         {
+            if (!PlatformSupported) return 0;
             long playerId;
 
             HandleResultCode(NativeMethodsHelper.Instance.GameBoost_PRS_GetPlayerId(prsAuthToken, prsAuthToken.Length, out playerId));

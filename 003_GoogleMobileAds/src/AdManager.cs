@@ -175,6 +175,13 @@ public class AdManager : MonoBehaviour
         {
             // doesn't exist
         }
+        finally
+        {
+            if (cursor != null)
+            {
+                cursor.Call("close");
+            }
+        }
         return res;
     }
 
@@ -557,10 +564,11 @@ public class AdManager : MonoBehaviour
 
     /// <summary>
     /// Fires the closed callback so callers waiting on an ad that will never show are not left
-    /// hanging.
+    /// hanging, and drops the request to show it, so a later load shows nothing unasked.
     /// </summary>
     void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
+        _isWaitingForInterstitial = false;
         if (OnInterstitialClosed != null)
         {
             OnInterstitialClosed();
@@ -597,6 +605,12 @@ public class AdManager : MonoBehaviour
     void HandleInterstitialLeftApplication(object sender, EventArgs args)
     {
         MonoBehaviour.print("HandleInterstitialLeftApplication event received");
+        // The ad is destroyed here, so its closed event never comes: callers waiting for it go on now.
+        if (OnInterstitialClosed != null)
+        {
+            OnInterstitialClosed();
+            OnInterstitialClosed = null;
+        }
         DestroyInterstitial();
     }
     #endregion

@@ -51,7 +51,11 @@ public class GameBoostController : MonoBehaviour
 
     void ParseAdsFrequencySecureConfig(bool fromNetwork, Dictionary<string, string> values)
     {
-        string t = values[SECURE_CONFIG_ADS_KEY];
+        string t;
+        if (!values.TryGetValue(SECURE_CONFIG_ADS_KEY, out t))
+        {
+            return;
+        }
         JSONReader tmp = new JSONReader(t);
         AdManager.Instance.AdsCooldownSeconds = tmp.GetInt(ADS_FREQUENCY_KEY);
     }

@@ -16,12 +16,12 @@ public class JSONReader
 	Dictionary<string, string> ReadObject(string pJSONObjectString)
 	{
 		Dictionary<string, string> parsedObject = new Dictionary<string, string>();
-		string pattern = @"{\s*\""(.*)\""\s*(?::|,)\s*\""(.*)\""\s*}";
+		string pattern = @"\""([^\""]*)\""\s*(?::|,)\s*(?:\""([^\""]*)\""|([^\s,}]+))";
 		Regex r = new Regex(pattern);
 		string cleanedJSTONString = pJSONObjectString.Trim("\r\n".ToCharArray());
 		foreach (Match m in r.Matches (cleanedJSTONString)) 
 		{
-			parsedObject.Add(m.Groups[1].Value, m.Groups[2].Value);
+			parsedObject.Add(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value);
 		}
 		return parsedObject;
 	}

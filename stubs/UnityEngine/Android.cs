@@ -60,6 +60,11 @@ namespace UnityEngine
 			throw new AndroidJavaException("java.lang.NoSuchMethodError: no method '" + methodName + "' in " + m_Class);
 		}
 
+		public void Call(string methodName, params object[] args)
+		{
+			Call<object>(methodName, args);
+		}
+
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
 			if (m_Class == "android.net.Uri" && methodName == "parse" && args.Length == 1)
