@@ -408,6 +408,8 @@ public class F2USoundTests
         Assert.Equal(new[] { "b" }, Media.Playing());
         Engine.Run(1f);
         Assert.Equal(new[] { "script" }, done);
+        UnityEngine.Object.DestroyImmediate(F2UUIUtils.NewF2USoundManager().gameObject);
+        Assert.Same(sounds, F2USoundManager.Instance);
 
         sounds.GeneralVolume = 0.3f;
         sounds.IsMuted = true;

@@ -388,6 +388,11 @@ public class F2USoundManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        // A destroyed duplicate leaves the instance and the shared clips to the live manager.
+        if (_instance != this)
+        {
+            return;
+        }
         // Clears the static instance so a later manager can register.
         _instance = null;
         ReleaseAudioClipsCache();
