@@ -250,7 +250,10 @@ public class F2USpriteTests
         F2UUIUtils.ChangeSpriteMaterial(sprite, "f2u/textures/cards/cards", true);
         Assert.Same(atlas, sprite.TextureAtlas);
         Assert.Equal(64, spriteRenderer.TextureAtlas.Material.mainTexture.width);
+        Mesh batchMesh = batcher.GetComponent<MeshFilter>().mesh;
         foreach (F2UBatchedSprite b in batched) b.Release();
+        Engine.Frame();
+        Assert.True(batchMesh == null);
         Assert.Equal(1, atlas.ReferenceCount);
         UnityEngine.Object.DestroyImmediate(sprite.gameObject);
         Assert.Equal(0, atlas.ReferenceCount);

@@ -288,5 +288,7 @@ public class F2USpriteBatcher : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		// The mesh made in Awake goes with the batcher; Unity does not destroy it with the game object.
+		Destroy(_mesh);
 	}
 }
