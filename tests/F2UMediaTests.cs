@@ -313,6 +313,25 @@ public class F2UTextTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void StyleVectorsAndColorsKeepTheirFractionsUnderADecimalCommaCulture()
+    {
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            F2UXMLTag style = new F2UXMLTag("title");
+            style.SetStringAttribute("size", "0.3,0.5");
+            style.SetColorAttribute("color", new Color(0.25f, 0.5f, 0.75f, 1f));
+            Assert.Equal(new Vector3(0.3f, 0.5f, 0f), style.GetVectorAttribute("size", Vector3.zero));
+            Assert.Equal(new Color(0.25f, 0.5f, 0.75f, 1f), style.GetColorAttribute("color", Color.white));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
     // Clamped with a shadow, each character's quad looks up its own character: a last line below the box hides only itself.
     [Fact]
     public void AClampedShadowedTextDrawsItsFirstLine()

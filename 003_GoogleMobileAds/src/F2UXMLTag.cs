@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -332,9 +333,9 @@ public class F2UXMLTag
 
     public float GetFloatAttribute(string attributeName, float defaultValue = 0)
     {
-        // Uses the current culture, as does SetFloatAttribute, so a decimal comma culture can
-        // break values saved elsewhere or split badly with the ',' separator.
-        if (_attributes.ContainsKey(attributeName)) { return Single.Parse(_attributes[attributeName]); }
+        // Uses the invariant culture, as does SetFloatAttribute, so a decimal comma culture neither
+        // misreads values saved elsewhere nor splits badly with the ',' separator.
+        if (_attributes.ContainsKey(attributeName)) { return Single.Parse(_attributes[attributeName], CultureInfo.InvariantCulture); }
 
         return defaultValue;
     }
@@ -364,9 +365,9 @@ public class F2UXMLTag
             // (1,2,5); an empty part such as "1,,3" throws in Parse.
             string[] valueStrings = values.Split(SEPARATOR);
 
-            float x = (valueStrings.Length > 0 ? Single.Parse(valueStrings[0]) : defaultValue.x);
-            float y = (valueStrings.Length > 1 ? Single.Parse(valueStrings[1]) : defaultValue.y);
-            float z = (valueStrings.Length > 2 ? Single.Parse(valueStrings[2]) : defaultValue.z);
+            float x = (valueStrings.Length > 0 ? Single.Parse(valueStrings[0], CultureInfo.InvariantCulture) : defaultValue.x);
+            float y = (valueStrings.Length > 1 ? Single.Parse(valueStrings[1], CultureInfo.InvariantCulture) : defaultValue.y);
+            float z = (valueStrings.Length > 2 ? Single.Parse(valueStrings[2], CultureInfo.InvariantCulture) : defaultValue.z);
 
             return new Vector3(x, y, z);
         }
@@ -381,10 +382,10 @@ public class F2UXMLTag
 
             string[] valueStrings = values.Split(SEPARATOR);
 
-            float r = (valueStrings.Length > 0 ? Single.Parse(valueStrings[0]) : defaultValue.r);
-            float g = (valueStrings.Length > 1 ? Single.Parse(valueStrings[1]) : defaultValue.g);
-            float b = (valueStrings.Length > 2 ? Single.Parse(valueStrings[2]) : defaultValue.b);
-            float a = (valueStrings.Length > 3 ? Single.Parse(valueStrings[3]) : defaultValue.a);
+            float r = (valueStrings.Length > 0 ? Single.Parse(valueStrings[0], CultureInfo.InvariantCulture) : defaultValue.r);
+            float g = (valueStrings.Length > 1 ? Single.Parse(valueStrings[1], CultureInfo.InvariantCulture) : defaultValue.g);
+            float b = (valueStrings.Length > 2 ? Single.Parse(valueStrings[2], CultureInfo.InvariantCulture) : defaultValue.b);
+            float a = (valueStrings.Length > 3 ? Single.Parse(valueStrings[3], CultureInfo.InvariantCulture) : defaultValue.a);
 
             return new Color(r, g, b, a);
         }
@@ -399,7 +400,7 @@ public class F2UXMLTag
 
     public void SetIntAttribute(string attributeName, int value) { _attributes[attributeName] = value.ToString(); }
 
-    public void SetFloatAttribute(string attributeName, float value) { _attributes[attributeName] = value.ToString(); }
+    public void SetFloatAttribute(string attributeName, float value) { _attributes[attributeName] = value.ToString(CultureInfo.InvariantCulture); }
 
     /// <summary>
     /// Lowercased to "true"/"false"; bool.Parse accepts either case, so reading back works.
@@ -408,9 +409,9 @@ public class F2UXMLTag
 
     public void SetEnumAttribute(string attributeName, object value) { _attributes[attributeName] = Enum.GetName(value.GetType(), value); }
 
-    public void SetVectorAttribute(string attributeName, Vector3 value) { _attributes[attributeName] = value.x.ToString() + SEPARATOR + value.y.ToString() + SEPARATOR + value.z.ToString(); }
+    public void SetVectorAttribute(string attributeName, Vector3 value) { _attributes[attributeName] = value.x.ToString(CultureInfo.InvariantCulture) + SEPARATOR + value.y.ToString(CultureInfo.InvariantCulture) + SEPARATOR + value.z.ToString(CultureInfo.InvariantCulture); }
 
-    public void SetColorAttribute(string attributeName, Color color) { _attributes[attributeName] = color.r.ToString() + SEPARATOR + color.g.ToString() + SEPARATOR + color.b.ToString() + SEPARATOR + color.a.ToString(); }
+    public void SetColorAttribute(string attributeName, Color color) { _attributes[attributeName] = color.r.ToString(CultureInfo.InvariantCulture) + SEPARATOR + color.g.ToString(CultureInfo.InvariantCulture) + SEPARATOR + color.b.ToString(CultureInfo.InvariantCulture) + SEPARATOR + color.a.ToString(CultureInfo.InvariantCulture); }
 
     #endregion
 }
