@@ -75,11 +75,16 @@ public class F2UMemoryProfileUtils
             }
         }
 
-		// This second pass is added to the total without the name filter.
+		// This second pass is added to the total without the name filter, skipping the textures
+		// the first pass already counted.
 		Object[] gameObjects = GameObject.FindObjectsOfType(typeof(Texture));
 		for (int i = 0; i < gameObjects.Length; i++)
 		{
 			Texture texture = gameObjects[i] as Texture;
+			if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && System.Array.IndexOf(objects, texture) >= 0)
+			{
+				continue;
+			}
 			float textureMegabytes = F2UTextureUtils.GetTextureMegabytes(texture);
 			usedMegabytes += textureMegabytes;
 			result += "Game Object Texture = '" + texture.name + "' width = " + texture.width + " height = " + texture.height + " megabytes = " + textureMegabytes + "\n";
@@ -116,6 +121,10 @@ public class F2UMemoryProfileUtils
 		for (int i = 0; i < gameObjects.Length; i++)
 		{
 			Texture texture = gameObjects[i] as Texture;
+			if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && System.Array.IndexOf(objects, texture) >= 0)
+			{
+				continue;
+			}
 			float textureMegabytes = F2UTextureUtils.GetTextureMegabytes (texture);
 			usedMegabytes += textureMegabytes;
 		}
