@@ -29,7 +29,7 @@ public class F2UMemoryProfileUtils
 		unityTexturesNames.Add ("horizontalslider");
 		unityTexturesNames.Add ("slider thumb active");
 		unityTexturesNames.Add ("slider thumb");
-		unityTexturesNames.Add ("slidert humb hover");
+		unityTexturesNames.Add ("slider thumb hover");
 		unityTexturesNames.Add ("toggle active");
 		unityTexturesNames.Add ("toggle hover");
 		unityTexturesNames.Add ("toggle on hover");
