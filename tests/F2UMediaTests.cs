@@ -511,6 +511,9 @@ public class F2USceneLoadingTests
         Assert.False(fade.IsPlaying);
         Assert.Equal("menu", Application.loadedLevelName);
         Assert.True(GameObject.Find("game_root") == null);
+        F2ULoadingTransitionManager.Instance.AnimationController.GotoFadeIn(c => c.GotoFadeIn(d => calls.Add("faded in twice")));
+        Engine.Run(1f);
+        Assert.Equal("faded in twice", calls[calls.Count - 1]);
         Assert.Empty(Engine.Exceptions);
     }
 }

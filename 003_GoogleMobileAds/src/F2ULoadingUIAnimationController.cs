@@ -65,17 +65,20 @@ public class F2ULoadingUIAnimationController : F2UUIComponent
 	{
 		if(OnFadeInComplete!=null)
 		{
-			OnFadeInComplete(this);
-			// Cleared after the call, so each callback fires only once.
+			Action<F2ULoadingUIAnimationController> onFadeInComplete = OnFadeInComplete;
+			// Cleared before the call, so each callback fires only once and may start the next fade
+			// with its own callback.
 			OnFadeInComplete = null;
+			onFadeInComplete(this);
 		}
 	}
 	protected void NotifyOnFadeOutComplete()
 	{
 		if(OnFadeOutComplete!=null)
 		{
-			OnFadeOutComplete(this);
+			Action<F2ULoadingUIAnimationController> onFadeOutComplete = OnFadeOutComplete;
 			OnFadeOutComplete = null;
+			onFadeOutComplete(this);
 		}
 	}
 	
