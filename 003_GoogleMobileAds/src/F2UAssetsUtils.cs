@@ -70,9 +70,8 @@ public class F2UAssetsUtils
 
     private static string RemoveExtension(string fileName)
     {
-        // Replaces every occurrence of the extension text, not only the suffix, so a name like
-        // a.png.png loses both.
-        return Path.HasExtension(fileName) ? fileName.Replace(Path.GetExtension(fileName), string.Empty) : fileName;
+        // Removes only the last extension, so a name like a.png.png keeps a.png.
+        return Path.HasExtension(fileName) ? Path.ChangeExtension(fileName, null) : fileName;
     }
 
     private static T[] LoadAllFromResources<T>(string resourcesPath) where T : Object
