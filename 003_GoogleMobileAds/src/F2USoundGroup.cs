@@ -360,6 +360,7 @@ public class F2USoundGroup
 
     public void ResumeAllChannels()
     {
+        this._isPaused = false;
         for (var i = 0; i < _channels.Count; i++)
         {
             // Unpauses every channel. A channel that was paused gets Play again.

@@ -377,6 +377,7 @@ public class F2USoundManager : MonoBehaviour
 
     public void ResumeAllChannels()
     {
+        this._isPaused = false;
         for (var i = 0; i < _soundGroups.Count; i++)
         {
             _soundGroups[i].ResumeAllChannels();
