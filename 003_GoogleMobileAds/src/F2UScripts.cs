@@ -479,7 +479,7 @@ public class F2UCameraManager : MonoBehaviour
 
         if (!camera.isOrthoGraphic)
         {
-            F2ULogManager.F2ULog("F2UCamera doesn't have the correct 2D settings. F2UCamera must be orthographic and have a size of 1, please create the 2D camera from F2U menu.", F2ULogManager.Type.Error, Camera.main.gameObject);
+            F2ULogManager.F2ULog("F2UCamera doesn't have the correct 2D settings. F2UCamera must be orthographic and have a size of 1, please create the 2D camera from F2U menu.", F2ULogManager.Type.Error, gameObject);
         }
 
         _instance = this;
@@ -497,8 +497,11 @@ public class F2UCameraManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Clears the shared instance even when this object was not the registered one.
-        _instance = null; 
+        // Clears the shared instance only when this object is the registered one.
+        if (_instance == this)
+        {
+            _instance = null; 
+        }
     }
 }
 
