@@ -347,10 +347,9 @@ public class F2UXMLTag
         return defaultValue;
     }
 
-    public object GetEnumAttribute(string attributeName, object defaultValue = null)
+    public object GetEnumAttribute(string attributeName, object defaultValue)
     {
-        // The enum type comes from defaultValue, so calling this with the default null throws even
-        // when the attribute exists.
+        // The enum type comes from defaultValue, so it has no null default.
         if (_attributes.ContainsKey(attributeName)) { return Enum.Parse(defaultValue.GetType(), _attributes[attributeName]); }
         return defaultValue;
     }
