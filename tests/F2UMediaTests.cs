@@ -250,7 +250,10 @@ public class F2USpriteTests
         F2UUIUtils.ChangeSpriteMaterial(sprite, "f2u/textures/cards/cards", true);
         Assert.Same(atlas, sprite.TextureAtlas);
         Assert.Equal(64, spriteRenderer.TextureAtlas.Material.mainTexture.width);
+        Mesh batchMesh = batcher.GetComponent<MeshFilter>().mesh;
         foreach (F2UBatchedSprite b in batched) b.Release();
+        Engine.Frame();
+        Assert.True(batchMesh == null);
         Assert.Equal(1, atlas.ReferenceCount);
         UnityEngine.Object.DestroyImmediate(sprite.gameObject);
         Assert.Equal(0, atlas.ReferenceCount);
@@ -308,6 +311,25 @@ public class F2UTextTests
         Assert.Equal(1.002f, note.Size.x, 4);
         Assert.Equal(5, Xs(note).Length);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void StyleVectorsAndColorsKeepTheirFractionsUnderADecimalCommaCulture()
+    {
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            F2UXMLTag style = new F2UXMLTag("title");
+            style.SetStringAttribute("size", "0.3,0.5");
+            style.SetColorAttribute("color", new Color(0.25f, 0.5f, 0.75f, 1f));
+            Assert.Equal(new Vector3(0.3f, 0.5f, 0f), style.GetVectorAttribute("size", Vector3.zero));
+            Assert.Equal(new Color(0.25f, 0.5f, 0.75f, 1f), style.GetColorAttribute("color", Color.white));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // Clamped with a shadow, each character's quad looks up its own character: a last line below the box hides only itself.
@@ -408,6 +430,8 @@ public class F2USoundTests
         Assert.Equal(new[] { "b" }, Media.Playing());
         Engine.Run(1f);
         Assert.Equal(new[] { "script" }, done);
+        UnityEngine.Object.DestroyImmediate(F2UUIUtils.NewF2USoundManager().gameObject);
+        Assert.Same(sounds, F2USoundManager.Instance);
 
         sounds.GeneralVolume = 0.3f;
         sounds.IsMuted = true;
@@ -487,6 +511,9 @@ public class F2USceneLoadingTests
         Assert.False(fade.IsPlaying);
         Assert.Equal("menu", Application.loadedLevelName);
         Assert.True(GameObject.Find("game_root") == null);
+        F2ULoadingTransitionManager.Instance.AnimationController.GotoFadeIn(c => c.GotoFadeIn(d => calls.Add("faded in twice")));
+        Engine.Run(1f);
+        Assert.Equal("faded in twice", calls[calls.Count - 1]);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -377,6 +377,7 @@ public class F2USoundManager : MonoBehaviour
 
     public void ResumeAllChannels()
     {
+        this._isPaused = false;
         for (var i = 0; i < _soundGroups.Count; i++)
         {
             _soundGroups[i].ResumeAllChannels();
@@ -388,6 +389,11 @@ public class F2USoundManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        // A destroyed duplicate leaves the instance and the shared clips to the live manager.
+        if (_instance != this)
+        {
+            return;
+        }
         // Clears the static instance so a later manager can register.
         _instance = null;
         ReleaseAudioClipsCache();
