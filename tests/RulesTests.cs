@@ -58,6 +58,16 @@ public class RulesTests : System.IDisposable
         }
     }
 
+    // The bot knocks on KD; the player's 5H fits both its run and its group, and is laid off once, as JC is.
+    [Fact]
+    public void ACardThatFitsTwoMeldsIsLaidOffOnce()
+    {
+        Table("5H 7S 9D JC KH QD 8S 6D 4S 2C", "2H 3H 4H 5S 5D 5C 8C 9C TC AC", "TH", "QS KD");
+        Do("tap " + T + "deck", "wait 2", "tap " + T + "player_cards/QS", "wait 12");
+        Assert.Equal("shown", Line("round_score_popup"));
+        Assert.Equal("2H 3H 4H 5H 8C 9C TC JC 5S 5D 5C AC", Line("bot_cards"));
+    }
+
     // Taken from the pile, KD is the highest deadwood: the knock may neither throw it back nor count on doing so.
     [Fact]
     public void AKnockKeepsTheCardJustTakenFromThePile()

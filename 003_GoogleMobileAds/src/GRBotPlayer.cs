@@ -178,8 +178,9 @@ public class GRBotPlayer : GRBasePlayer
                         }
 
                         // The 0.3 s pause spaces out the layoff animations. The break allows at
-                        // most one meld per deadwood card in each pass.
+                        // most one meld per deadwood card in each pass; the next card now sits at i.
                         yield return new WaitForSeconds(0.3f);
+                        i--;
                         break;
                     }
                 }

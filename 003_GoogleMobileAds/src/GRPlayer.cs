@@ -228,9 +228,11 @@ public class GRPlayer : GRBasePlayer
                     }
                     oponentSeat.AddLayoffCardToMeld(layoffCard, meldData, onCardLaidOff);
 
-                    // The inner loops keep running after this yield, although the hand changed
-                    // above.
+                    // The hand changed above: the card is laid off on this one meld, and the next
+                    // deadwood card now sits at index i.
                     yield return new WaitForSeconds(LayoffDelay);
+                    i--;
+                    break;
                 }
             }
 
