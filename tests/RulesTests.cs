@@ -75,7 +75,8 @@ public class RulesTests : System.IDisposable
         Table("2H 3H 4H 9S 9D 9C 5C 6C 7C AS", "6S 3S 5S 7S JH JC JD 8D 4D 5H", "KD");
         Do("tap " + T + "discard_pile/KD", "wait 2");
         Assert.Equal("KNOCK", Line("player_knock_button"));
-        Do("tap " + T + "player_knock_button", "wait 8");
+        // Tapped again, and a card tapped, while the knock's discard moves: one card is discarded.
+        Do("tap " + T + "player_knock_button", "tap " + T + "player_knock_button", "tap " + T + "player_cards/2H", "wait 8");
         Assert.Equal("AS", Line("discard_pile"));
 
         Table("2H 3H 4H 5H 9S 9D 9C 9H AS 2S", "6S 3S 5S 7S JH JC JD 8D 4D TH", "KD");

@@ -417,7 +417,10 @@ public class GRPlayer : GRBasePlayer
             return;
         }
 
-        // A Gin or Knock result is needed here, or discardCard is still null.
+        // A Gin or Knock result is needed here, or discardCard is still null. As with a plain
+        // discard, neither the button nor a card answers a tap while this one moves.
+        ActivateKnockButton(false);
+        DeassignSeatCardsTapEvents();
         seat.Data.cardsPile.RemoveCard(discardCard.Data);
         seat.cards.Remove(discardCard);
         seat.Data.UpdateMeldsAndDeadwood();
