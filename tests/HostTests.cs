@@ -121,6 +121,27 @@ public class HostTests : IDisposable
         Do("drag " + T + "player_cards/2H " + T + "player_cards/9S");
         Do("wait 1");
         Assert.Equal("3H 4H 5H 2H 9S 9D 9C KS 7D QD 5C", Line("player_cards"));
+
+        // Sorted while the drawn card still moves, the hand still goes on to its discard.
+        Table(Player, Bot, "TC", "5H");
+        Do("tap " + T + "deck", "tap " + T + "player_sort_button", "wait 2");
+        Assert.Equal("YOUR TURN. DISCARD A CARD FROM YOUR HAND.", Line("message"));
+    }
+
+    // A card moved again while it moves ends its move once, where the second move takes it.
+    [Fact]
+    public void ACardMovedAgainWhileItMovesEndsOnceAtTheNewPlace()
+    {
+        GRCard card = Table(Player, Bot, "TC").seats[0].cards[0];
+        bool moved = false;
+        card.MoveToPosition(Vector3.right, Quaternion.identity);
+        Do("wait 0.3");
+        card.MoveToPosition(Vector3.up, Quaternion.identity, c => moved = true);
+        for (int i = 0; i < 60 && !moved; i++)
+            Engine.Frame();
+        Engine.Frame();
+        Assert.True(moved);
+        Assert.Equal(Vector3.up, card.transform.localPosition);
     }
 
     const string P = "round_score_popup/popup/";

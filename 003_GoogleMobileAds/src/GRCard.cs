@@ -227,15 +227,19 @@ public class GRCard : MonoBehaviour {
         newPosition = position;
         newQuaternion = quaternion;
 
-        OnMoveCompleted = onMoveCompleted;
+        // A move that brings no callback of its own keeps the one of the move it takes over.
+        if (onMoveCompleted != null) {
+            OnMoveCompleted = onMoveCompleted;
+        }
 
         // Only depth is applied at once, so the card's layering is right for the whole move; x and
         // y are animated.
         transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, position.z);
 
         // An inactive object cannot start coroutines, so an inactive card keeps its target without
-        // moving and OnMoveCompleted is not called.
+        // moving and OnMoveCompleted is not called. A move still under way stops for this one.
         if (gameObject.activeSelf) {
+            StopAllCoroutines();
             StartCoroutine(MoveCardToEaseOut());
         }
     }
@@ -307,8 +311,7 @@ public class GRCard : MonoBehaviour {
             yield return new WaitForSeconds(0.01f);
         }
 
-        // Snaps to the stored target, which a later MoveToPosition call may have changed during
-        // the move.
+        // Snaps to the stored target; a later MoveToPosition call stops this move before it ends.
         transform.localPosition = newPosition;
 
         if (transform.localPosition == newPosition && OnMoveCompleted != null) {
