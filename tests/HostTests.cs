@@ -128,11 +128,17 @@ public class HostTests : IDisposable
         Assert.Equal("YOUR TURN. DISCARD A CARD FROM YOUR HAND.", Line("message"));
     }
 
-    // A card moved again while it moves ends its move once, where the second move takes it.
+    // A card's flip ends once; a card moved again while it moves ends its move once, where the
+    // second move takes it.
     [Fact]
-    public void ACardMovedAgainWhileItMovesEndsOnceAtTheNewPlace()
+    public void ACardsFlipEndsOnceAndACardMovedAgainWhileItMovesEndsOnceAtTheNewPlace()
     {
         GRCard card = Table(Player, Bot, "TC").seats[0].cards[0];
+        int flips = 0;
+        card.ShowFaceUp(a => flips++);
+        Do("wait 1");
+        Assert.Equal(1, flips);
+
         bool moved = false;
         card.MoveToPosition(Vector3.right, Quaternion.identity);
         Do("wait 0.3");

@@ -351,7 +351,7 @@ public class GRCard : MonoBehaviour {
         _cardAnimation.GotoAndPlay("flip", onCardStopPlaying);
 
         if (flip) {
-            _cardFlipAnimation.GotoAndPlay("flipping", onCardStopPlaying);
+            _cardFlipAnimation.GotoAndPlay("flipping");
         } else {
             _cardFlipAnimation.GotoAndPlay("faced_up");
         }
