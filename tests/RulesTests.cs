@@ -25,6 +25,17 @@ public class RulesTests : System.IDisposable
         Assert.Equal(0, seat.allDeadWood.Count);
     }
 
+    [Fact]
+    public void GroupsOfOneSizeAreTheSameOnlyWithTheSameCards()
+    {
+        GRGroupData a = new GRGroupData(), b = new GRGroupData();
+        foreach (string code in "5H 5S 5D".Split(' '))
+            a.AddCard(Card(code));
+        foreach (string code in "5H 5S 5C".Split(' '))
+            b.AddCard(Card(code));
+        Assert.False(a.IsSameOf(b));
+    }
+
     // The player draws 8D and throws it; the bot draws the stock's next card and discards.
     [Theory]
     [InlineData("2C 3C 4C 7H 8H 9H 7S 7D KS KC", "5C", "K[SC]")]  // its one partial meld

@@ -78,11 +78,12 @@ public class GRGroupData : GRMeldData {
 			
 			int otherIndx = 0;
 			for( int i = 0 ; i < _cards.Count ; ++i ) {
-				if( _cards[ otherIndx ].IsSameOf( other.Cards[ otherIndx ] ) ) {
-					return true;
+				if( !_cards[ otherIndx ].IsSameOf( other.Cards[ otherIndx ] ) ) {
+					return false;
 				}
 				otherIndx++;
 			}
+			return true;
 		}
 			
 		

@@ -242,11 +242,13 @@ public class GRSequenceData : GRMeldData
 
 			for (int i = 0; i < _cards.Count; i++)
 			{
-				if(_cards[index].IsSameOf(other.Cards[index]))
+				if(!_cards[index].IsSameOf(other.Cards[index]))
 				{
-					return true;
+					return false;
 				}
+				index++;
 			}
+			return true;
 		}
 		else
 		{
