@@ -17,9 +17,9 @@ public class GRSeatData
 		singleDeadWood = new GRDeadwoodData();
 		melds = new List<GRMeldData>();
 		partialMelds = new List<GRMeldData>();
-		// This replaces the pile created above, so the new pile's seat field is left unset; only
-		// the first pile had seat assigned.
+		// This replaces the pile created above, so the new pile is given its seat as well.
 		cardsPile = new GRCardsPileData();
+		cardsPile.seat = this;
 	}
 
 	public void Reset()
@@ -86,7 +86,7 @@ public class GRSeatData
 			{
 				GRGroupData partialGroup = partialGroups[j];
 
-				for (int i = 0; i < sequences.Count; i++)
+				for (int i = 0; i < sequences.Count && partialGroups.Contains(partialGroup); i++)
 				{
 					GRSequenceData sequence = sequences[i];
 
@@ -109,6 +109,9 @@ public class GRSeatData
 
 								partialGroups.Remove(partialGroup);
 								groupsOfLeftOvers.Add(partialGroup);
+								// The group is complete: the next partial group now sits at j.
+								j--;
+								break;
 							}
 						}
 					}
