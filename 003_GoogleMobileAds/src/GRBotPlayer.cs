@@ -168,8 +168,11 @@ public class GRBotPlayer : GRBasePlayer
                         {
                             oponentSeat.AddLayoffCardToMeld(layOffCard, meldData, (_card) =>
                             {
-                                _onLayoffComplete(this);
-                                _onLayoffComplete = null;
+                                if (_onLayoffComplete != null)
+                                {
+                                    _onLayoffComplete(this);
+                                    _onLayoffComplete = null;
+                                }
                             });
                         }
                         else

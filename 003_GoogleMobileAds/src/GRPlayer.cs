@@ -222,8 +222,11 @@ public class GRPlayer : GRBasePlayer
                     {
                         onCardLaidOff = (GRCard laidOff) =>
                         {
-                            _onLayoffComplete(this);
-                            _onLayoffComplete = null;
+                            if(_onLayoffComplete != null)
+                            {
+                                _onLayoffComplete(this);
+                                _onLayoffComplete = null;
+                            }
                         };
                     }
                     oponentSeat.AddLayoffCardToMeld(layoffCard, meldData, onCardLaidOff);
