@@ -183,6 +183,11 @@ public class HostTests : IDisposable
         DrawAndKnock("BIG GIN");
         Assert.Equal("TC", Line("discard_pile"));
         Assert.Equal("71", Line(P + "player_1_number_text"));
+
+        // Tapped as soon as the drawn card lands, before the discard step, the knock shows no dialog.
+        Table(Knocks, Loses, "TC", "AD");
+        Do("tap " + T + "deck", "wait 0.8", "tap " + T + "player_knock_button", "wait 1");
+        Assert.Equal("", Line("player_dialog/text_guide"));
     }
 
     [Fact]

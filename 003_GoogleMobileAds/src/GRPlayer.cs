@@ -386,6 +386,12 @@ public class GRPlayer : GRBasePlayer
 
     private void OnKnockButtonTapped(F2UUIBaseButton sender)
     {
+        // The button lights up once the drawn card lands, but the knock waits for the discard step.
+        if(_onDiscardCardCompleted == null)
+        {
+            return;
+        }
+
         GRCard discardCard = null;
         seat.Data.discardResult = GinRummyLogic.Result.None;
 
