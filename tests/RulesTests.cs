@@ -25,6 +25,17 @@ public class RulesTests : System.IDisposable
         Assert.Equal(0, seat.allDeadWood.Count);
     }
 
+    [Fact]
+    public void GroupsOfOneSizeAreTheSameOnlyWithTheSameCards()
+    {
+        GRGroupData a = new GRGroupData(), b = new GRGroupData();
+        foreach (string code in "5H 5S 5D".Split(' '))
+            a.AddCard(Card(code));
+        foreach (string code in "5H 5S 5C".Split(' '))
+            b.AddCard(Card(code));
+        Assert.False(a.IsSameOf(b));
+    }
+
     // The player draws 8D and throws it; the bot draws the stock's next card and discards.
     [Theory]
     [InlineData("2C 3C 4C 7H 8H 9H 7S 7D KS KC", "5C", "K[SC]")]  // its one partial meld
@@ -58,6 +69,16 @@ public class RulesTests : System.IDisposable
         }
     }
 
+    // The bot knocks on KD; the player's 5H fits both its run and its group, and is laid off once, as JC is.
+    [Fact]
+    public void ACardThatFitsTwoMeldsIsLaidOffOnce()
+    {
+        Table("5H 7S 9D JC KH QD 8S 6D 4S 2C", "2H 3H 4H 5S 5D 5C 8C 9C TC AC", "TH", "QS KD");
+        Do("tap " + T + "deck", "wait 2", "tap " + T + "player_cards/QS", "wait 12");
+        Assert.Equal("shown", Line("round_score_popup"));
+        Assert.Equal("2H 3H 4H 5H 8C 9C TC JC 5S 5D 5C AC", Line("bot_cards"));
+    }
+
     // Taken from the pile, KD is the highest deadwood: the knock may neither throw it back nor count on doing so.
     [Fact]
     public void AKnockKeepsTheCardJustTakenFromThePile()
@@ -65,7 +86,8 @@ public class RulesTests : System.IDisposable
         Table("2H 3H 4H 9S 9D 9C 5C 6C 7C AS", "6S 3S 5S 7S JH JC JD 8D 4D 5H", "KD");
         Do("tap " + T + "discard_pile/KD", "wait 2");
         Assert.Equal("KNOCK", Line("player_knock_button"));
-        Do("tap " + T + "player_knock_button", "wait 8");
+        // Tapped again, and a card tapped, while the knock's discard moves: one card is discarded.
+        Do("tap " + T + "player_knock_button", "tap " + T + "player_knock_button", "tap " + T + "player_cards/2H", "wait 8");
         Assert.Equal("AS", Line("discard_pile"));
 
         Table("2H 3H 4H 5H 9S 9D 9C 9H AS 2S", "6S 3S 5S 7S JH JC JD 8D 4D TH", "KD");

@@ -222,15 +222,20 @@ public class GRPlayer : GRBasePlayer
                     {
                         onCardLaidOff = (GRCard laidOff) =>
                         {
-                            _onLayoffComplete(this);
-                            _onLayoffComplete = null;
+                            if(_onLayoffComplete != null)
+                            {
+                                _onLayoffComplete(this);
+                                _onLayoffComplete = null;
+                            }
                         };
                     }
                     oponentSeat.AddLayoffCardToMeld(layoffCard, meldData, onCardLaidOff);
 
-                    // The inner loops keep running after this yield, although the hand changed
-                    // above.
+                    // The hand changed above: the card is laid off on this one meld, and the next
+                    // deadwood card now sits at index i.
                     yield return new WaitForSeconds(LayoffDelay);
+                    i--;
+                    break;
                 }
             }
 
@@ -381,6 +386,12 @@ public class GRPlayer : GRBasePlayer
 
     private void OnKnockButtonTapped(F2UUIBaseButton sender)
     {
+        // The button lights up once the drawn card lands, but the knock waits for the discard step.
+        if(_onDiscardCardCompleted == null)
+        {
+            return;
+        }
+
         GRCard discardCard = null;
         seat.Data.discardResult = GinRummyLogic.Result.None;
 
@@ -415,7 +426,10 @@ public class GRPlayer : GRBasePlayer
             return;
         }
 
-        // A Gin or Knock result is needed here, or discardCard is still null.
+        // A Gin or Knock result is needed here, or discardCard is still null. As with a plain
+        // discard, neither the button nor a card answers a tap while this one moves.
+        ActivateKnockButton(false);
+        DeassignSeatCardsTapEvents();
         seat.Data.cardsPile.RemoveCard(discardCard.Data);
         seat.cards.Remove(discardCard);
         seat.Data.UpdateMeldsAndDeadwood();
