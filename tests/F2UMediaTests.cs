@@ -175,6 +175,9 @@ public class F2UAnimationTests
         Assert.Equal(2, blink.GetChildByName<F2USpriteRenderer>("eye").TextureAtlasIndex);
         Assert.Equal("Hello", title.Text);
         Assert.False(title.IsVisible);
+        F2UUIUtils.SetUpdateHierarchyColorEnableRecursively(container.transform, true);
+        animation.Color = new Color(0.5f, 0.5f, 0.5f, 0.25f);
+        Assert.Equal(0.5f, body.GetComponent<SpriteRenderer>().color.a);
 
         Engine.Frame();
         Assert.Equal(new[] { "step" }, Media.Playing());

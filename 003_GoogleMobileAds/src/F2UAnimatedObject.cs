@@ -340,9 +340,8 @@ public abstract class F2UAnimatedObject : F2UScript, IF2UAnimatedObject
 	{
 		F2UAnimatedObject parent = transform.parent != null ? 
 			(transform.parent.GetComponent<F2UAnimatedObject>()) : null;
-		// Starts from the parent's full hierarchy colour and then blends the ancestors into it
-		// once more.
-		Color color = parent != null ? parent.GetHierarchyColor() : F2UAnimatedObject.DEFAULT_SPRITE_COLOR;		
+		// Starts from the neutral colour and blends each ancestor into it once.
+		Color color = F2UAnimatedObject.DEFAULT_SPRITE_COLOR;		
 		while (parent != null)
 		{
 			color = F2UUIUtils.BlendF2UColors(color, parent.Color);
