@@ -196,6 +196,9 @@ public class F2UAnimationTests
         Engine.Run(0.2f);
         Assert.Equal(5, animation.CurrentFrame);
         Assert.False(animation.IsPlaying);
+        animation.Play();
+        Engine.Run(0.05f);
+        Assert.True(animation.IsPlaying);
 
         GameObject prefab = new GameObject("door");
         prefab.SetActive(false);

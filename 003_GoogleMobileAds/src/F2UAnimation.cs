@@ -39,6 +39,8 @@ public class F2UAnimation : F2UAnimatedObject
   protected bool _isPlaying;
   protected bool _isPaused;
   protected bool _isPausable = true;
+  // Set when a frame's stop action ran, so Play() goes on past that frame instead of stopping again.
+  private bool _isStopActionDone;
 
   private float _lastChildZ;
 
@@ -269,7 +271,7 @@ public class F2UAnimation : F2UAnimatedObject
 
   private bool CheckForActions()
   {
-    if (_actions.ContainsKey(_currentFrame))
+    if (_actions.ContainsKey(_currentFrame) && !_isStopActionDone)
     {
       F2UKeyFrameAction keyFrameAction = _actions[_currentFrame];
 
@@ -277,6 +279,7 @@ public class F2UAnimation : F2UAnimatedObject
       {
         case F2UKeyFrameAction.ActionTypes.Stop:
           {
+            _isStopActionDone = true;
             Stop();
           }
           break;
@@ -305,6 +308,7 @@ public class F2UAnimation : F2UAnimatedObject
   public void GotoFrame(int frame, bool force = false)
   {
     _currentFrame = frame;
+    _isStopActionDone = false;
 
     for (int i = 0; i < _timelines.Count; i++)
     {
