@@ -200,6 +200,14 @@ public class F2UAnimationTests
         Engine.Run(0.05f);
         Assert.True(animation.IsPlaying);
 
+        GameObject pile = new GameObject("pile");
+        pile.SetActive(false);
+        F2UAnimation batched = pile.AddComponent<F2UAnimation>();
+        batched.SpriteType = F2UAnimation.AnimationSpriteType.F2UBatchedSprite;
+        batched.AnimationBinary = binary;
+        batched.Init();
+        Assert.Equal(3, batched.GetChildByName<F2UBatchedSprite>("body").TextureAtlas.Sprites.Count);
+
         GameObject prefab = new GameObject("door");
         prefab.SetActive(false);
         prefab.AddComponent<F2UAdvancedAnimation>().AnimationBinary = binary;

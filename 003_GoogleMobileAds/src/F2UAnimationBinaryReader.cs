@@ -283,8 +283,13 @@ public sealed class F2UAnimationBinaryReader
         {
           if (F2USpriteBatchingManager.Instance != null)
           {
-            // This branch dereferences the found child, so batched mode expects the sprite child
-            // to already exist.
+            // The batched sprite takes its atlas from the layer's sprite child, which is created
+            // when it does not exist yet.
+            if (iAnimatedObject == null)
+            {
+              iAnimatedObject = CreateNewSprite(name, filePath, parentAnimation);
+            }
+
             F2UBaseSprite baseSprite = iAnimatedObject as F2UBaseSprite;
 
             // Hide the existing child sprite; the batched sprite replaces it.
