@@ -207,6 +207,9 @@ public class F2UAnimationTests
         batched.AnimationBinary = binary;
         batched.Init();
         Assert.Equal(3, batched.GetChildByName<F2UBatchedSprite>("body").TextureAtlas.Sprites.Count);
+        F2UUIUtils.SetUpdateHierarchyColorEnableRecursively(pile.transform, true);
+        batched.Color = new Color(0.5f, 0.5f, 0.5f, 0.25f);
+        Assert.Equal(0.25f, batched.GetChildByName<F2UBatchedSprite>("body").ParentHierarchyColor.a);
 
         GameObject prefab = new GameObject("door");
         prefab.SetActive(false);

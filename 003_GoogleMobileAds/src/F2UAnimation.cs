@@ -448,7 +448,7 @@ public class F2UAnimation : F2UAnimatedObject
       {
         // Batched sprites are not transform children, so the blended hierarchy color is pushed to
         // them directly.
-        Color mixedColor = F2UUIUtils.BlendF2UColors(GetHierarchyColor(), _color);
+        Color mixedColor = F2UUIUtils.BlendF2UColors(GetParentHierarchyColor(), _color);
 
         for (int i = 0; i < _timelines.Count; i++)
         {
