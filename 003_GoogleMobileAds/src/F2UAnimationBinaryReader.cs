@@ -277,6 +277,10 @@ public sealed class F2UAnimationBinaryReader
     // The atlas is expected in a folder named after itself, e.g. f2u/a/b becomes f2u/a/b/b.
     filePath = filePath + "/" + Path.GetFileName(filePath);
 
+    // A child of the other sprite kind, left from an earlier sprite type, is destroyed and built
+    // again.
+    iAnimatedObject = DestroyExistentSprites(parentAnimation, iAnimatedObject);
+
     switch (parentAnimation.SpriteType)
     {
       case F2UAnimation.AnimationSpriteType.F2UBatchedSprite:
