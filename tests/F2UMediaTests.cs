@@ -352,8 +352,11 @@ public class F2UTextTests
     {
         Media.Fresh();
         Media.Font("Sans_18", new[] { 'A', 30, 32 }, new int[0]);
-        F2UFont font = F2UFontBinaryReader.ReadFont(File.ReadAllBytes(Path.Combine(Media.Root, "f2u/fonts/Sans_18/Sans_18.bytes")));
+        byte[] bytes = File.ReadAllBytes(Path.Combine(Media.Root, "f2u/fonts/Sans_18/Sans_18.bytes"));
+        F2UFont font = F2UFontBinaryReader.ReadFont(bytes);
         Assert.Equal(32f * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE, font.GetFontChar('A').xAdvance, 4);
+        // Without kerning pairs the kerning block may be left out.
+        Assert.NotNull(F2UFontBinaryReader.ReadFont(bytes.AsSpan(0, bytes.Length - 5).ToArray()).GetFontChar('A'));
     }
 
     class FloatComparer : IEqualityComparer<float>

@@ -112,9 +112,9 @@ public class F2UFontBinaryReader
             byte version = binaryReader.ReadByte();
             if (version == CURRENT_BINARY_VERSION)
             {
-                // Exactly five blocks are read, in file order; a file with fewer blocks makes the
-                // reader throw past the end.
-                for (int i = 0; i < 5; i++)
+                // Up to five blocks are read, in file order, until the stream ends; the kerning
+                // block is left out of a font without kerning pairs.
+                for (int i = 0; i < 5 && binaryReader.BaseStream.Position < binaryReader.BaseStream.Length; i++)
                 {
                     ReadBlock(font, binaryReader);
                 }
