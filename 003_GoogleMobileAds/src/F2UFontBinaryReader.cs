@@ -257,9 +257,13 @@ public class F2UFontBinaryReader
             fontChar.uv1 = new Vector2(charUVX2, charUVY2);
             fontChar.xAdvance = xAdvance * 0.00334F;
 
-            // IDs above 0xFFFF are truncated to a char and may overwrite another entry.
+            // IDs above 0xFFFF do not fit a char, so they are left out instead of overwriting
+            // another entry.
             char codePoint = (char)charID;
-            font.Chars[codePoint] = fontChar;
+            if (charID <= char.MaxValue)
+            {
+                font.Chars[codePoint] = fontChar;
+            }
         }
     }
 
@@ -275,6 +279,12 @@ public class F2UFontBinaryReader
             uint character1 = binaryReader.ReadUInt32();
             uint character2 = binaryReader.ReadUInt32();
             short amount = binaryReader.ReadInt16();
+
+            // Pairs with an ID above 0xFFFF are left out, as their characters are.
+            if (character1 > char.MaxValue || character2 > char.MaxValue)
+            {
+                continue;
+            }
 
             char firstChar = (char)character1;
             char secondChar = (char)character2;
