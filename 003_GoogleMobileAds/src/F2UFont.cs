@@ -112,6 +112,17 @@ public class F2UFont : F2UReferencedObject
             _material = null;
             _sourceMaterial = null;
         }
+        else if (_material != null)
+        {
+            // A dynamic font's material was made here; its texture belongs to the Unity font.
+            UnityEngine.Object.DestroyImmediate(_material, true);
+            _material = null;
+        }
+
+        if (dynamicFont != null)
+        {
+            dynamicFont.textureRebuildCallback = null;
+        }
     }
 
     public void UpdateDynamicFont(string text, int size, FontStyle style)
