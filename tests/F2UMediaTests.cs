@@ -334,12 +334,13 @@ public class F2UTextTests
         Media.Fresh();
         Media.Font("Sans_18", new[] { 'A', 30, 30 }, new int[0]);
         F2UText text = F2UUIUtils.NewF2UText();
+        text.ApplyShadow = true;
+        text.Color = Color.white;
         text.FontTextAsset = (TextAsset)Resources.Load("f2u/fonts/Sans_18/Sans_18", typeof(TextAsset));
         text.Size = new Vector2(0.3f, 0.25f);
         text.Overflow = F2UText.OverflowType.Clamp;
         text.Anchor = TextAnchor.UpperLeft;
         text.SaveCharInformation = true;
-        text.ApplyShadow = true;
         text.Text = "A\n\n\n";
         Color[] colors = text.GetComponent<MeshFilter>().mesh.colors;
         Assert.NotEqual(0f, colors[0].a);

@@ -883,7 +883,7 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 			_mesh.colors = _colors;
 		}
 		
-		if(_applyShadow)
+		if(_applyShadow && _colors != null)
 		{
 			UpdateShadowColors();
 		}
