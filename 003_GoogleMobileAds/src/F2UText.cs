@@ -1124,6 +1124,7 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 		
 		if( _font != null )
 		{
+			_font.OnDynamicFontRebuilt -= OnDynamicFontRebuilt;
 			_font.RemoveReference();
 			_font = null;
 		}
