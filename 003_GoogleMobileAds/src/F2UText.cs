@@ -1128,6 +1128,11 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 			_font.RemoveReference();
 			_font = null;
 		}
+		
+		// The mesh made in Initialize goes with it; Initialize makes a new one.
+		DestroyImmediate( _mesh );
+		_mesh = null;
+		_colors = null;
 	}
 
 	protected override void OnHierarchyColorChanged ()
