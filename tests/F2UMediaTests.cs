@@ -380,7 +380,7 @@ public class F2ULocalizationTests
         Media.Write(es + "/xmls/fonts.xml", System.Text.Encoding.UTF8.GetBytes("<Fonts><Sans_18 path=\"" + es + "/fonts/Sans_18\"/></Fonts>"));
         Media.Write(es + "/sounds/tap.wav", new byte[8]);
         Media.Atlas("cards", 2, 40, 60);
-        Media.Atlas("cards", 2, 40, 60, es + "/textures");
+        Media.Atlas("cards", 3, 40, 60, es + "/textures");
         F2ULocalizationManager localization = F2ULocalizationManager.Instance;
 
         localization.CurrentLanguage = "es";
@@ -397,6 +397,7 @@ public class F2ULocalizationTests
             Assert.NotNull(F2USoundManager.LoadAudioClip("f2u/sounds/tap"));
             F2UTextureAtlas atlas = F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/cards/cards", typeof(TextAsset)));
             Assert.True(atlas.IsLocalized);
+            Assert.Equal(3, atlas.Sprites.Count);
             Assert.Same(Resources.Load(es + "/textures/cards/cards", typeof(Material)), atlas.SourceMaterial);
             Assert.Empty(Engine.Exceptions);
         }

@@ -31,8 +31,8 @@ public class F2UTextureAtlasBinaryReader
 
     private static F2UTextureAtlas ReadTexture(BinaryReader binaryReader, TextAsset atlasTextAsset, Material material)
     {
-        // A localized path swaps in both the binary and the material; the frames still come from
-        // the base-language reader passed in, which was opened on the base-language bytes.
+        // A localized path swaps in both the binary and the material; the frames are then read
+        // from the localized bytes instead of the base-language reader passed in.
         var localizedAssetPath = F2ULocalizationManager.Instance.LocalizeTexture(atlasTextAsset.name);
         var isLocalized = localizedAssetPath != null;
 
@@ -46,6 +46,8 @@ public class F2UTextureAtlasBinaryReader
                 F2ULogManager.F2ULog("Texture atlas file was not found at localized path = " + localizedAssetPath + ". Localized Texture Atlas must have the material and binary file at the localization path, please check that the material and binary file exist at the localization path.", F2ULogManager.Type.Error, null);
                 return null;
             }
+
+            binaryReader = new BinaryReader(new MemoryStream(atlasTextAsset.bytes));
         }
 
         F2UTextureAtlas atlas = new F2UTextureAtlas();
