@@ -76,17 +76,18 @@ static class Media
         return png;
     }
 
-    /// <summary>An atlas f2u/textures/NAME/NAME (.bytes, .mat, .png) with frames of w x h pixels in a row.</summary>
-    public static void Atlas(string name, int frames, int w, int h, string folder = "f2u/textures")
+    /// <summary>An atlas f2u/textures/NAME/NAME (.bytes, .mat, .png) with frames of w x h pixels in a row; its material and image are named MATERIAL when given.</summary>
+    public static void Atlas(string name, int frames, int w, int h, string folder = "f2u/textures", string material = null)
     {
+        material = material ?? name;
         List<object> values = new List<object> { (byte)137, (byte)'F', (byte)'P', (byte)'T', 5, 0, w * frames, h, frames };
         for (int i = 0; i < frames; i++) values.Add(new object[] { i * w, 0, w, h, false });
         values.Add(name);
-        values.Add(name);
-        string dir = folder + "/" + name + "/" + name;
-        Write(dir + ".bytes", Bin(values.ToArray()));
-        Write(dir + ".mat", new byte[0]);
-        Write(dir + ".png", Png(w * frames, h));
+        values.Add(material);
+        string dir = folder + "/" + name + "/";
+        Write(dir + name + ".bytes", Bin(values.ToArray()));
+        Write(dir + material + ".mat", new byte[0]);
+        Write(dir + material + ".png", Png(w * frames, h));
     }
 
     /// <summary>A BMFont v3 binary f2u/fonts/NAME/NAME (.bytes, .mat, .png): chars {id, width, xadvance}, kerning {first, second, amount}.</summary>
@@ -272,6 +273,8 @@ public class F2USpriteTests
         UnityEngine.Object.DestroyImmediate(sprite.gameObject);
         Assert.Equal(0, atlas.ReferenceCount);
         Assert.NotSame(atlas, F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset(binary));
+        Media.Atlas("deck", 1, 40, 60, material: "deck_hd");
+        Assert.NotNull(F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/deck/deck", typeof(TextAsset))));
         Assert.Empty(Engine.Exceptions);
     }
 }

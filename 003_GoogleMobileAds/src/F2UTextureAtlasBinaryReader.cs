@@ -91,7 +91,7 @@ public class F2UTextureAtlasBinaryReader
                     string atlasPath = binaryReader.ReadString();
                     string materialName = binaryReader.ReadString();
 
-                    string materialPath = F2UConstantsUtils.TexturesResourcesPath + "/" + atlasPath + "/" + atlasPath;
+                    string materialPath = F2UConstantsUtils.TexturesResourcesPath + "/" + atlasPath + "/" + materialName;
 
                     // A material passed in by the caller or found on the localized path wins over
                     // the path written in the file.
