@@ -277,6 +277,17 @@ public class F2USpriteTests
         Assert.NotNull(F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/deck/deck", typeof(TextAsset))));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void AClonedAtlasAddsSpritesAtItsTextureScale()
+    {
+        Media.Fresh();
+        Media.Atlas("cards", 1, 40, 60);
+        Media.Write("f2u/textures/cards/cards.png", Media.Png(20, 30));
+        F2UTextureAtlas atlas = F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/cards/cards", typeof(TextAsset)));
+        atlas.Clone().AddSprite(new F2UTextureAtlasSprite(new Rect(0, 0, 40, 60), false));
+        Assert.Equal(atlas.Sprites[0].uvs, atlas.Sprites[1].uvs);
+    }
 }
 
 public class F2UTextTests

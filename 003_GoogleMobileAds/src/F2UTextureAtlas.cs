@@ -186,6 +186,8 @@ public class F2UTextureAtlas : F2UReferencedObject
         clone._isTextureFromResources = _isTextureFromResources;
         clone._textAsset = _textAsset;
         clone._sprites = _sprites;
+        clone._textureSizeMultiplier = _textureSizeMultiplier;
+        clone._rotationDirection = _rotationDirection;
 
         if (cloneTexture)
         {
