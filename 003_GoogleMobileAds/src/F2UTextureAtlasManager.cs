@@ -113,10 +113,13 @@ public class F2UTextureAtlasManager
     
     private void RemoveTextureFromCache(F2UTextureAtlas textureAtlas)
     {
-        // Removes by key, so if another atlas owns the same key its entry is dropped as well.
-        _texturesCacheBySourceMaterial.Remove(textureAtlas.SourceMaterial);
+        // Removes only this atlas's own entries, so another atlas cached under the same key stays.
+        if (FindCachedTextureAtlas(textureAtlas.SourceMaterial) == textureAtlas)
+        {
+            _texturesCacheBySourceMaterial.Remove(textureAtlas.SourceMaterial);
+        }
 
-        if(textureAtlas.TextAsset != null)
+        if(textureAtlas.TextAsset != null && _texturesCacheByTextAsset.ContainsKey(textureAtlas.TextAsset) && _texturesCacheByTextAsset[textureAtlas.TextAsset] == textureAtlas)
         {
             _texturesCacheByTextAsset.Remove(textureAtlas.TextAsset);
         }
