@@ -288,6 +288,14 @@ public class F2USpriteTests
         atlas.Clone().AddSprite(new F2UTextureAtlasSprite(new Rect(0, 0, 40, 60), false));
         Assert.Equal(atlas.Sprites[0].uvs, atlas.Sprites[1].uvs);
     }
+
+    [Fact]
+    public void CompressedTexturesCountTheirBitsPerPixel()
+    {
+        Assert.Equal(0.5f, F2UTextureUtils.GetTextureMegabytes(new Texture2D(1024, 1024, TextureFormat.ETC_RGB4, false)));
+        Assert.Equal(0.5f, F2UTextureUtils.GetTextureMegabytes(new Texture2D(1024, 1024, TextureFormat.ATC_RGB4, false)));
+        Assert.Equal(1f, F2UTextureUtils.GetTextureMegabytes(new Texture2D(1024, 1024, TextureFormat.ATC_RGBA8, false)));
+    }
 }
 
 public class F2UTextTests

@@ -160,10 +160,10 @@ public sealed class F2UTextureUtils
 					bytesPerPixel = 2;
 					break;
 				case TextureFormat.ATC_RGB4:
-					bytesPerPixel = 3f / 2f;
+					bytesPerPixel = 4f / 8f;
 					break;
 				case TextureFormat.ATC_RGBA8:
-					bytesPerPixel = 4;
+					bytesPerPixel = 8f / 8f;
 					break;
 				case TextureFormat.ATF_RGBA_JPG:
 					bytesPerPixel = 1;
@@ -184,7 +184,7 @@ public sealed class F2UTextureUtils
 					bytesPerPixel = 8f / 8f;
 					break;  
 				case TextureFormat.ETC_RGB4: //	ETC (GLES2.0) 4 bits/pixel compressed RGB texture format.
-					bytesPerPixel = 3f / 2f;
+					bytesPerPixel = 4f / 8f;
 					break;
 				case TextureFormat.PVRTC_RGB2: // PowerVR (iOS) 2 bits/pixel compressed color texture format.
 					bytesPerPixel = 2f / 8f;
