@@ -225,6 +225,8 @@ public class F2UAnimationTests
         Assert.Equal(new[] { "stopped at 5", "faded at 5" }, calls);
         
         Assert.True(door.IsPlaying);
+        door.AnimationBinary = new TextAsset(Media.Animation(2, new object[] { 0, "open" }, new object[0], new object[0]));
+        Assert.Equal("open", door.GetCurrentLabel());
         Assert.True(animation == null);
         Assert.Empty(Engine.Exceptions);
     }

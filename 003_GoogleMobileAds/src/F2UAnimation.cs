@@ -65,6 +65,8 @@ public class F2UAnimation : F2UAnimatedObject
         // Before initialization the binary is only stored; Initialize reads it later.
         if (_isInitialized && _animationBinary != null)
         {
+          // The reader clears the labels; their ordered names go with them.
+          _labelsNames.Clear();
           F2UAnimationBinaryReader.ReadAnimation(this, _animationBinary);
         }
       }
@@ -165,6 +167,7 @@ public class F2UAnimation : F2UAnimatedObject
 
     if (_animationBinary != null)
     {
+      _labelsNames.Clear();
       F2UAnimationBinaryReader.ReadAnimation(this, _animationBinary);
 
       if (_spriteType == AnimationSpriteType.F2UBatchedSprite)

@@ -72,8 +72,8 @@ public sealed class F2UAnimationBinaryReader
           animation.TotalFrames = totalFrames;
 
           int labelsCount = binaryReader.ReadInt32();
-          // Only the label dictionary is cleared here; the ordered name list keeps old entries, so
-          // a second read would append to it.
+          // Only the label dictionary is cleared here; F2UAnimation clears the ordered name list
+          // before each read.
           animation.Labels.Clear();
           for (int i = 0; i < labelsCount; i++)
           {
