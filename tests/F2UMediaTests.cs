@@ -76,17 +76,18 @@ static class Media
         return png;
     }
 
-    /// <summary>An atlas f2u/textures/NAME/NAME (.bytes, .mat, .png) with frames of w x h pixels in a row.</summary>
-    public static void Atlas(string name, int frames, int w, int h, string folder = "f2u/textures")
+    /// <summary>An atlas f2u/textures/NAME/NAME (.bytes, .mat, .png) with frames of w x h pixels in a row; its material and image are named MATERIAL when given.</summary>
+    public static void Atlas(string name, int frames, int w, int h, string folder = "f2u/textures", string material = null)
     {
+        material = material ?? name;
         List<object> values = new List<object> { (byte)137, (byte)'F', (byte)'P', (byte)'T', 5, 0, w * frames, h, frames };
         for (int i = 0; i < frames; i++) values.Add(new object[] { i * w, 0, w, h, false });
         values.Add(name);
-        values.Add(name);
-        string dir = folder + "/" + name + "/" + name;
-        Write(dir + ".bytes", Bin(values.ToArray()));
-        Write(dir + ".mat", new byte[0]);
-        Write(dir + ".png", Png(w * frames, h));
+        values.Add(material);
+        string dir = folder + "/" + name + "/";
+        Write(dir + name + ".bytes", Bin(values.ToArray()));
+        Write(dir + material + ".mat", new byte[0]);
+        Write(dir + material + ".png", Png(w * frames, h));
     }
 
     /// <summary>A BMFont v3 binary f2u/fonts/NAME/NAME (.bytes, .mat, .png): chars {id, width, xadvance}, kerning {first, second, amount}.</summary>
@@ -175,6 +176,9 @@ public class F2UAnimationTests
         Assert.Equal(2, blink.GetChildByName<F2USpriteRenderer>("eye").TextureAtlasIndex);
         Assert.Equal("Hello", title.Text);
         Assert.False(title.IsVisible);
+        F2UUIUtils.SetUpdateHierarchyColorEnableRecursively(container.transform, true);
+        animation.Color = new Color(0.5f, 0.5f, 0.5f, 0.25f);
+        Assert.Equal(0.5f, body.GetComponent<SpriteRenderer>().color.a);
 
         Engine.Frame();
         Assert.Equal(new[] { "step" }, Media.Playing());
@@ -193,6 +197,20 @@ public class F2UAnimationTests
         Engine.Run(0.2f);
         Assert.Equal(5, animation.CurrentFrame);
         Assert.False(animation.IsPlaying);
+        animation.Play();
+        Engine.Run(0.05f);
+        Assert.True(animation.IsPlaying);
+
+        GameObject pile = new GameObject("pile");
+        pile.SetActive(false);
+        F2UAnimation batched = pile.AddComponent<F2UAnimation>();
+        batched.SpriteType = F2UAnimation.AnimationSpriteType.F2UBatchedSprite;
+        batched.AnimationBinary = binary;
+        batched.Init();
+        Assert.Equal(3, batched.GetChildByName<F2UBatchedSprite>("body").TextureAtlas.Sprites.Count);
+        F2UUIUtils.SetUpdateHierarchyColorEnableRecursively(pile.transform, true);
+        batched.Color = new Color(0.5f, 0.5f, 0.5f, 0.25f);
+        Assert.Equal(0.25f, batched.GetChildByName<F2UBatchedSprite>("body").ParentHierarchyColor.a);
 
         GameObject prefab = new GameObject("door");
         prefab.SetActive(false);
@@ -207,6 +225,8 @@ public class F2UAnimationTests
         Assert.Equal(new[] { "stopped at 5", "faded at 5" }, calls);
         
         Assert.True(door.IsPlaying);
+        door.AnimationBinary = new TextAsset(Media.Animation(2, new object[] { 0, "open" }, new object[0], new object[0]));
+        Assert.Equal("open", door.GetCurrentLabel());
         Assert.True(animation == null);
         Assert.Empty(Engine.Exceptions);
     }
@@ -258,7 +278,28 @@ public class F2USpriteTests
         UnityEngine.Object.DestroyImmediate(sprite.gameObject);
         Assert.Equal(0, atlas.ReferenceCount);
         Assert.NotSame(atlas, F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset(binary));
+        Media.Atlas("deck", 1, 40, 60, material: "deck_hd");
+        Assert.NotNull(F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/deck/deck", typeof(TextAsset))));
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AClonedAtlasAddsSpritesAtItsTextureScale()
+    {
+        Media.Fresh();
+        Media.Atlas("cards", 1, 40, 60);
+        Media.Write("f2u/textures/cards/cards.png", Media.Png(20, 30));
+        F2UTextureAtlas atlas = F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/cards/cards", typeof(TextAsset)));
+        atlas.Clone().AddSprite(new F2UTextureAtlasSprite(new Rect(0, 0, 40, 60), false));
+        Assert.Equal(atlas.Sprites[0].uvs, atlas.Sprites[1].uvs);
+    }
+
+    [Fact]
+    public void CompressedTexturesCountTheirBitsPerPixel()
+    {
+        Assert.Equal(0.5f, F2UTextureUtils.GetTextureMegabytes(new Texture2D(1024, 1024, TextureFormat.ETC_RGB4, false)));
+        Assert.Equal(0.5f, F2UTextureUtils.GetTextureMegabytes(new Texture2D(1024, 1024, TextureFormat.ATC_RGB4, false)));
+        Assert.Equal(1f, F2UTextureUtils.GetTextureMegabytes(new Texture2D(1024, 1024, TextureFormat.ATC_RGBA8, false)));
     }
 }
 
@@ -339,12 +380,13 @@ public class F2UTextTests
         Media.Fresh();
         Media.Font("Sans_18", new[] { 'A', 30, 30 }, new int[0]);
         F2UText text = F2UUIUtils.NewF2UText();
+        text.ApplyShadow = true;
+        text.Color = Color.white;
         text.FontTextAsset = (TextAsset)Resources.Load("f2u/fonts/Sans_18/Sans_18", typeof(TextAsset));
         text.Size = new Vector2(0.3f, 0.25f);
         text.Overflow = F2UText.OverflowType.Clamp;
         text.Anchor = TextAnchor.UpperLeft;
         text.SaveCharInformation = true;
-        text.ApplyShadow = true;
         text.Text = "A\n\n\n";
         Color[] colors = text.GetComponent<MeshFilter>().mesh.colors;
         Assert.NotEqual(0f, colors[0].a);
@@ -357,8 +399,11 @@ public class F2UTextTests
     {
         Media.Fresh();
         Media.Font("Sans_18", new[] { 'A', 30, 32 }, new int[0]);
-        F2UFont font = F2UFontBinaryReader.ReadFont(File.ReadAllBytes(Path.Combine(Media.Root, "f2u/fonts/Sans_18/Sans_18.bytes")));
+        byte[] bytes = File.ReadAllBytes(Path.Combine(Media.Root, "f2u/fonts/Sans_18/Sans_18.bytes"));
+        F2UFont font = F2UFontBinaryReader.ReadFont(bytes);
         Assert.Equal(32f * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE, font.GetFontChar('A').xAdvance, 4);
+        // Without kerning pairs the kerning block may be left out.
+        Assert.NotNull(F2UFontBinaryReader.ReadFont(bytes.AsSpan(0, bytes.Length - 5).ToArray()).GetFontChar('A'));
     }
 
     class FloatComparer : IEqualityComparer<float>
@@ -381,7 +426,7 @@ public class F2ULocalizationTests
         Media.Write(es + "/xmls/fonts.xml", System.Text.Encoding.UTF8.GetBytes("<Fonts><Sans_18 path=\"" + es + "/fonts/Sans_18\"/></Fonts>"));
         Media.Write(es + "/sounds/tap.wav", new byte[8]);
         Media.Atlas("cards", 2, 40, 60);
-        Media.Atlas("cards", 2, 40, 60, es + "/textures");
+        Media.Atlas("cards", 3, 40, 60, es + "/textures");
         F2ULocalizationManager localization = F2ULocalizationManager.Instance;
 
         localization.CurrentLanguage = "es";
@@ -398,6 +443,7 @@ public class F2ULocalizationTests
             Assert.NotNull(F2USoundManager.LoadAudioClip("f2u/sounds/tap"));
             F2UTextureAtlas atlas = F2UTextureAtlasManager.Instance.GetTextureAtlasFromTextAsset((TextAsset)Resources.Load("f2u/textures/cards/cards", typeof(TextAsset)));
             Assert.True(atlas.IsLocalized);
+            Assert.Equal(3, atlas.Sprites.Count);
             Assert.Same(Resources.Load(es + "/textures/cards/cards", typeof(Material)), atlas.SourceMaterial);
             Assert.Empty(Engine.Exceptions);
         }

@@ -39,6 +39,8 @@ public class F2UAnimation : F2UAnimatedObject
   protected bool _isPlaying;
   protected bool _isPaused;
   protected bool _isPausable = true;
+  // Set when a frame's stop action ran, so Play() goes on past that frame instead of stopping again.
+  private bool _isStopActionDone;
 
   private float _lastChildZ;
 
@@ -63,6 +65,8 @@ public class F2UAnimation : F2UAnimatedObject
         // Before initialization the binary is only stored; Initialize reads it later.
         if (_isInitialized && _animationBinary != null)
         {
+          // The reader clears the labels; their ordered names go with them.
+          _labelsNames.Clear();
           F2UAnimationBinaryReader.ReadAnimation(this, _animationBinary);
         }
       }
@@ -163,6 +167,7 @@ public class F2UAnimation : F2UAnimatedObject
 
     if (_animationBinary != null)
     {
+      _labelsNames.Clear();
       F2UAnimationBinaryReader.ReadAnimation(this, _animationBinary);
 
       if (_spriteType == AnimationSpriteType.F2UBatchedSprite)
@@ -269,7 +274,7 @@ public class F2UAnimation : F2UAnimatedObject
 
   private bool CheckForActions()
   {
-    if (_actions.ContainsKey(_currentFrame))
+    if (_actions.ContainsKey(_currentFrame) && !_isStopActionDone)
     {
       F2UKeyFrameAction keyFrameAction = _actions[_currentFrame];
 
@@ -277,6 +282,7 @@ public class F2UAnimation : F2UAnimatedObject
       {
         case F2UKeyFrameAction.ActionTypes.Stop:
           {
+            _isStopActionDone = true;
             Stop();
           }
           break;
@@ -305,6 +311,7 @@ public class F2UAnimation : F2UAnimatedObject
   public void GotoFrame(int frame, bool force = false)
   {
     _currentFrame = frame;
+    _isStopActionDone = false;
 
     for (int i = 0; i < _timelines.Count; i++)
     {
@@ -444,7 +451,7 @@ public class F2UAnimation : F2UAnimatedObject
       {
         // Batched sprites are not transform children, so the blended hierarchy color is pushed to
         // them directly.
-        Color mixedColor = F2UUIUtils.BlendF2UColors(GetHierarchyColor(), _color);
+        Color mixedColor = F2UUIUtils.BlendF2UColors(GetParentHierarchyColor(), _color);
 
         for (int i = 0; i < _timelines.Count; i++)
         {

@@ -72,8 +72,8 @@ public sealed class F2UAnimationBinaryReader
           animation.TotalFrames = totalFrames;
 
           int labelsCount = binaryReader.ReadInt32();
-          // Only the label dictionary is cleared here; the ordered name list keeps old entries, so
-          // a second read would append to it.
+          // Only the label dictionary is cleared here; F2UAnimation clears the ordered name list
+          // before each read.
           animation.Labels.Clear();
           for (int i = 0; i < labelsCount; i++)
           {
@@ -277,14 +277,23 @@ public sealed class F2UAnimationBinaryReader
     // The atlas is expected in a folder named after itself, e.g. f2u/a/b becomes f2u/a/b/b.
     filePath = filePath + "/" + Path.GetFileName(filePath);
 
+    // A child of the other sprite kind, left from an earlier sprite type, is destroyed and built
+    // again.
+    iAnimatedObject = DestroyExistentSprites(parentAnimation, iAnimatedObject);
+
     switch (parentAnimation.SpriteType)
     {
       case F2UAnimation.AnimationSpriteType.F2UBatchedSprite:
         {
           if (F2USpriteBatchingManager.Instance != null)
           {
-            // This branch dereferences the found child, so batched mode expects the sprite child
-            // to already exist.
+            // The batched sprite takes its atlas from the layer's sprite child, which is created
+            // when it does not exist yet.
+            if (iAnimatedObject == null)
+            {
+              iAnimatedObject = CreateNewSprite(name, filePath, parentAnimation);
+            }
+
             F2UBaseSprite baseSprite = iAnimatedObject as F2UBaseSprite;
 
             // Hide the existing child sprite; the batched sprite replaces it.

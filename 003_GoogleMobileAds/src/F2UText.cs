@@ -883,7 +883,7 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 			_mesh.colors = _colors;
 		}
 		
-		if(_applyShadow)
+		if(_applyShadow && _colors != null)
 		{
 			UpdateShadowColors();
 		}
@@ -1124,9 +1124,15 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 		
 		if( _font != null )
 		{
+			_font.OnDynamicFontRebuilt -= OnDynamicFontRebuilt;
 			_font.RemoveReference();
 			_font = null;
 		}
+		
+		// The mesh made in Initialize goes with it; Initialize makes a new one.
+		DestroyImmediate( _mesh );
+		_mesh = null;
+		_colors = null;
 	}
 
 	protected override void OnHierarchyColorChanged ()
