@@ -24,12 +24,6 @@ public class F2UUIAnimatedButtonNotifyEventState : F2UUIAnimatedButtonState
 
     public override void OnExecute()
     {
-        // With ThrowEventOnPress the event fires again on every update while in this state.
-        if (_button.ThrowEventOnPress)
-        {
-            _button.NotifyEvent();
-        }
-
         base.OnExecute();
     }
 

@@ -3,6 +3,7 @@ using UnityEngine;
 public class F2UUIButtonNotifyEventState : F2UUIButtonState
 {
 	private bool _isWaitingForSound;
+	private bool _isEventNotified;
 
 	public F2UUIButtonNotifyEventState(F2UUIButton button)
 		: base(button)
@@ -15,6 +16,7 @@ public class F2UUIButtonNotifyEventState : F2UUIButtonState
 
 		// Reset on every entry so a sound left over from a previous click does not hold the state.
 		_isWaitingForSound = false;
+		_isEventNotified = false;
 
 		// Activate here and Deactivate in OnExit must stay paired.
 		_button.Activate();
@@ -44,10 +46,11 @@ public class F2UUIButtonNotifyEventState : F2UUIButtonState
 	public override void OnExecute()
 	{
 		// notify Event
-		if (_button.ThrowEventOnPress)
+		if (_button.ThrowEventOnPress && !_isEventNotified)
 		{
-			// With ThrowEventOnPress the listeners hear the click on each execute and again on
-			// exit.
+			// With ThrowEventOnPress the listeners hear the click once, on the first execute,
+			// and not again on exit.
+			_isEventNotified = true;
 			_button.NotifyEvent();
 		}
 
@@ -61,7 +64,10 @@ public class F2UUIButtonNotifyEventState : F2UUIButtonState
 		_button.Deactivate();
 
 		// notify Event
-		_button.NotifyEvent();
+		if (!_isEventNotified)
+		{
+			_button.NotifyEvent();
+		}
 	}
 
 	private void OnSoundPlaybackComplete(F2USoundChannel sender)

@@ -3,6 +3,7 @@ using UnityEngine;
 public class F2UUIHyperlinkButtonNotifyEventState : F2UUIHyperlinkButtonState
 {
 	private bool _isWaitingForSound;
+	private bool _isEventNotified;
 
 	public F2UUIHyperlinkButtonNotifyEventState(F2UUIHyperlinkButton hyperlinkButton)
 		: base(hyperlinkButton)
@@ -15,8 +16,12 @@ public class F2UUIHyperlinkButtonNotifyEventState : F2UUIHyperlinkButtonState
 
 		// Cleared on each entry so an earlier unfinished sound cannot block this click.
 		_isWaitingForSound = false;
+		_isEventNotified = false;
 
 		_hyperlinkButton.Activate();
+
+		// The address opens once the click is complete.
+		_hyperlinkButton.OpenURL();
 
 		if ( _hyperlinkButton.HasSound )
 		{
@@ -42,9 +47,11 @@ public class F2UUIHyperlinkButtonNotifyEventState : F2UUIHyperlinkButtonState
 	public override void OnExecute()
 	{
 		// notify Event
-		if ( _hyperlinkButton.ThrowEventOnPress )
+		if ( _hyperlinkButton.ThrowEventOnPress && !_isEventNotified )
 		{
-			// With ThrowEventOnPress listeners are told every execute and again on exit.
+			// With ThrowEventOnPress listeners are told once, on the first execute, and not again
+			// on exit.
+			_isEventNotified = true;
 			_hyperlinkButton.NotifyEvent();
 		}
 		
@@ -56,7 +63,10 @@ public class F2UUIHyperlinkButtonNotifyEventState : F2UUIHyperlinkButtonState
 		base.OnExit();
 
 		// Unlike F2UUIButton, listeners are notified before Deactivate.
-		_hyperlinkButton.NotifyEvent();
+		if ( !_isEventNotified )
+		{
+			_hyperlinkButton.NotifyEvent();
+		}
 
 		_hyperlinkButton.Deactivate();
 	}

@@ -23,9 +23,6 @@ public class F2UUIHyperlinkButtonPressedState : F2UUIHyperlinkButtonState
 		{
 			_hyperlinkButton.Text.Color = _hyperlinkButton.PressedTextColor;
 		}
-
-		// The address opens as soon as the press begins, before the release or the notification.
-		_hyperlinkButton.OpenURL();
 	}
 	
 	public override void OnExit()
