@@ -55,8 +55,9 @@ public sealed class F2UUICheckBox : F2UUITapGesture
 	{
 		if(IsSelected && _animation != null)
 		{
-			// Any button other than Enter counts as a release, so the next Enter toggles again.
-			bool pressed = sender.ButtonType == F2UControllerInput.ButtonType.Enter;
+			// Anything but Enter going down or held counts as a release, so the next Enter toggles
+			// again.
+			bool pressed = sender.ButtonType == F2UControllerInput.ButtonType.Enter && (sender.ButtonState == F2UControllerButton.State.Down || sender.ButtonState == F2UControllerButton.State.Hold);
 
 			// check if the button has just been pressed
 			if(pressed && !_wasControllerSelectPressed)

@@ -77,7 +77,7 @@ public class F2UUITapGesture : F2UUIComponent, IF2UControllerButtonListener
                 }
 
                 // deactivate component if input is not pressed, at this point component is not pressed, but it could be held
-                if (!IsTouchPressed()) {
+                if (!IsTouchPressed() && !_isControllerButtonPressed) {
                     Deactivate();
                 }
             }
