@@ -247,7 +247,9 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
 
     public virtual void Deactivate()
     {
-        if (IsActive)
+        // Only the manager's single active slot held by this component is cleared; a touch id
+        // alone does not own it.
+        if (F2UUIManager.Instance && F2UUIManager.Instance.ActiveComponent == this)
         {
             F2UUIManager.Instance.ActiveComponent = null;
         }
