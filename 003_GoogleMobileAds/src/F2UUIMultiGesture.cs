@@ -229,10 +229,9 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
                 AdjustPosition();
                 break;
             case F2UUIMultiGesture.DragTypes.DragFromInitialMousePosition:
-                // Only the x offset is applied. The z term takes the local z, so the result's z is
-                // the sum of the start z and the local z.
+                // Only the x offset is applied; the z stays the start z.
                 Vector3 delta = new Vector3(mousePosition.x - _initialDraggingMousePosition.x, 0,
-                    transform.localPosition.z);
+                    0);
                 transform.localPosition = _initialDraggingPosition + delta;
                 AdjustPosition();
                 break;
