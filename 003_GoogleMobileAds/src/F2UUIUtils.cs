@@ -18,7 +18,7 @@ public class F2UUIUtils
 	public static Vector3 ScreenPointToWorldPoint(Vector2 screenPoint)
 	{
 		// The Vector2 widens to z = 0, which is the camera's depth plane only for an orthographic
-		// camera. Unlike WorldPointToScreenPoint, y is not negated.
+		// camera. As in WorldPointToScreenPoint, y is not negated.
 		return F2UCameraManager.Instance.Camera.ScreenToWorldPoint(screenPoint);
 	}
 
@@ -38,10 +38,9 @@ public class F2UUIUtils
 	/// <param name="camera">Camera.</param>
 	public static Vector2 WorldPointToScreenPoint(Vector2 worldPoint, Camera camera)
 	{
-		// The y coordinate is negated before projecting, and z is forced to 0. Every
-		// world-to-screen call in this class goes through here. The screen-to-world helpers do not
-		// negate y, so a round trip flips the sign of y.
-		return camera.WorldToScreenPoint(new Vector3(worldPoint.x, -worldPoint.y, 0));
+		// z is forced to 0. Every world-to-screen call in this class goes through here, and a round
+		// trip through the screen-to-world helpers gives the point back.
+		return camera.WorldToScreenPoint(new Vector3(worldPoint.x, worldPoint.y, 0));
 	}
 
 	public static Vector2 WorldSizeToScreenSize(Vector2 worldSize)
