@@ -145,8 +145,16 @@ public class F2UUIScaleGesture : F2UUIComponent, IF2UControllerButtonListener
 
     protected virtual void UpdateScale()
     {
-        // Only touch scaling runs each frame; the mouse-wheel path is never called from here.
-        UpdateScaleUsingTouches();
+        // The mouse wheel scales on the frames it turns; touch scaling runs on the others and ends
+        // a wheel scale once the wheel stops.
+        if (Input.GetAxis("Mouse ScrollWheel") != 0)
+        {
+            UpdateScaleUsingMouseWheel();
+        }
+        else
+        {
+            UpdateScaleUsingTouches();
+        }
     }
 
     private void UpdateScaleUsingMouseWheel()
@@ -167,7 +175,7 @@ public class F2UUIScaleGesture : F2UUIComponent, IF2UControllerButtonListener
             ScaleUsingScreenInput(deltaMovement);
         }
 
-        if (OnScaleUpdated != null)
+        if (_isScaling && OnScaleUpdated != null)
         {
             OnScaleUpdated(this);
         }
