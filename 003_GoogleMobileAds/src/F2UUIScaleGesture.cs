@@ -391,9 +391,11 @@ public class F2UUIScaleGesture : F2UUIComponent, IF2UControllerButtonListener
 
     protected virtual void EndScale()
     {
+        // A touch let go before a second one landed ends no scale, so nothing is completed.
+        bool wasScaling = _isScaling;
         _isScaling = false;
         Deactivate();
-        if (OnScaleCompleted != null)
+        if (wasScaling && OnScaleCompleted != null)
         {
             OnScaleCompleted(this);
         }
