@@ -229,6 +229,8 @@ public class F2UUITextInput : F2UUITapGesture, IF2UStylizedObject
             if (_openedKeyboard.done) {
                 if (OnKeyboardDoneClicked != null)
                     OnKeyboardDoneClicked(this);
+                // The finished keyboard is let go, so done is told once.
+                HideMobileKeyboard();
             }
         }
     }
