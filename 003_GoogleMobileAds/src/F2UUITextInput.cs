@@ -147,10 +147,11 @@ public class F2UUITextInput : F2UUITapGesture, IF2UStylizedObject
         OpenMobileKeyboard();
         if (_animation != null && _animation.Labels.ContainsKey(ON_SELECTED_LABEL_NAME)) {
             _onSelectedLabel = _animation.GetCurrentLabel();
+            _onSelectedSpriteColor = _sprite.Color;
             _animation.GotoAndPlay(ON_SELECTED_LABEL_NAME);
         } else {
-            // Stores the colour so that OnDeselected can restore it when no selection label is
-            // used.
+            // Stores the colour so that OnDeselected can restore it, with or without a selection
+            // label.
             _onSelectedSpriteColor = _sprite.Color;
             _sprite.Color = _selectedColor;
         }
@@ -176,6 +177,8 @@ public class F2UUITextInput : F2UUITapGesture, IF2UStylizedObject
         }        
         else {
             _animation.GotoAndPlay(_onSelectedLabel);
+            // The tint set while typing is taken off too.
+            _sprite.Color = _onSelectedSpriteColor;
         }
 
         if (OnUnSelectedCallback != null)
@@ -218,10 +221,9 @@ public class F2UUITextInput : F2UUITapGesture, IF2UStylizedObject
     {
         if (_openedKeyboard != null) {        
             var currentText = _openedKeyboard.text;
-            // Trims only one character per frame, which is enough for typing but leaves a longer
-            // paste over the limit for several frames.
+            // Cuts the text back to the limit at once, a longer paste included.
             if (currentText.Length > _maxTextLength) {
-                currentText = currentText.Substring(0, currentText.Length - 1);
+                currentText = currentText.Substring(0, _maxTextLength);
                 _openedKeyboard.text = currentText;
             }
             SetCurrentText(currentText);
