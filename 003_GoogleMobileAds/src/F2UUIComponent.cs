@@ -89,7 +89,7 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
 
     public virtual bool IsSelectable
     {
-        get { return !_isDisabled && !_isPaused && gameObject.activeInHierarchy; }
+        get { return !_isDisabled && !IsPaused && gameObject.activeInHierarchy; }
     }
 
     public virtual bool IsSelected

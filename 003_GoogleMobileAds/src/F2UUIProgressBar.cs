@@ -46,9 +46,8 @@ public class F2UUIProgressBar : F2UUIComponent, IF2UStylizedObject
 	}
 	public void SetAttributesFromStyle(F2UXMLTag styleTag)
 	{
-		// Writes the field directly, so the animation frame only follows on the next Progress
-		// assignment.
-		progress = styleTag.GetFloatAttribute("progress",progress);
+		// Goes through Progress, so the styled value is clamped and shown.
+		Progress = styleTag.GetFloatAttribute("progress",progress);
 	}
 	Transform IF2UStylizedObject.transform { get { return transform; } }
 }

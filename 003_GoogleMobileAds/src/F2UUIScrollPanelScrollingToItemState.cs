@@ -18,8 +18,9 @@ public class F2UUIScrollPanelScrollingToItemState : F2UUIScrollPanelState
         // gives 0. If SelectedItem is missing from the list, IndexOf returns -1 and the result is
         // negative.
         destinationPercentage = _scrollPanel.ScrollItems.Count > 1 ? currentScrollingIndex / (_scrollPanel.ScrollItems.Count - 1) : 0;
-        // Compared against the previous selection only; an equal index counts as upward movement.
-        isDownMovement = currentScrollingIndex > _scrollPanel.LastSelectedItemIndex ? true : false;
+        // Compared against the current scroll position, so a panel scrolled by hand still moves
+        // towards the item.
+        isDownMovement = destinationPercentage > currentPercentage ? true : false;
         _scrollPanel.LastSelectedItemIndex = (int)currentScrollingIndex;
     }
 

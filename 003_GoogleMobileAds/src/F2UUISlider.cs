@@ -200,12 +200,9 @@ public class F2UUISlider : F2UUIComponent, IF2UControllerButtonListener, IF2USty
                         }
                         break;
                 }
-                // Setting ScrollPercentage already raises OnSliderScroll, so the explicit call
-                // below raises it a second time on each change.
+                // Setting ScrollPercentage raises OnSliderScroll once on each change.
                 if (ScrollPercentage != newScrollingPercentage) {
                     ScrollPercentage = newScrollingPercentage;
-                    if (OnSliderScroll != null)
-                        OnSliderScroll(this);
                 }
             }
         }
