@@ -233,6 +233,8 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
                 Vector3 delta = new Vector3(mousePosition.x - _initialDraggingMousePosition.x, 0,
                     0);
                 transform.localPosition = _initialDraggingPosition + delta;
+                // A move off the press x makes it a drag, as in DragFromCenter.
+                _dragged = _dragged || mousePosition.x != _initialDraggingMousePosition.x;
                 AdjustPosition();
                 break;
         }
