@@ -55,6 +55,8 @@ public class F2UUITapGesture : F2UUIComponent, IF2UControllerButtonListener
 
         if (this.IsActivatable && _hitArea != null)
         {
+            bool isPressStarted = false;
+
             // activate if input is pressed over hit area
             if (!IsActive)
             {
@@ -63,6 +65,7 @@ public class F2UUITapGesture : F2UUIComponent, IF2UControllerButtonListener
                 if (IsHitAreaPressed(true) || _isControllerButtonPressed)
                 {
                     Activate();
+                    isPressStarted = IsActive;
                 }
             }
 
@@ -72,7 +75,11 @@ public class F2UUITapGesture : F2UUIComponent, IF2UControllerButtonListener
                 // check if input is pressed over hitzone and dispatch event
                 if (_isControllerButtonReleased || IsTouchReleasedOverHitArea())
                 {
-                    NotifyEvent();
+                    // A tap thrown on press was told when the press started.
+                    if (!_throwEventOnPress)
+                    {
+                        NotifyEvent();
+                    }
                     Deactivate();
                 }
 
@@ -82,8 +89,8 @@ public class F2UUITapGesture : F2UUIComponent, IF2UControllerButtonListener
                 }
             }
 
-            // dispatch event when input is pressed
-            if (_throwEventOnPress && IsActive)
+            // dispatch event when input is pressed, once as the press starts
+            if (_throwEventOnPress && isPressStarted && IsActive)
             {   
                 NotifyEvent();
             }
