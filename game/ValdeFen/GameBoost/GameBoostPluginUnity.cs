@@ -75,7 +75,7 @@ namespace ValdeFen.GameBoost
 			}
 			
 			// Provide Unity-based logging for GameBoostPluginCSharp as a demo
-			logger = new LoggerUnity((GameBoostMonoBehaviour)component);
+			logger = new LoggerUnity(component);
 		}
 		
 		public static GameBoostPlugin Instance
@@ -161,16 +161,16 @@ namespace ValdeFen.GameBoost
 				NativeMethodsHelper.Instance.GameBoost_SetPlatformTimeZoneMs(timeZoneMs);
 			}
 			
-			int ResultCode = NativeMethodsHelper.Instance.GameBoost_Unity_BeginSession(directory, directory.Length, wtAppID, wtAppID.Length, SKU, SKU.Length, InitFlags, overrideLanguage, overrideLanguage.Length, overrideCountry, overrideCountry.Length, overrideTimeZoneMs);
-			// Result code 15 is reported here as a failure to write to directory. The code is
+			int resultCode = NativeMethodsHelper.Instance.GameBoost_Unity_BeginSession(directory, directory.Length, wtAppID, wtAppID.Length, SKU, SKU.Length, InitFlags, overrideLanguage, overrideLanguage.Length, overrideCountry, overrideCountry.Length, overrideTimeZoneMs);
+			// FileAccessError is reported here as a failure to write to directory. The code is
 			// still passed to HandleResultCode below.
-			if (ResultCode == 15)
+			if (resultCode == (int)ResultCode.FileAccessError)
 			{
 				logger.LogError("Could not write to path " + directory);
 				logger.LogError("Please check the directory you are providing to GameBoostPlugin.Instance.BeginSession.");
 				logger.LogError("It is recommended to use Application.persistentDataPath.");
 
-				if(Application.platform.ToString().Equals("Android"))
+				if(Application.platform == RuntimePlatform.Android)
 				{
 					logger.LogError("But please note, this location may not be writable if you have");
 					logger.LogError("\"Development Build\" checked under Unity's Build Settings for");
@@ -183,7 +183,7 @@ namespace ValdeFen.GameBoost
 			}
 			// Call C# callback to push all these events at ones.
 			CallbackHandler.Update();
-			HandleResultCode(ResultCode);
+			HandleResultCode(resultCode);
 		}
 	}
 
@@ -448,7 +448,7 @@ namespace ValdeFen.GameBoost
 		private void internalClick(int imageIndex, int x, int y)
 		{
 			GameBoostPluginCSharp.InGameMessagingClickResult result = GameBoostPlugin.Instance.InGameMessaging_NotifyImageClicked(imageIndex, x, y);
-			if (result.resultCode == 0 && ActionSelectedDelegate != null)
+			if (result.resultCode == (int)GameBoostPluginCSharp.ResultCode.Success && ActionSelectedDelegate != null)
 			{
 				ActionSelectedDelegate(result.action, result.data);
 			}
