@@ -23,7 +23,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Loads assets from rootPath (Unity's Assets/Resources; by default the first
-	/// 003_GoogleMobileAds/Resources found above the program or the working directory). A path
+	/// game/Resources found above the program or the working directory). A path
 	/// names a file without its extension, as in Unity. .bytes/.txt/.xml/.json/.csv/.html files
 	/// give a TextAsset; images a blank Texture2D of the file's PNG size; .mat a Material (its
 	/// mainTexture: an image of the same name beside it, else a blank texture); sound files an
@@ -58,7 +58,7 @@ namespace UnityEngine
 			foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
 				{
-					string candidate = Path.Combine(d.FullName, "003_GoogleMobileAds", "Resources");
+					string candidate = Path.Combine(d.FullName, "game", "Resources");
 					if (Directory.Exists(candidate)) return candidate;
 				}
 			return Path.Combine(Directory.GetCurrentDirectory(), "Resources");
