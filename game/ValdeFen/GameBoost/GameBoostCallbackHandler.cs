@@ -80,10 +80,10 @@ namespace ValdeFen.GameBoost
         public void OnNativeLog(string jsonStr)
         {
             Dictionary<string, object> dict = Json.Deserialize(jsonStr) as Dictionary<string, object>;
-            string text = (string)dict[("text")];
+            string text = (string)dict["text"];
             // The JSON parser yields integers as long, so it is unboxed to long before narrowing.
             // A direct (int) cast of the boxed value would throw.
-            int priority = (int)((long)dict[("priority")]);
+            int priority = (int)((long)dict["priority"]);
             switch (priority)
             {
             case 1:

@@ -235,7 +235,7 @@ namespace ValdeFen.GameBoost
             NativeMethodsHelper.Instance.GameBoost_Unity_Init(platformID);
 
             // Set some platform specific data that the installer allows us to support.
-            string platformAdvertisingId = System.Environment.OSVersion.Version.ToString();
+            string platformOSVersion = System.Environment.OSVersion.Version.ToString();
             long   platformHWAddress     = 0;
             string platformSoftwareSKU   = string.Empty;
 
@@ -243,12 +243,12 @@ namespace ValdeFen.GameBoost
             int screenWidth  = 1024;
             int screenHeight = 768;
 
-            Assembly callingAssembly = Assembly.GetExecutingAssembly();
-            FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(callingAssembly.Location);
-            string quazalBranch = versionInfo.FileVersion;
-            NativeMethodsHelper.Instance.GameBoost_Unity_SetPlatformData(platformAdvertisingId, platformAdvertisingId.Length,
+            Assembly executingAssembly = Assembly.GetExecutingAssembly();
+            FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(executingAssembly.Location);
+            string platformFileVersion = versionInfo.FileVersion;
+            NativeMethodsHelper.Instance.GameBoost_Unity_SetPlatformData(platformOSVersion, platformOSVersion.Length,
                                                 platformSoftwareSKU, platformSoftwareSKU.Length, platformHWAddress,
-                                                screenWidth, screenHeight, quazalBranch, quazalBranch.Length);
+                                                screenWidth, screenHeight, platformFileVersion, platformFileVersion.Length);
 
             // These platform language and country have to do with the user's local language (i.e., language of the OS)
             // and country. Setting these overrides the platform's values, which are also obtained from the OS.
