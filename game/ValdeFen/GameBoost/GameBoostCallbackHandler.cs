@@ -20,18 +20,18 @@ namespace ValdeFen.GameBoost
         /// breaks dispatch for that message, which then shows up only as a "Cannot find callback
         /// method" log line.
         /// </summary>
-        private Type myType = typeof(GameBoostCallbackHandler);
+        private Type handlerType = typeof(GameBoostCallbackHandler);
 
         /// <summary>
         /// Argument array reused for every Invoke, so no array is allocated per message. This makes
         /// Update non-reentrant: a handler that called Update again would overwrite slot 0.
         /// </summary>
-        private Object[] myObjects = new Object[1];
+        private Object[] handlerArguments = new Object[1];
 
         /// <summary>
         /// Lookup signature for GetMethod: only overloads taking a single string match.
         /// </summary>
-        private static Type[] types = new Type[] { typeof(string) };
+        private static Type[] handlerParameterTypes = new Type[] { typeof(string) };
 
         public void Update()
         {
@@ -59,17 +59,17 @@ namespace ValdeFen.GameBoost
                 }
                 string name = message.Substring(0, separator);
                 string value = message.Substring(separator + 1);
-                MethodInfo info = myType.GetMethod(name, types);
+                MethodInfo info = handlerType.GetMethod(name, handlerParameterTypes);
                 if (info == null)
                 {
                     GameBoostPluginCSharp.logger.LogError("Cannot find callback method: " + name);
                     continue;
                 }
-                myObjects[0] = value;
+                handlerArguments[0] = value;
                 // Handlers run synchronously on the caller's thread in queue order. An exception
                 // thrown inside one arrives wrapped in TargetInvocationException, and it ends this
                 // drain loop with the rest of the queue left for the next call.
-                info.Invoke(this, myObjects);
+                info.Invoke(this, handlerArguments);
             }
         }
 
