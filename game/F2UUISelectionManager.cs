@@ -25,7 +25,7 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 	/// Taken with _isSelectionCursorEnabled from the build settings' selection cursor prefab when the
 	/// manager is created; without that setting the cursor Show, Hide and follow code does not run.
 	/// </summary>
-	private PELNORIXSelectionCursor _selectionCursor;
+	private F2USelectionCursor _selectionCursor;
 
 	// var
     private bool _isControllerInputEnabled;
@@ -48,7 +48,7 @@ public class F2UUISelectionManager : MonoBehaviour, IF2UControllerButtonListener
 					_instance._isSelectionCursorEnabled = F2UBuildSettings.Instance.HasSelectionCursor;
 					if (_instance._isSelectionCursorEnabled)
 					{
-						_instance._selectionCursor = F2UBaseManager.AttachPrefabToManagerInstance<PELNORIXSelectionCursor>(_instance.gameObject, F2UBuildSettings.Instance.SelectionCursorPrefabPath);
+						_instance._selectionCursor = F2UBaseManager.AttachPrefabToManagerInstance<F2USelectionCursor>(_instance.gameObject, F2UBuildSettings.Instance.SelectionCursorPrefabPath);
 						// Loaded active, it is hidden until something is selected.
 						_instance.UpdateSelectionCursorVisibility();
 					}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PELNORIXAnchoredSelectionCursor : PELNORIXSelectionCursor
+public class F2UAnchoredSelectionCursor : F2USelectionCursor
 {
     public F2UUIAnchor.UIAnchor _cursorAnchorPosition;
     public Vector2 _anchorOffset = Vector2.zero;

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Base cursor; visibility follows the GameObject's own active flag.
 /// </summary>
-public class PELNORIXSelectionCursor : MonoBehaviour
+public class F2USelectionCursor : MonoBehaviour
 {
     // public properties
 
