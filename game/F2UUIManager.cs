@@ -61,7 +61,7 @@ public class F2UUIManager : MonoBehaviour
     {
         get
         {
-            return _activeComponent != null ? true : false;
+            return _activeComponent != null;
         }
     }
 

@@ -22,7 +22,7 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
     /// </summary>
     private bool _isDraggingUsingController = false;
     private float _xDraggingPercentage;
-    private float _ydraggingPercentage;
+    private float _yDraggingPercentage;
 
     [SerializeField]
     protected bool _checkForTouchOverHitArea = true;
@@ -72,7 +72,7 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
     /// <summary>
     /// Defines which axis is affected by the drag operation.
     /// </summary>
-    public F2UUIMultiGesture.DragConstraints DragConstrain
+    public F2UUIMultiGesture.DragConstraints DragConstraint
     {
         get { return _dragConstraint; }
         set { _dragConstraint = value; }
@@ -94,7 +94,7 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
     /// </summary>
     public float YDraggingPercentage
     {
-        get { return _ydraggingPercentage; }
+        get { return _yDraggingPercentage; }
     }
 
     /// <summary>
@@ -256,16 +256,16 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
         if (_boundingBoxArea != null)
         {
             Bounds bounds = _boundingBoxArea.GetWorldBounds();
-            Bounds sliderBounds = _hitArea.GetWorldBounds();
+            Bounds hitAreaBounds = _hitArea.GetWorldBounds();
 
-            float extentX = sliderBounds.extents.x;
-            float extentY = sliderBounds.extents.y;
+            float extentX = hitAreaBounds.extents.x;
+            float extentY = hitAreaBounds.extents.y;
 
-            float minX = sliderBounds.min.x;
-            float minY = sliderBounds.min.y;
+            float minX = hitAreaBounds.min.x;
+            float minY = hitAreaBounds.min.y;
 
-            float maxX = sliderBounds.max.x;
-            float maxY = sliderBounds.max.y;
+            float maxX = hitAreaBounds.max.x;
+            float maxY = hitAreaBounds.max.y;
 
             float maxXBoundingBox = bounds.max.x;
             float maxYBoundingBox = bounds.max.y;
@@ -280,7 +280,7 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
             float maxPositionY = bounds.max.y - extentY;
 
             float newPositionX = transform.position.x;
-            float newPostionY = transform.position.y;
+            float newPositionY = transform.position.y;
 
             if (maxX > maxXBoundingBox)
             {
@@ -296,12 +296,12 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
 
             if (maxY > maxYBoundingBox)
             {
-                newPostionY = maxYBoundingBox - extentY;
+                newPositionY = maxYBoundingBox - extentY;
             }
 
             if (minY < minYBoundingBox)
             {
-                newPostionY = minYBoundingBox + extentY;
+                newPositionY = minYBoundingBox + extentY;
             }
 
             // Fraction of travel along the free range. Example: box x from 0 to 10 and half-width
@@ -311,14 +311,14 @@ public class F2UUIMultiGesture : F2UUIComponent, IF2UControllerButtonListener
             xDraggingPercentage = Mathf.Min(xDraggingPercentage, 1);
             xDraggingPercentage = Mathf.Max(0, xDraggingPercentage);
 
-            float yDraggingPercentage = (newPostionY - minPositionY)/(maxPositionY - minPositionY);
+            float yDraggingPercentage = (newPositionY - minPositionY)/(maxPositionY - minPositionY);
             yDraggingPercentage = Mathf.Min(yDraggingPercentage, 1);
             yDraggingPercentage = Mathf.Max(0, yDraggingPercentage);
 
-            this._ydraggingPercentage = yDraggingPercentage;
+            this._yDraggingPercentage = yDraggingPercentage;
             this._xDraggingPercentage = xDraggingPercentage;
 
-            transform.position = new Vector3(newPositionX, newPostionY, transform.position.z);
+            transform.position = new Vector3(newPositionX, newPositionY, transform.position.z);
         }
     }
 

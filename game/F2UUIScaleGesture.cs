@@ -306,8 +306,8 @@ public class F2UUIScaleGesture : F2UUIComponent, IF2UControllerButtonListener
     {
         // Adds 0.1 in the wheel's direction to the starting scale, not the current one. Example:
         // delta 0.1 gives +0.2.
-        float same = deltaMovement > 0 ? .1f : -.1f;
-        float scaleValue = deltaMovement + same;
+        float wheelStep = deltaMovement > 0 ? .1f : -.1f;
+        float scaleValue = deltaMovement + wheelStep;
 
         Vector3 scale = new Vector3(_initialScale.x + scaleValue, _initialScale.y + scaleValue, _initialScale.z);
         scale.x = Mathf.Clamp(scale.x, _minScale, _maxScale);

@@ -7,10 +7,10 @@ using System.Collections.Generic;
 /// </summary>
 public class F2UUIScrollPanelDraggingState : F2UUIScrollPanelState
 {
-    private const float LAST_FRAMES_FOR_DEACELERATION = 3f;
-  	private const float REQUIRED_DEACCELERATION_OFFSET = 0.07f;
+    private const float LAST_FRAMES_FOR_DECELERATION = 3f;
+  	private const float REQUIRED_DECELERATION_OFFSET = 0.07f;
 
-	private List<Vector3> _framesForDeaceleration = new List<Vector3>();
+	private List<Vector3> _framesForDeceleration = new List<Vector3>();
 
 
     public F2UUIScrollPanelDraggingState(F2UUIScrollPanel scrollPanel) : base(scrollPanel){}
@@ -19,7 +19,7 @@ public class F2UUIScrollPanelDraggingState : F2UUIScrollPanelState
 		base.OnEnter();
 		_scrollPanel.LastTouchPosition = _scrollPanel.GetTouchWorldPosition();
         _scrollPanel.Activate(true);
-        _framesForDeaceleration.Clear();
+        _framesForDeceleration.Clear();
     }
 	
 	public override void OnExecute(){
@@ -42,10 +42,10 @@ public class F2UUIScrollPanelDraggingState : F2UUIScrollPanelState
 
             // Keeps at most four samples: the check runs before the add, so the list only trims
             // once it already holds more than three.
-            if(_framesForDeaceleration.Count > LAST_FRAMES_FOR_DEACELERATION){
-                _framesForDeaceleration.RemoveAt(0);
+            if(_framesForDeceleration.Count > LAST_FRAMES_FOR_DECELERATION){
+                _framesForDeceleration.RemoveAt(0);
             }
-            _framesForDeaceleration.Add(newPosition);
+            _framesForDeceleration.Add(newPosition);
         }
         _scrollPanel.LastTouchPosition = newPosition;
     }
@@ -55,8 +55,8 @@ public class F2UUIScrollPanelDraggingState : F2UUIScrollPanelState
         Vector2 newPosition = _scrollPanel.GetTouchWorldPosition();
         if(!_scrollPanel.IsTouchPressed()){
             _scrollPanel.CurrentDecelerationOffset = 0;
-            for(int i=0;i < _framesForDeaceleration.Count;i++){
-                Vector3 previous = _framesForDeaceleration[i];
+            for(int i=0;i < _framesForDeceleration.Count;i++){
+                Vector3 previous = _framesForDeceleration[i];
                 // Uses the same sign rule as UpdateDragging, so a release carries on in the
                 // direction of the drag.
                 float offset = _scrollPanel._orientation == F2UUIScrollPanel.Orientation.Vertical ? newPosition.y - previous.y : previous.x - newPosition.x;
@@ -68,10 +68,10 @@ public class F2UUIScrollPanelDraggingState : F2UUIScrollPanelState
             }
             // Releases with smaller travel (under 0.07 units) return false and do not start a
             // deceleration.
-            if(Mathf.Abs(_scrollPanel.CurrentDecelerationOffset) > REQUIRED_DEACCELERATION_OFFSET){
+            if(Mathf.Abs(_scrollPanel.CurrentDecelerationOffset) > REQUIRED_DECELERATION_OFFSET){
                 // Scales the largest travel down by three to a per-frame speed, e.g. 0.3 world
                 // units becomes 0.1.
-                _scrollPanel.CurrentDecelerationOffset *= 1 / LAST_FRAMES_FOR_DEACELERATION;
+                _scrollPanel.CurrentDecelerationOffset *= 1 / LAST_FRAMES_FOR_DECELERATION;
                 return true;
             }
         }

@@ -20,7 +20,7 @@ public class F2UUIScrollPanelScrollingToItemState : F2UUIScrollPanelState
         destinationPercentage = _scrollPanel.ScrollItems.Count > 1 ? currentScrollingIndex / (_scrollPanel.ScrollItems.Count - 1) : 0;
         // Compared against the current scroll position, so a panel scrolled by hand still moves
         // towards the item.
-        isDownMovement = destinationPercentage > currentPercentage ? true : false;
+        isDownMovement = destinationPercentage > currentPercentage;
         _scrollPanel.LastSelectedItemIndex = (int)currentScrollingIndex;
     }
 

@@ -28,12 +28,6 @@ public class F2UUITabPanel : F2UUICheckBoxGroup
 
     public override void OnSelected()
     {
-        // With or without an animation, selecting the panel runs the base selection behaviour.
-        if (_animation != null)
-        {
-            base.OnSelected();
-        }
-        else
-            base.OnSelected();
+        base.OnSelected();
     }
 }

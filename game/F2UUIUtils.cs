@@ -426,7 +426,7 @@ public class F2UUIUtils
 	}
 
 	[Obsolete("Method is obsolete, use 'T Find<T>(string path, Transform parent)' instead.")]
-	public static F2UUITabPanel FindTapPanel(string path, Transform parent)
+	public static F2UUITabPanel FindTabPanel(string path, Transform parent)
 	{
 		Transform transform = FindTransform(path, parent);
 		return transform.GetComponent<F2UUITabPanel>();
@@ -625,18 +625,18 @@ public class F2UUIUtils
 	/// Blends two colors which do not follow the classic "max alpha 1" rule, but "max alpha 0.5".
 	/// </summary>
 	/// <returns>The f2 u colors.</returns>
-	/// <param name="originaColor">Origina color.</param>
+	/// <param name="originalColor">Original color.</param>
 	/// <param name="blendedColor">Blended color.</param>
-	public static Color BlendF2UColors(Color originaColor, Color blendedColor)
+	public static Color BlendF2UColors(Color originalColor, Color blendedColor)
 	{
 		// Each blended channel is doubled, so 0.5 leaves the original channel unchanged, 0 clears
-		// it and 1 doubles it. Results above 1 are not clamped. For example, originaColor.r 0.8
+		// it and 1 doubles it. Results above 1 are not clamped. For example, originalColor.r 0.8
 		// with blendedColor.r 0.75 gives 1.5 * 0.8 = 1.2.
 		float blendedAlpha = blendedColor.a / 0.5F;
 		float blendedRed = blendedColor.r / 0.5F;
 		float blendedGreen = blendedColor.g / 0.5F;
 		float blendedBlue = blendedColor.b / 0.5F;
-		return new Color(blendedRed * originaColor.r, blendedGreen * originaColor.g, blendedBlue * originaColor.b, blendedAlpha * originaColor.a);
+		return new Color(blendedRed * originalColor.r, blendedGreen * originalColor.g, blendedBlue * originalColor.b, blendedAlpha * originalColor.a);
 	}
 
 	public enum HierarchyAttribute

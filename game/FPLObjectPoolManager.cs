@@ -133,18 +133,18 @@ public class FPLObjectPoolManager : MonoBehaviour {
 	/// <summary>
 	/// Adds the object to pool.
 	/// </summary>
-	/// <param name="objectInstace">Object instace.</param>
-	public void AddObjectToPool(MonoBehaviour objectInstace) 
+	/// <param name="objectInstance">Object instance.</param>
+	public void AddObjectToPool(MonoBehaviour objectInstance) 
 	{
 		// Set parent to pool manager game object
-		objectInstace.transform.parent = transform;
+		objectInstance.transform.parent = transform;
 		
 		// Deactivate game object
-		objectInstace.gameObject.SetActive(false);
+		objectInstance.gameObject.SetActive(false);
 		
 		// Keyed by the runtime type, so a subclass instance goes into its own pool, not the pool
 		// of T used when filling.
-		Type objectType = objectInstace.GetType();
+		Type objectType = objectInstance.GetType();
 		
 		// Check if pool already exists
 		List<MonoBehaviour> objectList = null;
@@ -161,7 +161,7 @@ public class FPLObjectPoolManager : MonoBehaviour {
 		}
 
 		// Add instance to pool
-		objectList.Add(objectInstace);
+		objectList.Add(objectInstance);
 	}
 
     /// <summary>

@@ -36,14 +36,14 @@ public sealed class FPLRandom
     {
         // A fresh System.Random per call is seeded from the clock, so calls made close together
         // can yield the same order.
-        System.Random _random = new System.Random();
+        System.Random random = new System.Random();
 
         // As in Fisher-Yates shuffle algorithm
         int n = list.Count;
         while (n > 1)
         {
             n--;
-            int k = _random.Next(n + 1);
+            int k = random.Next(n + 1);
             T value = list[k];
             list[k] = list[n];
             list[n] = value;

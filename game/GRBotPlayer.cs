@@ -127,7 +127,7 @@ public class GRBotPlayer : GRBasePlayer
         // Sorting puts deadwood in a stable order before the passes walk it by index.
         seat.Data.allDeadWood.Sort();
 
-        GRSeat oponentSeat = seat.Data.nextSeat.player.seat;
+        GRSeat opponentSeat = seat.Data.nextSeat.player.seat;
 
         // Several passes, since each layoff changes the deadwood
         for (int pass = 0; pass < 4; pass++)
@@ -137,9 +137,9 @@ public class GRBotPlayer : GRBasePlayer
             for (int i = 0; i < seat.Data.allDeadWood.Cards.Count; i++)
             {
                 var card = seat.Data.allDeadWood.Cards[i];
-                for (int j = 0; j < oponentSeat.Data.melds.Count; j++)
+                for (int j = 0; j < opponentSeat.Data.melds.Count; j++)
                 {
-                    var meldData = oponentSeat.Data.melds[j];
+                    var meldData = opponentSeat.Data.melds[j];
 
                     // Only completed opponent melds accept layoffs.
                     if (meldData.IsCompleted && meldData.IsValidToAdd(card))
@@ -151,7 +151,7 @@ public class GRBotPlayer : GRBasePlayer
                         // passes.
                         bool isLastCard = lastPass && i + 1 == seat.Data.allDeadWood.Cards.Count;
 
-                        // add the card to the oponent meld
+                        // add the card to the opponent meld
                         seat.Data.cardsPile.RemoveCard(card);
 
                         // Deadwood is recomputed right after the card leaves the pile, so the hand
@@ -162,11 +162,11 @@ public class GRBotPlayer : GRBasePlayer
 
                         seat.ShowMeldsAndDeadwoodCards(false, false);
 
-                        oponentSeat.Data.cardsPile.AddCard(card, isFromDeck: true);
+                        opponentSeat.Data.cardsPile.AddCard(card, isFromDeck: true);
 
                         if (isLastCard)
                         {
-                            oponentSeat.AddLayoffCardToMeld(layOffCard, meldData, (_card) =>
+                            opponentSeat.AddLayoffCardToMeld(layOffCard, meldData, (_card) =>
                             {
                                 if (_onLayoffComplete != null)
                                 {
@@ -177,7 +177,7 @@ public class GRBotPlayer : GRBasePlayer
                         }
                         else
                         {
-                            oponentSeat.AddLayoffCardToMeld(layOffCard, meldData);
+                            opponentSeat.AddLayoffCardToMeld(layOffCard, meldData);
                         }
 
                         // The 0.3 s pause spaces out the layoff animations. The break allows at
@@ -308,9 +308,7 @@ public class GRBotPlayer : GRBasePlayer
         // When going gin, the last card of the sorted deadwood is discarded.
         GRCardData cardToDiscard = seat.Data.allDeadWood.GetLastCard();
 
-        GRCard card = GetCardByData(cardToDiscard);
-
-        return card;
+        return GetCardByData(cardToDiscard);
     }
 
     private GRCard SelectDiscardCardToKnock()
@@ -318,9 +316,7 @@ public class GRBotPlayer : GRBasePlayer
         // A knock discards the highest deadwood card, which lowers the remaining deadwood count.
         GRCardData cardToDiscard = seat.Data.allDeadWood.GetHighestCard();
 
-        GRCard card = GetCardByData(cardToDiscard);
-
-        return card;
+        return GetCardByData(cardToDiscard);
     }
 
     // Find the highest point card on partial melds

@@ -175,10 +175,10 @@ public class GRCard : MonoBehaviour {
         _dragGesture.dragEnabled = activate;
 
         if (activate) {
-            _dragGesture.DragConstrain = F2UUIMultiGesture.DragConstraints.Horizontal;
+            _dragGesture.DragConstraint = F2UUIMultiGesture.DragConstraints.Horizontal;
         }
         else {
-            _dragGesture.DragConstrain = F2UUIMultiGesture.DragConstraints.Both;
+            _dragGesture.DragConstraint = F2UUIMultiGesture.DragConstraints.Both;
         }
     }
 
@@ -259,7 +259,7 @@ public class GRCard : MonoBehaviour {
         float distance = Vector3.Distance(transform.localPosition, newPosition);
         // Total distance, angle and scale change are captured once, so each step covers a fixed
         // share of them: with movePercentage 10, a move takes about 10 steps.
-        float d = Quaternion.Angle(transform.rotation, newQuaternion);
+        float angle = Quaternion.Angle(transform.rotation, newQuaternion);
         float dScale = Vector3.Distance(transform.localScale, newScale);
 
         // Wait until the game is not paused!
@@ -273,7 +273,7 @@ public class GRCard : MonoBehaviour {
             yield return new WaitForEndOfFrame();
             transform.localPosition = Vector3.MoveTowards(transform.localPosition, newPosition, distance / movePercentage);
             if (transform.rotation != newQuaternion) {
-                transform.rotation = Quaternion.RotateTowards(transform.rotation, newQuaternion, d / movePercentage);
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, newQuaternion, angle / movePercentage);
             }
             if (transform.localScale != newScale) {
                 transform.localScale = Vector3.MoveTowards(transform.localScale, newScale, dScale / movePercentage);

@@ -109,7 +109,7 @@ public class GRDeadwood : MonoBehaviour {
                 card.transform.localPosition = new Vector3(cardOffset, 0, -1);
                 // Cards are spaced 0.075 apart along x, so 4 cards sit at 0, 0.075, 0.15 and
                 // 0.225.
-                cardOffset += 0.075f;
+                cardOffset += GRConstants.DEADWOOD_SYMBOLS_X_DISTANCE;
                 cardIndex++;
             }
 
