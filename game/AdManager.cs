@@ -323,8 +323,7 @@ public class AdManager : MonoBehaviour
             AddExtra("isrc", isrc).
             AddExtra("wti", wti);
 
-        AdRequest request = builder.Build();
-        return request;
+        return builder.Build();
     }
 
     public void ShowInterstitial()

@@ -60,8 +60,7 @@ public sealed class F2UAnimatedObjectTimeline
 
       if (!isCurrentKeyFrameNull)
       {
-        F2UTransformData transformData = _currentKeyFrame.transformData;
-        _animatedObject.Transformations = transformData;
+        _animatedObject.Transformations = _currentKeyFrame.transformData;
 
         // The next keyframe is the one starting right after this span, e.g. frame 10 with length 5
         // looks up frame 15; it is null at the end of the layer, which turns tweening off.

@@ -387,9 +387,7 @@ public class F2UAnimation : F2UAnimatedObject
   public T GetChildByName<T>(string name, bool notifyErrorIfNotFound = false) where T : class
   {
     IF2UAnimatedObject child = GetChildByName(name, notifyErrorIfNotFound);
-    T childT = child as T;
-
-    return childT;
+    return child as T;
   }
 
   public string GetCurrentLabel()

@@ -55,7 +55,7 @@ public sealed class F2UAnimationBinaryReader
     byte header_byte1 = binaryReader.ReadByte();
     // Every header byte must match; on any mismatch the reader logs an error and leaves the
     // animation's existing data untouched.
-    if (header_byte1 == 137)
+    if (header_byte1 == F2UBinaryUtils.MAGIC_BINARY_BYTE)
     {
       byte header_byte2 = binaryReader.ReadByte();
       byte header_byte3 = binaryReader.ReadByte();
@@ -171,8 +171,8 @@ public sealed class F2UAnimationBinaryReader
 
   private static void ReadLayer(F2UAnimation animation, BinaryReader binaryReader)
   {
-    int convertedLayerType = binaryReader.ReadInt32();
-    LayerTypes layerType = (LayerTypes)convertedLayerType;
+    int layerTypeValue = binaryReader.ReadInt32();
+    LayerTypes layerType = (LayerTypes)layerTypeValue;
     int keyframesCount = binaryReader.ReadInt32();
 
     F2UAnimatedObjectTimeline animatedObjectTimeline = new F2UAnimatedObjectTimeline();
@@ -519,15 +519,15 @@ public sealed class F2UAnimationBinaryReader
   private static void ReadKeyFrame(F2UAnimatedObjectTimeline spriteTimeline, BinaryReader binaryReader, LayerTypes layerType)
   {
     int frame = binaryReader.ReadInt32();
-    int length = binaryReader.ReadInt32();
+    int textureIndex = binaryReader.ReadInt32();
     int loopType = binaryReader.ReadInt32();
     int tween = binaryReader.ReadInt32();
-    int visible = binaryReader.ReadInt32();
-    float scaleX = binaryReader.ReadSingle();
-    float scaleY = binaryReader.ReadSingle();
-    float skewX = binaryReader.ReadSingle();
-    float skewY = binaryReader.ReadSingle();
-    int textureIndex = binaryReader.ReadInt32();
+    int ease = binaryReader.ReadInt32();
+    float bezierP1X = binaryReader.ReadSingle();
+    float bezierP1Y = binaryReader.ReadSingle();
+    float bezierP2X = binaryReader.ReadSingle();
+    float bezierP2Y = binaryReader.ReadSingle();
+    int length = binaryReader.ReadInt32();
 
     float alpha = binaryReader.ReadSingle();
     float colorRed = binaryReader.ReadSingle();
@@ -537,25 +537,25 @@ public sealed class F2UAnimationBinaryReader
     // green, blue, alpha.
     Color color = new Color(colorRed, colorGreen, colorBlue, alpha);
 
+    float positionX = binaryReader.ReadSingle();
+    float positionY = binaryReader.ReadSingle();
+    float scaleX = binaryReader.ReadSingle();
+    float scaleY = binaryReader.ReadSingle();
+    float rotation = binaryReader.ReadSingle();
     float pivotX = binaryReader.ReadSingle();
     float pivotY = binaryReader.ReadSingle();
-    float textureWidth = binaryReader.ReadSingle();
-    float textureHeight = binaryReader.ReadSingle();
-    float rotation = binaryReader.ReadSingle();
-    float regX = binaryReader.ReadSingle();
-    float regY = binaryReader.ReadSingle();
 
     // Y is negated because the file's y axis points the opposite way; rotation below is negated
     // for the same reason.
-    Vector2 pivot = F2UTextureAtlasBinaryReader.PixelsPositionToWorldPosition(new Vector2(pivotX, -pivotY));
+    Vector2 position = F2UTextureAtlasBinaryReader.PixelsPositionToWorldPosition(new Vector2(positionX, -positionY));
 
-    // Visible and tween are stored as ints, and only exactly 1 counts as true.
-    F2UTransformData transformData = new F2UTransformData(pivot, new Vector2(textureWidth, textureHeight), -rotation, color, visible == 1, new Vector2(scaleX, scaleY), new Vector2(skewX, skewY), new Vector2(regX, regY));
+    // Ease and tween are stored as ints, and only exactly 1 counts as true.
+    F2UTransformData transformData = new F2UTransformData(position, new Vector2(scaleX, scaleY), -rotation, color, ease == 1, new Vector2(bezierP1X, bezierP1Y), new Vector2(bezierP2X, bezierP2Y), new Vector2(pivotX, pivotY));
 
     // Loop types are cast without checking; values outside the enum fall through LoopKeyframe's
     // switch and leave the sprite index alone.
     F2UKeyFrame.LoopTypes convertedLoopType = (F2UKeyFrame.LoopTypes)loopType;
-    F2UKeyFrame newKeyFrame = new F2UKeyFrame(frame, length, convertedLoopType, textureIndex, tween == 1, transformData);
+    F2UKeyFrame newKeyFrame = new F2UKeyFrame(frame, textureIndex, convertedLoopType, length, tween == 1, transformData);
     spriteTimeline.AddKeyFrame(newKeyFrame);
   }
 }

@@ -304,7 +304,7 @@ public abstract class F2UBaseSprite : F2UAnimatedObject, IF2UAnimatedObject, IOb
         }
         else
         {
-            F2ULogManager.F2ULog("Sprite at path '" + F2UUIUtils.GetHierarchyPath((IF2USprite)this) + "' doesn't have an assigned texture atlas binary or a texture material.", F2ULogManager.Type.Warning, gameObject);
+            F2ULogManager.F2ULog("Sprite at path '" + F2UUIUtils.GetHierarchyPath(this) + "' doesn't have an assigned texture atlas binary or a texture material.", F2ULogManager.Type.Warning, gameObject);
         }
     }
 
@@ -341,7 +341,7 @@ public abstract class F2UBaseSprite : F2UAnimatedObject, IF2UAnimatedObject, IOb
         }
         else
         {
-            F2ULogManager.F2ULog("Sprite at path '" + F2UUIUtils.GetHierarchyPath((IF2USprite)this) + "' doesn't have an assigned texture. Sprites must have an assigned texture, please assign a texture to the sprite.", F2ULogManager.Type.Error, gameObject);
+            F2ULogManager.F2ULog("Sprite at path '" + F2UUIUtils.GetHierarchyPath(this) + "' doesn't have an assigned texture. Sprites must have an assigned texture, please assign a texture to the sprite.", F2ULogManager.Type.Error, gameObject);
             return Vector3.zero;
         }
     }
@@ -371,12 +371,12 @@ public abstract class F2UBaseSprite : F2UAnimatedObject, IF2UAnimatedObject, IOb
 
     public virtual bool HitTest(Vector3 worldPosition)
     {
-        return F2UUIUtils.HitTest((IF2USprite)this, worldPosition);
+        return F2UUIUtils.HitTest(this, worldPosition);
     }
 
     public virtual bool HitTest(IF2USprite other)
     {
-        return F2UUIUtils.HitTest((IF2USprite)this, other);
+        return F2UUIUtils.HitTest(this, other);
     }
 
     #endregion

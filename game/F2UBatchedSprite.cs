@@ -193,9 +193,9 @@ public sealed class F2UBatchedSprite : IF2UAnimatedObject, IObjectReference, IF2
 		{
 			// InverseTransformPoint gives parent-local coordinates; x and y become LocalPosition
 			// and z goes to Z, which also flags a resort.
-			Vector3 vector = _parentTransform.InverseTransformPoint(value);
-			LocalPosition = vector;
-			Z = vector.z;
+			Vector3 localPoint = _parentTransform.InverseTransformPoint(value);
+			LocalPosition = localPoint;
+			Z = localPoint.z;
 		}
 	}
 
@@ -572,22 +572,21 @@ public sealed class F2UBatchedSprite : IF2UAnimatedObject, IObjectReference, IF2
 	{
 		// Inactive objects and hidden sprites both use the degenerate quad instead of being
 		// removed from the mesh.
-		bool flag = _parentTransform.gameObject.activeInHierarchy && _isVisible;
-		if (flag)
+		if (_parentTransform.gameObject.activeInHierarchy && _isVisible)
 		{
 			// Builds local TRS around the sprite's own offset, rotation in degrees about z, then
 			// applies the parent's world matrix.
-			Matrix4x4 matrix4x = Matrix4x4.TRS(new Vector3(_localPosition.x, _localPosition.y, _z), Quaternion.Euler(0f, 0f, _localRotation), _localScale);
+			Matrix4x4 spriteMatrix = Matrix4x4.TRS(new Vector3(_localPosition.x, _localPosition.y, _z), Quaternion.Euler(0f, 0f, _localRotation), _localScale);
 			_localToWorldMatrix = _parentTransform.localToWorldMatrix;
-			matrix4x = _localToWorldMatrix * matrix4x;
-			Vector3 zero = Vector3.zero;
+			spriteMatrix = _localToWorldMatrix * spriteMatrix;
+			Vector3 vertex = Vector3.zero;
 			for (int i = 0; i < _textureAtlasSprite.vertices.Length; i++)
 			{
-				zero = matrix4x.MultiplyPoint3x4(_textureAtlasSprite.vertices[i]);
+				vertex = spriteMatrix.MultiplyPoint3x4(_textureAtlasSprite.vertices[i]);
 				// Depth is flattened to 0 because draw order comes from the index order the
 				// batcher sorts by z, not from vertex depth.
-				zero.z = 0f;
-				_meshVertices[i] = zero;
+				vertex.z = 0f;
+				_meshVertices[i] = vertex;
 			}
 			_spriteBatcher.CopyVertices(_meshVertices, _batchingIndex);
 		}
@@ -601,7 +600,7 @@ public sealed class F2UBatchedSprite : IF2UAnimatedObject, IObjectReference, IF2
 	{
 		// The parent's hierarchy tint is blended in only when the parent enables it; otherwise the
 		// sprite's own color is used.
-		return (!(_parentAnimatedObject != null) || !_parentAnimatedObject.IsUpdateHierarchyColorEnabled) ? _color : F2UUIUtils.BlendF2UColors(_parentHierarchyColor, _color);
+		return (_parentAnimatedObject == null || !_parentAnimatedObject.IsUpdateHierarchyColorEnabled) ? _color : F2UUIUtils.BlendF2UColors(_parentHierarchyColor, _color);
 	}
 
 	private void UpdateColors()
@@ -636,14 +635,14 @@ public sealed class F2UBatchedSprite : IF2UAnimatedObject, IObjectReference, IF2
 	public Vector2 GetWorldSize()
 	{
 		Vector3 localSize = GetLocalSize();
-		Vector3 vector = new Vector3(localSize.x * _localScale.x, localSize.y * _localScale.y, 0f);
+		Vector3 worldSize = new Vector3(localSize.x * _localScale.x, localSize.y * _localScale.y, 0f);
 		Vector3 lossyScale = _parentTransform.lossyScale;
 		// Absolute values keep a mirrored parent from producing negative sizes.
 		lossyScale.x = Mathf.Abs(lossyScale.x);
 		lossyScale.y = Mathf.Abs(lossyScale.y);
 		lossyScale.z = Mathf.Abs(lossyScale.z);
-		vector.Scale(lossyScale);
-		return vector;
+		worldSize.Scale(lossyScale);
+		return worldSize;
 	}
 
 	public Bounds GetWorldBounds()

@@ -130,15 +130,15 @@ public class F2UFont : F2UReferencedObject
         if (Type == FontType.DynamicFont)
         {
             // Uses the same 0.00334 per pixel scale as bitmap fonts; size 30 gives 0.1002.
-            lineHeight = size * 0.00334F;
+            lineHeight = size * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
             dynamicFont.RequestCharactersInTexture(text, size, style);
             // Cleared each time: only the characters of the latest text stay available.
             _chars.Clear();
             List<F2UFontChar> chars = new List<F2UFontChar>();
 
-            // Despite the name this collects the highest p0.y; all glyphs are then shifted down by
-            // it so the tallest top sits at zero.
-            float minHeight = float.MinValue;
+            // This collects the highest p0.y; all glyphs are then shifted down by it so the tallest
+            // top sits at zero.
+            float highestTop = float.MinValue;
             for(int i = 0; i < text.Length; i++)
             {
                 char character = text[i];
@@ -149,16 +149,16 @@ public class F2UFont : F2UReferencedObject
                     F2UFontChar fontChar = new F2UFontChar(charInfo);
                     _chars.Add(character, fontChar);
                     chars.Add(fontChar);
-                    minHeight = Mathf.Max(minHeight, fontChar.p0.y);
+                    highestTop = Mathf.Max(highestTop, fontChar.p0.y);
                 }
             }
 
-            minHeight *= -1;
+            highestTop *= -1;
             for(int i = 0; i < chars.Count; i++)
             {
                 F2UFontChar f2uFontChar = chars[i];
-                f2uFontChar.p0.y += minHeight;
-                f2uFontChar.p1.y += minHeight;
+                f2uFontChar.p0.y += highestTop;
+                f2uFontChar.p1.y += highestTop;
             }
         }
     }

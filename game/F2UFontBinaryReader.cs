@@ -15,7 +15,7 @@ public class F2UFontBinaryReader
     /// thread-safe and the common block must come first.
     /// </summary>
     private static float _textureWidth = 1.0F;
-    private static float _texureHeight = 1.0F;
+    private static float _textureHeight = 1.0F;
 
     public static F2UFont ReadFont(TextAsset fontTextAsset, Material material = null)
     {
@@ -191,7 +191,7 @@ public class F2UFontBinaryReader
         float lineHeightPx = binaryReader.ReadUInt16();
         UInt16 baseOffset = binaryReader.ReadUInt16();
         _textureWidth = binaryReader.ReadUInt16();
-        _texureHeight = binaryReader.ReadUInt16();
+        _textureHeight = binaryReader.ReadUInt16();
         UInt16 pages = binaryReader.ReadUInt16();
 
         binaryReader.ReadByte();
@@ -200,7 +200,7 @@ public class F2UFontBinaryReader
         binaryReader.ReadByte();
         binaryReader.ReadByte();
 
-        font.lineHeight = lineHeightPx * 0.00334F; 
+        font.lineHeight = lineHeightPx * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE; 
 
         // Only one page is handled; UVs assume a single texture.
         if(pages != 1)
@@ -239,23 +239,23 @@ public class F2UFontBinaryReader
 
             F2UFontChar fontChar = new F2UFontChar();
 
-            float letterX0 = xOffset * 0.00334F;
+            float letterX0 = xOffset * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
             // The file's y goes downward, so offsets are negated to get y up in world units.
-            float letterY0 = -yOffset * 0.00334F;
-            float letterX1 = (xOffset + width) * 0.00334F;
-            float letterY1 = (-yOffset - height) * 0.00334F;
+            float letterY0 = -yOffset * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
+            float letterX1 = (xOffset + width) * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
+            float letterY1 = (-yOffset - height) * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
 
             fontChar.p0 = new Vector2(letterX0, letterY0);
             fontChar.p1 = new Vector2(letterX1, letterY1);
 
             float charUVX1 = x / _textureWidth;
             // Flipped to Unity's bottom-up UV; y 0 on a 512 high texture gives v 1.
-            float charUVY1 = 1.0F - y / _texureHeight;
+            float charUVY1 = 1.0F - y / _textureHeight;
             float charUVX2 = (x + width) / _textureWidth;
-            float charUVY2 = 1.0F - (y + height) / _texureHeight;
+            float charUVY2 = 1.0F - (y + height) / _textureHeight;
             fontChar.uv0 = new Vector2(charUVX1, charUVY1);
             fontChar.uv1 = new Vector2(charUVX2, charUVY2);
-            fontChar.xAdvance = xAdvance * 0.00334F;
+            fontChar.xAdvance = xAdvance * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
 
             // IDs above 0xFFFF do not fit a char, so they are left out instead of overwriting
             // another entry.
@@ -295,7 +295,7 @@ public class F2UFontBinaryReader
             }
 
             // A repeated pair throws because Dictionary.Add rejects duplicate keys.
-            font.kerning[firstChar].Add(secondChar, amount * 0.00334F);
+            font.kerning[firstChar].Add(secondChar, amount * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE);
         }
     }
 

@@ -20,14 +20,14 @@ public class F2UFontChar
 
     public F2UFontChar(CharacterInfo charInfo)
     {
-        p0 = new Vector2(charInfo.vert.xMin, charInfo.vert.yMin) * 0.00334F;
-        p1 = new Vector2(charInfo.vert.xMax, charInfo.vert.yMax) * 0.00334F;
+        p0 = new Vector2(charInfo.vert.xMin, charInfo.vert.yMin) * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
+        p1 = new Vector2(charInfo.vert.xMax, charInfo.vert.yMax) * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
 
         // v is swapped so uv0 pairs with the top as in bitmap fonts, whose uv0 holds the higher v.
         uv0 = new Vector2(charInfo.uv.xMin, charInfo.uv.yMax);
         uv1 = new Vector2(charInfo.uv.xMax, charInfo.uv.yMin);
 
-        xAdvance = charInfo.width * 0.00334F;
+        xAdvance = charInfo.width * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
         isFlipped = charInfo.flipped;
     }
 }

@@ -89,8 +89,7 @@ public class F2UFontManager
     {
         if (_dynamicFontsCache.ContainsKey(font))
         {
-            F2UFont cachedFont = _dynamicFontsCache[font];
-            return cachedFont;
+            return _dynamicFontsCache[font];
         }
 
         return null;
@@ -101,8 +100,7 @@ public class F2UFontManager
         fontAsset = F2ULocalizationManager.Instance.LocalizeFont(fontAsset);
         if (_bitmapFontsCache.ContainsKey(fontAsset))
         {
-            F2UFont cachedFont = _bitmapFontsCache[fontAsset];
-            return cachedFont;
+            return _bitmapFontsCache[fontAsset];
         }
 
         return null;

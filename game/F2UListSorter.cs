@@ -10,17 +10,17 @@ public class F2UListSorter<T>
     public delegate float GetSortValueDelegate(T item);
 
     private List<T> _result;
-    private GetSortValueDelegate _getSourceValue;
+    private GetSortValueDelegate _getSortValue;
 
-    public F2UListSorter(GetSortValueDelegate getSourceValue)
+    public F2UListSorter(GetSortValueDelegate getSortValue)
     {
-        _getSourceValue = getSourceValue;
+        _getSortValue = getSortValue;
         _result = new List<T>();
     }
 
-    public F2UListSorter(GetSortValueDelegate getSourceValue, List<T> result)
+    public F2UListSorter(GetSortValueDelegate getSortValue, List<T> result)
     {
-        _getSourceValue = getSourceValue;
+        _getSortValue = getSortValue;
         _result = result;
     }
 
@@ -34,11 +34,11 @@ public class F2UListSorter<T>
 
     private void InsertSorted(T item)
     {
-        float currentItemSortValue = _getSourceValue(item);
+        float currentItemSortValue = _getSortValue(item);
 
         for (int i = 0; i < _result.Count; i++)
         {
-            float sortValue = _getSourceValue(_result[i]);
+            float sortValue = _getSortValue(_result[i]);
 
             // Strict comparison keeps earlier items with an equal value ahead of the new one.
             if (currentItemSortValue > sortValue)

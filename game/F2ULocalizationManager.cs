@@ -68,10 +68,10 @@ public sealed class F2ULocalizationManager
 
 	private F2ULocalizationManager()
     {
-		Initilize();
+		Initialize();
 	}
 
-    private void Initilize()
+    private void Initialize()
     {
         // Falls back to the build settings default when no language was stored. A null or empty
         // result leaves all tables empty, so text and sound lookups return their keys and texture
@@ -102,7 +102,7 @@ public sealed class F2ULocalizationManager
         _sounds = LoadLocalizationXML(xmlPath + "/xmls/sounds", "Sounds");
         _fonts = LoadLocalizationXML(xmlPath + "/xmls/fonts", "Fonts");
 
-        // Stored on every change, so the next Initilize starts in this language.
+        // Stored on every change, so the next Initialize starts in this language.
         PlayerPrefs.SetString(CURRENT_LANGUAGE_KEY, language);
     }
 

@@ -44,7 +44,6 @@ public class F2UMemoryProfileUtils
 		unityTexturesNames.Add ("textfield");
 		unityTexturesNames.Add ("textfield on");
 		unityTexturesNames.Add ("textfield hover");
-		unityTexturesNames.Add ("textfield hover");
 		unityTexturesNames.Add ("UnityWatermark-dev");
 		UNITY_TEXTURES_NAMES = unityTexturesNames;
 	}
@@ -64,9 +63,7 @@ public class F2UMemoryProfileUtils
         {
             Texture texture = objects[i] as Texture;
 
-            string unityResource = "Unknown";
-            
-            if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && !string.IsNullOrEmpty(unityResource))
+            if (!UNITY_TEXTURES_NAMES.Contains(texture.name))
             {
 	            // The size is estimated from dimensions and format; see GetTextureMegabytes.
 	            float textureMegabytes = F2UTextureUtils.GetTextureMegabytes(texture);
@@ -77,10 +74,10 @@ public class F2UMemoryProfileUtils
 
 		// This second pass is added to the total without the name filter, skipping the textures
 		// the first pass already counted.
-		Object[] gameObjects = GameObject.FindObjectsOfType(typeof(Texture));
-		for (int i = 0; i < gameObjects.Length; i++)
+		Object[] sceneTextures = GameObject.FindObjectsOfType(typeof(Texture));
+		for (int i = 0; i < sceneTextures.Length; i++)
 		{
-			Texture texture = gameObjects[i] as Texture;
+			Texture texture = sceneTextures[i] as Texture;
 			if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && System.Array.IndexOf(objects, texture) >= 0)
 			{
 				continue;
@@ -108,19 +105,17 @@ public class F2UMemoryProfileUtils
 		{
 			Texture texture = objects[i] as Texture;
 			
-			string unityResource = "Unknown";
-
-			if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && !string.IsNullOrEmpty(unityResource))
+			if (!UNITY_TEXTURES_NAMES.Contains(texture.name))
 			{
 				float textureMegabytes = F2UTextureUtils.GetTextureMegabytes (texture);
 				usedMegabytes += textureMegabytes;
 			}
 		}
 
-		Object[] gameObjects = GameObject.FindObjectsOfType(typeof(Texture));
-		for (int i = 0; i < gameObjects.Length; i++)
+		Object[] sceneTextures = GameObject.FindObjectsOfType(typeof(Texture));
+		for (int i = 0; i < sceneTextures.Length; i++)
 		{
-			Texture texture = gameObjects[i] as Texture;
+			Texture texture = sceneTextures[i] as Texture;
 			if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && System.Array.IndexOf(objects, texture) >= 0)
 			{
 				continue;
@@ -146,10 +141,10 @@ public class F2UMemoryProfileUtils
             result += "Resource Audio = '" + audio.name + "' length = " + audio.length + " samples = " + audio.samples + "\n";
         }
 
-		Object[] gameObjects = GameObject.FindObjectsOfType(typeof(AudioClip));
-		for (int i = 0; i < gameObjects.Length; i++)
+		Object[] sceneAudioClips = GameObject.FindObjectsOfType(typeof(AudioClip));
+		for (int i = 0; i < sceneAudioClips.Length; i++)
 		{
-			AudioClip audio = gameObjects[i] as AudioClip;
+			AudioClip audio = sceneAudioClips[i] as AudioClip;
 			result += "GameObject Audio = '" + audio.name + "' length = " + audio.length + " samples = " + audio.samples + "\n";
 		}
         

@@ -36,15 +36,15 @@ public class F2UParentTransformBatchingContainer
 	public void UpdateChildren()
 	{
 		Matrix4x4 localToWorldMatrix = _parentTransform.localToWorldMatrix;
-		bool flag = _parentTransform.gameObject.activeInHierarchy;
+		bool isActiveInHierarchy = _parentTransform.gameObject.activeInHierarchy;
 		// Children are only touched when the parent moved or toggled activity, which keeps idle
 		// frames cheap.
-		if (_localToWorldMatrix != localToWorldMatrix || _isVisibleInHierarchy != flag)
+		if (_localToWorldMatrix != localToWorldMatrix || _isVisibleInHierarchy != isActiveInHierarchy)
 		{
 			for (int i = 0; i < _children.Count; i++)
 			{
 				F2UBatchedSprite f2UBatchedSprite = _children[i];
-				f2UBatchedSprite.IsVisibleInHierarchy = flag;
+				f2UBatchedSprite.IsVisibleInHierarchy = isActiveInHierarchy;
 				f2UBatchedSprite.LocalToWorldMatrix = localToWorldMatrix;
 			}
 			// A parent moving in world z can change draw order, so the batcher re-sorts.
@@ -55,7 +55,7 @@ public class F2UParentTransformBatchingContainer
 			}
 		}
 		_localToWorldMatrix = localToWorldMatrix;
-		_isVisibleInHierarchy = flag;
+		_isVisibleInHierarchy = isActiveInHierarchy;
 	}
 
 	public void AddChild(F2UBatchedSprite batchedSprite)

@@ -340,11 +340,11 @@ public sealed class F2UTransformData
     /// </summary>
     private float Bezier(float t)
     {
-        float ax = 3.0f * bezierP1.y;
-        float bx = 3.0f * (bezierP2.y - bezierP1.y) - ax;
-        float cx = 1.0f - ax - bx;
+        float ay = 3.0f * bezierP1.y;
+        float by = 3.0f * (bezierP2.y - bezierP1.y) - ay;
+        float cy = 1.0f - ay - by;
 
-        return (cx * t * t * t + bx * t * t + ax * t);
+        return (cy * t * t * t + by * t * t + ay * t);
     }
 
 }

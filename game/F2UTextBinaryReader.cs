@@ -44,7 +44,7 @@ public sealed class F2UTextBinaryReader
         byte firstByte = binaryReader.ReadByte();
 
         // Any other first byte rejects the file before the signature letters are read.
-        if (firstByte == 137)
+        if (firstByte == F2UBinaryUtils.MAGIC_BINARY_BYTE)
         {
             byte FS = binaryReader.ReadByte();
             byte P = binaryReader.ReadByte();
@@ -82,9 +82,9 @@ public sealed class F2UTextBinaryReader
                     text.Overflow = GetTextOverFlow(lineType, text.Overflow);
                     // Every length is scaled by the same factor, for example a width of 300
                     // becomes about 1.0.
-                    text.Size = new Vector2(width * 0.00334f, height * 0.00334f);
-                    text.LetterSpacing = letterSpacing * 0.00334f;
-                    text.LineSpacing = lineSpacing * 0.00334f;
+                    text.Size = new Vector2(width * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE, height * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE);
+                    text.LetterSpacing = letterSpacing * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
+                    text.LineSpacing = lineSpacing * F2UTextureAtlasBinaryReader.PIXEL_TO_WORLD_SIZE;
                     text.Text = text_str;
                     // The indent field is reused as the font size in the asset name. A float
                     // indent of 12 gives "Name_12"; a fractional value would keep its decimals in

@@ -58,7 +58,7 @@ public class F2UTextureAtlasBinaryReader
         atlas.TextAsset = atlasTextAsset;
 
         byte firstByte = binaryReader.ReadByte();
-        if (firstByte == 137)
+        if (firstByte == F2UBinaryUtils.MAGIC_BINARY_BYTE)
         {
             byte secondByte = binaryReader.ReadByte();
             byte thirdByte = binaryReader.ReadByte();
