@@ -305,10 +305,10 @@ public class F2USoundGroup
         //We check first for channels that are not being used.
         for (var i = 0; i < _channels.Count; i++)
         {
-            F2USoundChannel t = _channels[i];
-            if (!t.IsPlaying)
+            F2USoundChannel channel = _channels[i];
+            if (!channel.IsPlaying)
             {
-                return t;
+                return channel;
             }
         }
         // With every channel busy, the first one the new priority may replace is taken. For
@@ -316,12 +316,12 @@ public class F2USoundGroup
         // Replace returns channel 0.
         for (var i = 0; i < _channels.Count; i++)
         {
-            F2USoundChannel t = _channels[i];
-            if ((this._criteria == F2USoundGroup.Criterias.KeepOldChannelWithSamePriority && priority > t.Priority) ||
-                (this._criteria == F2USoundGroup.Criterias.ReplaceOldChannelWithSamePriority && priority >= t.Priority)
+            F2USoundChannel channel = _channels[i];
+            if ((this._criteria == F2USoundGroup.Criterias.KeepOldChannelWithSamePriority && priority > channel.Priority) ||
+                (this._criteria == F2USoundGroup.Criterias.ReplaceOldChannelWithSamePriority && priority >= channel.Priority)
                 )
             {
-                return t;
+                return channel;
             }
         }
 

@@ -22,7 +22,7 @@ public class F2USoundManager : MonoBehaviour
     /// <summary>
     /// Mute is stored by key presence only. The stored text is never read back.
     /// </summary>
-    private const string MUSIC_MUTED_KEY = "IsSoundMuted";
+    private const string SOUND_MUTED_KEY = "IsSoundMuted";
     private const string GLOBAL_VOLUME_KEY = "GlobalVolume";
     public const float DEFAULT_VOLUME = 0.5f;
     private const int DEFAULT_SFX_GROUP_CHANNELS = 5;
@@ -138,7 +138,7 @@ public class F2USoundManager : MonoBehaviour
         get
         {
             // Reads the saved setting, not _isMuted, so it reflects what was last persisted.
-            return PlayerPrefs.HasKey(MUSIC_MUTED_KEY);
+            return PlayerPrefs.HasKey(SOUND_MUTED_KEY);
         }
         set
         {
@@ -264,9 +264,9 @@ public class F2USoundManager : MonoBehaviour
     }
     public F2USoundChannel PlaySound(AudioClip clip, string groupName = DEFAULT_SOUND_GROUP_NAME, F2USoundChannel.Priorities priority = F2USoundChannel.Priorities.Normal, Action<F2USoundChannel> onCompleteCallback = null)
     {
-        List<AudioClip> soundAndListernerList = new List<AudioClip>();
-        soundAndListernerList.Add(clip);
-        return this.PlaySoundList(soundAndListernerList, groupName, priority, onCompleteCallback);
+        List<AudioClip> soundList = new List<AudioClip>();
+        soundList.Add(clip);
+        return this.PlaySoundList(soundList, groupName, priority, onCompleteCallback);
     }
 
     public F2USoundChannel PlaySoundList(List<AudioClip> soundList, string groupName = DEFAULT_SOUND_GROUP_NAME, F2USoundChannel.Priorities priority = F2USoundChannel.Priorities.Normal, Action<F2USoundChannel> callback = null)
@@ -306,11 +306,11 @@ public class F2USoundManager : MonoBehaviour
 
         if (muted)
         {
-            PlayerPrefs.SetString(MUSIC_MUTED_KEY, "true");
+            PlayerPrefs.SetString(SOUND_MUTED_KEY, "true");
         }
         else
         {
-            PlayerPrefs.DeleteKey(MUSIC_MUTED_KEY);
+            PlayerPrefs.DeleteKey(SOUND_MUTED_KEY);
         }
     }
 

@@ -17,7 +17,7 @@ public class F2USprite : F2UBaseSprite
     /// <summary>
     /// Reused for every tint update so no array is allocated each time the color changes.
     /// </summary>
-    private Color[] _meshColors = new Color[4];
+    private Color[] _meshColors = new Color[F2UTextureAtlasSprite.VERTICES_PER_RECTANGLE];
 
     public F2USprite()
     {

@@ -151,7 +151,7 @@ public class F2USpriteBatcher : MonoBehaviour
 		if (!_isSpriteListChanged)
 		{
 			// Each sprite owns exactly four consecutive entries starting at index.
-			global::System.Array.Copy(vertices, 0, _vertices, index, 4);
+			global::System.Array.Copy(vertices, 0, _vertices, index, F2UTextureAtlasSprite.VERTICES_PER_RECTANGLE);
 			_isVerticesChanged = true;
 		}
 	}
@@ -160,7 +160,7 @@ public class F2USpriteBatcher : MonoBehaviour
 	{
 		if (!_isSpriteListChanged)
 		{
-			global::System.Array.Copy(colors, 0, _colors, index, 4);
+			global::System.Array.Copy(colors, 0, _colors, index, F2UTextureAtlasSprite.VERTICES_PER_RECTANGLE);
 			_isColorsChanged = true;
 		}
 	}
@@ -169,7 +169,7 @@ public class F2USpriteBatcher : MonoBehaviour
 	{
 		if (!_isSpriteListChanged)
 		{
-			global::System.Array.Copy(uvs, 0, _uvs, index, 4);
+			global::System.Array.Copy(uvs, 0, _uvs, index, F2UTextureAtlasSprite.VERTICES_PER_RECTANGLE);
 			_isUVsChanged = true;
 		}
 	}
@@ -192,9 +192,9 @@ public class F2USpriteBatcher : MonoBehaviour
 			f2UParentTransformBatchingContainer.AddChild(batchedSprite);
 			return;
 		}
-		F2UParentTransformBatchingContainer f2UParentTransformBatchingContainer2 = new F2UParentTransformBatchingContainer(batchedSprite.ParentTransform, this);
-		f2UParentTransformBatchingContainer2.AddChild(batchedSprite);
-		_batchedSpritesByParents.Add(batchedSprite.ParentTransform, f2UParentTransformBatchingContainer2);
+		F2UParentTransformBatchingContainer newContainer = new F2UParentTransformBatchingContainer(batchedSprite.ParentTransform, this);
+		newContainer.AddChild(batchedSprite);
+		_batchedSpritesByParents.Add(batchedSprite.ParentTransform, newContainer);
 	}
 
 	private void UpdateIndexes()
@@ -202,26 +202,26 @@ public class F2USpriteBatcher : MonoBehaviour
 		UpdateZs();
 		// Example: 3 sprites give 12 vertices, and indices sized by VERTEX_INDEXES per sprite,
 		// offset by 0, 4 and 8.
-		int num = _zOrderedBatchedSprites.Count * 4;
-		_vertices = new Vector3[num];
-		_colors = new Color[num];
-		_uvs = new Vector2[num];
+		int vertexCount = _zOrderedBatchedSprites.Count * F2UTextureAtlasSprite.VERTICES_PER_RECTANGLE;
+		_vertices = new Vector3[vertexCount];
+		_colors = new Color[vertexCount];
+		_uvs = new Vector2[vertexCount];
 		indices = new int[_zOrderedBatchedSprites.Count * F2UTextureAtlasSprite.VERTEX_INDEXES.Length];
 		_isVerticesChanged = true;
 		_isColorsChanged = true;
 		_isUVsChanged = true;
 		_mesh.Clear();
-		int num2 = 0;
+		int vertexIndex = 0;
 		for (int i = 0; i < _zOrderedBatchedSprites.Count; i++)
 		{
 			for (int j = 0; j < F2UTextureAtlasSprite.VERTEX_INDEXES.Length; j++)
 			{
-				indices[i * F2UTextureAtlasSprite.VERTEX_INDEXES.Length + j] = F2UTextureAtlasSprite.VERTEX_INDEXES[j] + num2;
+				indices[i * F2UTextureAtlasSprite.VERTEX_INDEXES.Length + j] = F2UTextureAtlasSprite.VERTEX_INDEXES[j] + vertexIndex;
 			}
 			// Setting BatchingIndex writes the sprite's data straight into the new arrays, which
 			// UpdateMeshChanges then uploads.
-			_zOrderedBatchedSprites[i].BatchingIndex = num2;
-			num2 += 4;
+			_zOrderedBatchedSprites[i].BatchingIndex = vertexIndex;
+			vertexIndex += F2UTextureAtlasSprite.VERTICES_PER_RECTANGLE;
 		}
 		UpdateMeshChanges();
 		// Triangles are set after the vertices so every index points inside the freshly assigned
@@ -234,8 +234,8 @@ public class F2USpriteBatcher : MonoBehaviour
 	{
 		_zOrderedBatchedSprites.Clear();
 		_spritesZs.Clear();
-		float num = float.MaxValue;
-		float num2 = float.MinValue;
+		float minZ = float.MaxValue;
+		float maxZ = float.MinValue;
 		for (int i = 0; i < _batchedSprites.Count; i++)
 		{
 			F2UBatchedSprite f2UBatchedSprite = _batchedSprites[i];
@@ -247,14 +247,14 @@ public class F2USpriteBatcher : MonoBehaviour
 		f2UListSorter.InsertSort(_batchedSprites);
 		for (int j = 0; j < _batchedSprites.Count; j++)
 		{
-			float num3 = _spritesZs[_batchedSprites[j]];
-			num = Mathf.Min(num, num3);
-			num2 = Mathf.Max(num2, num3);
+			float spriteZ = _spritesZs[_batchedSprites[j]];
+			minZ = Mathf.Min(minZ, spriteZ);
+			maxZ = Mathf.Max(maxZ, spriteZ);
 		}
 		// The batcher object sits at the middle of its sprites' z range, e.g. z from -2 to 4 puts
 		// it at 1, so it sorts against other renderers by that depth.
-		float num4 = Mathf.Lerp(num2, num, 0.5f);
-		base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, num4);
+		float middleZ = Mathf.Lerp(maxZ, minZ, 0.5f);
+		base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, middleZ);
 	}
 
 	private float GetSortValue(F2UBatchedSprite batchedSprite)

@@ -29,17 +29,17 @@ public class F2USpriteBatchingManager : MonoBehaviour
 	public void Add(F2UBatchedSprite batchedSprite)
 	{
 		F2USpriteBatcher f2USpriteBatcher = ((!_batching.ContainsKey(batchedSprite.BatchingKey)) ? null : _batching[batchedSprite.BatchingKey]);
-		if ((bool)f2USpriteBatcher)
+		if (f2USpriteBatcher)
 		{
 			f2USpriteBatcher.AddSprite(batchedSprite);
 			return;
 		}
-		GameObject gameObject = new GameObject(batchedSprite.BatchingKey);
-		gameObject.transform.parent = base.transform;
-		F2USpriteBatcher f2USpriteBatcher2 = gameObject.AddComponent<F2USpriteBatcher>();
-		f2USpriteBatcher2.Key = batchedSprite.BatchingKey;
-		f2USpriteBatcher2.AddSprite(batchedSprite);
-		_batching.Add(batchedSprite.BatchingKey, f2USpriteBatcher2);
+		GameObject batcherObject = new GameObject(batchedSprite.BatchingKey);
+		batcherObject.transform.parent = base.transform;
+		F2USpriteBatcher newBatcher = batcherObject.AddComponent<F2USpriteBatcher>();
+		newBatcher.Key = batchedSprite.BatchingKey;
+		newBatcher.AddSprite(batchedSprite);
+		_batching.Add(batchedSprite.BatchingKey, newBatcher);
 	}
 
 	public void RemoveSpriteBatcher(F2USpriteBatcher batcher)

@@ -184,7 +184,7 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 		}
 	}
 	
-	public bool UseBottonColorGradient
+	public bool UseBottomColorGradient
 	{
 		get { return _useColorGradient; }
 		set
@@ -424,7 +424,7 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 		{
 			string textLine = textLines[i];
 			
-			Vector2 yAnchorPosition = CalculateAnchor( textLine );
+			Vector2 lineXAnchorPosition = CalculateAnchor( textLine );
 			
 			float startX = 0f;
 			float cursorX = 0f;
@@ -438,8 +438,8 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 				
 				if( fontChar != null )
 				{
-					float x0 = yAnchorPosition.x + cursorX + fontChar.p0.x;
-					float x1 = yAnchorPosition.x + cursorX + fontChar.p1.x;
+					float x0 = lineXAnchorPosition.x + cursorX + fontChar.p0.x;
+					float x1 = lineXAnchorPosition.x + cursorX + fontChar.p1.x;
 					
 					switch( _overflowType )
 					{
@@ -811,20 +811,13 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 							
 							if(_saveCharInformation)
 							{
-								if(i >= _colors.Length / 2 && _applyShadow)
-								{
-									_charsInformation[ charIndex ].isRendered = false;
-								}
-								else
-								{
-									_charsInformation[ charIndex ].isRendered = false;
-								}
+								_charsInformation[ charIndex ].isRendered = false;
 								
 							}	
 						}
 						else
 						{						
-						if(_overflowType == OverflowType.FadeOut && (ShouldOverlowToRight() && char1.x > eX - gradientTransitionX || ShouldOverflowToLeft() && char0.x < sX + gradientTransitionX) )
+						if(_overflowType == OverflowType.FadeOut && (ShouldOverflowToRight() && char1.x > eX - gradientTransitionX || ShouldOverflowToLeft() && char0.x < sX + gradientTransitionX) )
 							{
 								switch(_overflowType)
 								{
@@ -839,8 +832,8 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 										// offset. Example: size.x 1 and offset 0.2 give eX 0.5 and
 										// a transition of 0.1; a corner at |x| 0.45 gets 1 -
 										// 0.05/0.1 = 0.5, so its alpha is halved.
-										float offsetValue0 = 1f - Mathf.Min( new float[]{ (eX - fixedCharX0) / gradientTransitionX } );
-										float offsetValue1 = 1f - Mathf.Min( new float[]{ (eX - fixedCharX1) / gradientTransitionX } );
+										float offsetValue0 = 1f - (eX - fixedCharX0) / gradientTransitionX;
+										float offsetValue1 = 1f - (eX - fixedCharX1) / gradientTransitionX;
 										
 										float alphaValueAtEndX0 = Mathf.Lerp( topLeft.a, 0f, Mathf.Max( offsetValue0, 0f ) );
 										float alphaValueAtEndX1 = Mathf.Lerp( topLeftWhenGradient.a, 0f, Mathf.Max( offsetValue1, 0f ) );
@@ -893,9 +886,9 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 	{
 		// Shadow quads fill the first half of the colour array. Corners already hidden by overflow
 		// keep their zero alpha instead of taking the shadow colour.
-		int wordMidIndex = _colors.Length / 2;
+		int shadowColorsEnd = _colors.Length / 2;
 		
-		for( int i = 0; i < wordMidIndex; i+= VERTICES_PER_CHAR )
+		for( int i = 0; i < shadowColorsEnd; i+= VERTICES_PER_CHAR )
 		{			
 			if(_colors[i].a != 0f) _colors[i] = _shadowColor;
 			if(_colors[i + 1].a != 0f) _colors[i + 1] = _shadowColor;
@@ -916,7 +909,7 @@ public class F2UText : F2UAnimatedObject, IObjectReference, IF2UStylizedObject
 			|| _anchor == TextAnchor.LowerCenter || _anchor == TextAnchor.MiddleCenter || _anchor == TextAnchor.UpperCenter;
 	}
 	
-	private bool ShouldOverlowToRight()
+	private bool ShouldOverflowToRight()
 	{
 		return _anchor == TextAnchor.LowerLeft || _anchor == TextAnchor.MiddleLeft || _anchor == TextAnchor.UpperLeft
 			|| _anchor == TextAnchor.LowerCenter || _anchor == TextAnchor.MiddleCenter || _anchor == TextAnchor.UpperCenter;

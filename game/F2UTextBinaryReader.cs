@@ -46,11 +46,11 @@ public sealed class F2UTextBinaryReader
         // Any other first byte rejects the file before the signature letters are read.
         if (firstByte == F2UBinaryUtils.MAGIC_BINARY_BYTE)
         {
-            byte FS = binaryReader.ReadByte();
+            byte F = binaryReader.ReadByte();
             byte P = binaryReader.ReadByte();
             byte S = binaryReader.ReadByte();
 
-            if (FS == 'F' && P == 'P' && S == 'S')
+            if (F == 'F' && P == 'P' && S == 'S')
             {
                 int binaryVersion = binaryReader.ReadInt32();
                 // Only an exact version match is accepted, so older and newer files are both

@@ -62,7 +62,7 @@ public class F2UTextureAtlasBinaryReader
         {
             byte secondByte = binaryReader.ReadByte();
             byte thirdByte = binaryReader.ReadByte();
-            byte fourthByte = binaryReader.ReadByte();;
+            byte fourthByte = binaryReader.ReadByte();
 
             if (secondByte == 70 && thirdByte == 80 && fourthByte == 84)
             {
@@ -71,8 +71,7 @@ public class F2UTextureAtlasBinaryReader
                 // Only the exact version is accepted; both older and newer files are rejected.
                 if (version == CURRENT_BINARY_VERSION)
                 {
-                    F2UTextureAtlas.RotationDirection rotation = (F2UTextureAtlas.RotationDirection)binaryReader.ReadInt32();
-                    atlas.Rotation = rotation;
+                    atlas.Rotation = (F2UTextureAtlas.RotationDirection)binaryReader.ReadInt32();
 
                     int width = binaryReader.ReadInt32();
                     int height = binaryReader.ReadInt32();

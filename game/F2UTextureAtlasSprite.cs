@@ -57,8 +57,7 @@ public class F2UTextureAtlasSprite
         // multiplier.
         localSize = F2UTextureAtlasBinaryReader.PixelsPositionToWorldPosition(new Vector2(textureRect.width, textureRect.height));
 
-        List<Vector3> spriteVertices = GetSpriteVertices();
-        vertices = spriteVertices.ToArray();
+        vertices = GetSpriteVertices().ToArray();
 
         // From here the rectangle is in actual texture pixels; CreateUnitySprite relies on that.
         textureRect.x *= textureSizeMultiplier;

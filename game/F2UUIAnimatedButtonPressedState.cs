@@ -13,7 +13,7 @@ public class F2UUIAnimatedButtonPressedState : F2UUIAnimatedButtonState
     {
         base.OnEnter();
         // The input source is captured on entry so release is checked on that same input.
-        _isShortcut = IsShorcutPressed();
+        _isShortcut = IsShortcutPressed();
         _isControllerInput = IsControllerSelectButtonPressed();
         _button.Activate();
         _button.Animation.GotoAndPlay(F2UUIAnimatedButton.DOWN_LABEL_NAME);
@@ -35,7 +35,7 @@ public class F2UUIAnimatedButtonPressedState : F2UUIAnimatedButtonState
 
         if (_isShortcut)
         {
-            return !IsShorcutPressed();
+            return !IsShortcutPressed();
         }
         else if (_isControllerInput)
         {

@@ -20,7 +20,7 @@ public class F2UUIAnimatedButtonState: F2UFSMState
     /// </summary>
     public virtual bool GoToPressedState()
     {
-        return _button.IsActivatable && (IsShorcutPressed() || IsControllerSelectButtonPressed() || _button.IsHitAreaPressed(true));
+        return _button.IsActivatable && (IsShortcutPressed() || IsControllerSelectButtonPressed() || _button.IsHitAreaPressed(true));
     }
 
     protected bool IsControllerSelectButtonPressed()
@@ -28,7 +28,7 @@ public class F2UUIAnimatedButtonState: F2UFSMState
         return _button.IsSelected && F2UInputManager.Instance.ControllerInput.IsButtonPressed(F2UControllerInput.ButtonType.Enter);
     }
 
-    protected bool IsShorcutPressed()
+    protected bool IsShortcutPressed()
     {
         return Input.GetKey(_button.ShortCut);
     }
@@ -37,7 +37,7 @@ public class F2UUIAnimatedButtonState: F2UFSMState
     {
         // Idle only when no input source is still holding the button; the touch check here ignores
         // covering components.
-        return !IsShorcutPressed() && !IsControllerSelectButtonPressed() && !_button.IsHitAreaPressed(false);
+        return !IsShortcutPressed() && !IsControllerSelectButtonPressed() && !_button.IsHitAreaPressed(false);
     }
 
     public virtual bool GoToDisabledState()

@@ -45,7 +45,7 @@ public class F2UUIButtonPressedState : F2UUIButtonState
 
 		if (_isShortcut)
 		{
-			return !IsShorcutPressed();
+			return !IsShortcutPressed();
 		}
 
 		if ( _isControllerInput )

@@ -13,11 +13,11 @@ public class F2UUIButtonRolloverState : F2UUIButtonState
 		_button.Sprite.Color = _button.RolloverColor;
 
 		// get initial scale
-		Vector3 vector3 = _button.transform.localScale;
-		_initialScale = vector3;
+		Vector3 scale = _button.transform.localScale;
+		_initialScale = scale;
 		// apply the scale
-		vector3.Scale(_button.RolloverScale);
-		_button.transform.localScale = vector3;
+		scale.Scale(_button.RolloverScale);
+		_button.transform.localScale = scale;
 
 		_button.Activate();
 	}

@@ -22,7 +22,7 @@ public class F2UUIButtonState : F2UFSMState
   {
     // Any one of shortcut, controller Enter while selected, or a pointer press starts a press, but
     // only when the button is activatable.
-    return _button.IsActivatable && (IsShorcutPressed() || IsControllerSelectButtonPressed() || _button.IsHitAreaPressed(true));
+    return _button.IsActivatable && (IsShortcutPressed() || IsControllerSelectButtonPressed() || _button.IsHitAreaPressed(true));
   }
 
   protected bool IsControllerSelectButtonPressed()
@@ -30,7 +30,7 @@ public class F2UUIButtonState : F2UFSMState
     return _button.IsSelected && F2UInputManager.Instance.ControllerInput.IsButtonPressed(F2UControllerInput.ButtonType.Enter);
   }
 
-  protected bool IsShorcutPressed()
+  protected bool IsShortcutPressed()
   {
     return Input.GetKey( _button.ShortCut );
   }
@@ -38,7 +38,7 @@ public class F2UUIButtonState : F2UFSMState
   public virtual bool GoToIdleState()
   {
     // Idle only once every input that could hold the button down is released.
-    return !IsShorcutPressed() && !IsControllerSelectButtonPressed() && !_button.IsHitAreaPressed(false);
+    return !IsShortcutPressed() && !IsControllerSelectButtonPressed() && !_button.IsHitAreaPressed(false);
   }
 
   public virtual bool GoToDisabledState()

@@ -24,7 +24,7 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
     /// <summary>
     /// -1 means no touch is owned. It is only set and released while multitouch is enabled.
     /// </summary>
-    protected int _touchId = -1;
+    protected int _touchId = F2UScreenInput.NONE_TOUCH_ID;
     protected Vector3 _deselectedScale = Vector3.one;
 
     protected string _onSelectedLabel = null;
@@ -84,7 +84,7 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
     {
         // With multitouch, owning a touch id counts as active even when the manager's single
         // active slot holds another component.
-        get { return (F2UUIManager.Instance && F2UUIManager.Instance.ActiveComponent == this) || _touchId != -1; }
+        get { return (F2UUIManager.Instance && F2UUIManager.Instance.ActiveComponent == this) || _touchId != F2UScreenInput.NONE_TOUCH_ID; }
     }
 
     public virtual bool IsSelectable
@@ -222,7 +222,7 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
         {
             // A multitouch component that already owns a touch re-registers that id and skips the
             // single active slot.
-            if (_touchId != -1)
+            if (_touchId != F2UScreenInput.NONE_TOUCH_ID)
             {
                 F2UUIManager.Instance.AssignTouchId(_touchId, this);
                 return;
@@ -258,7 +258,7 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
         {
             // Runs even when no touch is owned, so ReleaseTouchId may receive -1.
             F2UUIManager.Instance.ReleaseTouchId(_touchId);
-            _touchId = -1;
+            _touchId = F2UScreenInput.NONE_TOUCH_ID;
         }
     }
 
@@ -337,8 +337,7 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
     {
         Vector3 position = F2UUIUtils.GetWorldTouchPosition(touchId);
         // Requires a hit area; a component without one fails here.
-        bool value = _hitArea.HitTest(position);
-        return value && (!checkForTopComponent || F2UUIManager.Instance.IsTopComponent(this, position));
+        return _hitArea.HitTest(position) && (!checkForTopComponent || F2UUIManager.Instance.IsTopComponent(this, position));
     }
 
     public virtual bool IsHitAreaPressed(bool checkForTopComponent)
@@ -351,7 +350,7 @@ public class F2UUIComponent : F2UScript, IF2UPausable, IF2UUISelectable
                 // makes IsActive true from then on.
                 int touchId = F2UUIManager.Instance.FindAvailablePressedTouchId(this, checkForTopComponent);
             
-                if (touchId != -1)
+                if (touchId != F2UScreenInput.NONE_TOUCH_ID)
                 {
                     _touchId = touchId;
                     return true;

@@ -17,7 +17,7 @@ public class F2UUIHyperlinkButtonState : F2UFSMState
 	public virtual bool GoToPressedState()
 	{
 		// Presses need the button activatable; the text counts as the hit area.
-		return _hyperlinkButton.IsActivatable && (IsShorcutPressed() || IsControllerSelectButtonPressed() || IsTextPressed());
+		return _hyperlinkButton.IsActivatable && (IsShortcutPressed() || IsControllerSelectButtonPressed() || IsTextPressed());
 	}
 
 	protected bool IsControllerSelectButtonPressed()
@@ -30,7 +30,7 @@ public class F2UUIHyperlinkButtonState : F2UFSMState
 		return F2UUIUtils.IsScreenTouchPressed() && _hyperlinkButton.Text.HitTest(F2UUIUtils.GetWorldTouchPosition());
 	}
 
-	protected bool IsShorcutPressed()
+	protected bool IsShortcutPressed()
 	{
 		return Input.GetKey(_hyperlinkButton.ShortCut);
 	}
@@ -38,7 +38,7 @@ public class F2UUIHyperlinkButtonState : F2UFSMState
 	public virtual bool GoToIdleState()
 	{
 		// Idle only when no shortcut, controller Enter or text press is held.
-		return !IsShorcutPressed() && !IsControllerSelectButtonPressed() && !IsTextPressed();
+		return !IsShortcutPressed() && !IsControllerSelectButtonPressed() && !IsTextPressed();
 	}
 	
 	public virtual bool GoToDisabledState()
