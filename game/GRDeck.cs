@@ -34,9 +34,9 @@ public class GRDeck : MonoBehaviour
   /// </summary>
   public void InitializeDeck()
   {
-    _cards = new List<GRCard>(52);
+    _cards = new List<GRCard>(GRDeckData.DECK_SIZE);
       
-    for (int i = 0; i < 52; i++)
+    for (int i = 0; i < GRDeckData.DECK_SIZE; i++)
     {
       GRCard card = FPLObjectPoolManager.Instance.GetObjectFromPool<GRCard>();
       _cards.Add(card);
@@ -69,9 +69,9 @@ public class GRDeck : MonoBehaviour
       // Each card sits slightly left, up and nearer the camera than the one before, so the last
       // card drawn by GetTopCard is the visible top. After 52 cards the stack has moved 0.78 along
       // Z.
-      positionX -= 0.001f;
+      positionX -= GRConstants.OFFSET_DECK_DISTANCE;
       positionZ -= 0.015f;
-      positionY += 0.001f;
+      positionY += GRConstants.OFFSET_DECK_DISTANCE;
 
       // Only the top card takes the tap handler, and only when one is set.
       if (i + 1 == _cards.Count && onLastCardTapped != null)
@@ -94,7 +94,7 @@ public class GRDeck : MonoBehaviour
     GRCard card = null;
 
     // Twenty cards, ten for each of the two seats, dealt alternately.
-    for (int i = 0; i < 20; i++)
+    for (int i = 0; i < GinRummyLogic.INITIAL_DEAL_CARDS; i++)
     {
       // Waiting for animation to finish as we may be in pause mode
       while (F2UAnimationManager.Instance.IsPaused)

@@ -15,9 +15,9 @@ public class GRDeckData {
 		_cards = new List<GRCardData>( DECK_SIZE );
 		_cardsCopy = new List<GRCardData>( DECK_SIZE );
 		// Suit values 1 to 4 and rank values 1 to 13 skip the None and Count entries.
-		for( int i = 1 ; i < 5 ; ++i ) {
+		for( int i = 1 ; i < (int)GRCardData.CardSuit.Count ; ++i ) {
 			GRCardData.CardSuit suit = (GRCardData.CardSuit)i;
-			for( int j = 1 ; j < 14 ; ++j ) {
+			for( int j = 1 ; j < (int)GRCardData.CardRank.Count ; ++j ) {
 				GRCardData.CardRank rank = (GRCardData.CardRank)j;
 				GRCardData card = new GRCardData( suit, rank );
 				_cards.Add( card );

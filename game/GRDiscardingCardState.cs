@@ -91,7 +91,7 @@ public class GRDiscardingCardState : F2UFSMState
 			default:
 				// The hand ends in a tie when only two cards remain in the deck. The turn passes
 				// to the next seat only when play continues to drawing.
-				if (GinRummyLogic.Instance.deck.Cards.Count == 2)
+				if (GinRummyLogic.Instance.deck.Cards.Count == GRConstants.STOCK_PILE_TIE_MIN_CARDS)
 				{
 					GinRummyLogic.Instance.currentSeat.player.seat.Data.discardResult = GinRummyLogic.Result.Tie;
 					_gotoEndOfHandState = true;

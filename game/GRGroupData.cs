@@ -50,7 +50,7 @@ public class GRGroupData : GRMeldData {
 	
 	public override void AddCard( GRCardData card ) {
 		// A rank of 0 means None; the first card added fixes the set's rank.
-		if( _rank == 0 ) {
+		if( _rank == GRCardData.CardRank.None ) {
 			_rank = card.Rank;
 		}
 		

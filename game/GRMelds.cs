@@ -41,10 +41,10 @@ public class GRMelds : MonoBehaviour
     int cardsCount = GetMeldsCardsCount();
     // Spacing shrinks as the number of cards grows: 0.064 up to 11 cards, 0.05 for 12 to 14, and
     // 0.04 above 14. The count includes cards of melds that are not completed.
-    float inBetweenCardsOffset = cardsCount > 11 ? 0.05f : 0.064f;
+    float inBetweenCardsOffset = cardsCount > 11 ? GRConstants.MELDS_SYMBOLS_X_DISTANCE_COMPRESSED : GRConstants.MELDS_SYMBOLS_X_DISTANCE;
     if (cardsCount > 14)
     {
-      inBetweenCardsOffset = 0.04f;
+      inBetweenCardsOffset = GRConstants.MELDS_SYMBOLS_X_DISTANCE_VERY_COMPRESSED;
     }
 
     for (int i = 0; i < _melds.Count; i++)

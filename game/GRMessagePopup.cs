@@ -11,7 +11,7 @@ public class GRMessagePopup : F2UUIAnimatedPopup
 
 	private F2UUIBaseButton _acceptButton;
 
-	private F2UText _tittleText;
+	private F2UText _titleText;
 
 	private F2UText _messageText;
 
@@ -23,11 +23,11 @@ public class GRMessagePopup : F2UUIAnimatedPopup
 		// null checks.
 		_cancelButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/cancel_button", transform);
 		_acceptButton = F2UUIUtils.Find<F2UUIBaseButton>("popup/accept_button", transform);
-		_tittleText = F2UUIUtils.Find<F2UText>("popup/confirmation_title", transform);
+		_titleText = F2UUIUtils.Find<F2UText>("popup/confirmation_title", transform);
 		_messageText = F2UUIUtils.Find<F2UText>("popup/confirmation_text", transform);
 	}
 
-	public void UpdatePopup(Action<F2UUIBaseButton> onAcceptButtonClick, Action<F2UUIBaseButton> onCloseButtonClick, string acceptText, string closeText, string tittleText, string messageText)
+	public void UpdatePopup(Action<F2UUIBaseButton> onAcceptButtonClick, Action<F2UUIBaseButton> onCloseButtonClick, string acceptText, string closeText, string titleText, string messageText)
 	{
 		// Assigning the handlers replaces any callbacks from an earlier use of the popup instead
 		// of adding to them.
@@ -37,7 +37,7 @@ public class GRMessagePopup : F2UUIAnimatedPopup
 		_acceptButton.Text.Text = acceptText;
 		_cancelButton.Text.Text = closeText;
 
-		_tittleText.Text = tittleText;
+		_titleText.Text = titleText;
 		_messageText.Text = messageText;
 	}
 }

@@ -133,7 +133,7 @@ public class GRPlayer : GRBasePlayer
         }
 
         // Dragging ends on every tap, including a denied one.
-        DeassingCardsHoldEvents();
+        DeassignCardsHoldEvents();
     }
 
     private void DenyDiscard(GRCard card)
@@ -186,7 +186,7 @@ public class GRPlayer : GRBasePlayer
 
         // Sorting fixes the order in which deadwood is tried against the melds.
         seat.Data.allDeadWood.Sort();
-        GRSeat oponentSeat = seat.Data.nextSeat.player.seat;
+        GRSeat opponentSeat = seat.Data.nextSeat.player.seat;
 
         for(int pass = 0; pass < LayoffPasses; pass++)
         {
@@ -196,9 +196,9 @@ public class GRPlayer : GRBasePlayer
             {
                 GRCardData card = seat.Data.allDeadWood.Cards[i];
 
-                for(int j = 0; j < oponentSeat.Data.melds.Count; j++)
+                for(int j = 0; j < opponentSeat.Data.melds.Count; j++)
                 {
-                    GRMeldData meldData = oponentSeat.Data.melds[j];
+                    GRMeldData meldData = opponentSeat.Data.melds[j];
                     if(!meldData.IsCompleted || !meldData.IsValidToAdd(card, true))
                     {
                         continue;
@@ -215,7 +215,7 @@ public class GRPlayer : GRBasePlayer
                     seat.Data.UpdateMeldsAndDeadwood();
                     seat.cards.Remove(layoffCard);
                     seat.ShowMeldsAndDeadwoodCards(false, false, null);
-                    oponentSeat.Data.cardsPile.AddCard(card, true);
+                    opponentSeat.Data.cardsPile.AddCard(card, true);
 
                     System.Action<GRCard> onCardLaidOff = null;
                     if(isLastLayoff)
@@ -229,7 +229,7 @@ public class GRPlayer : GRBasePlayer
                             }
                         };
                     }
-                    oponentSeat.AddLayoffCardToMeld(layoffCard, meldData, onCardLaidOff);
+                    opponentSeat.AddLayoffCardToMeld(layoffCard, meldData, onCardLaidOff);
 
                     // The hand changed above: the card is laid off on this one meld, and the next
                     // deadwood card now sits at index i.
@@ -272,7 +272,7 @@ public class GRPlayer : GRBasePlayer
         }
     }
 
-    private void DeassingCardsHoldEvents()
+    private void DeassignCardsHoldEvents()
     {
         foreach(GRCard card in seat.cards)
         {

@@ -440,12 +440,12 @@ public class GRPopupsController : MonoBehaviour
         }
     }
 
-    public void ShowGameCloseAlertPopup(Action<F2UUIBaseButton> onAccepButtonClick)
+    public void ShowGameCloseAlertPopup(Action<F2UUIBaseButton> onAcceptButtonClick)
     {
         F2USoundManager.Instance.PlaySFX("GR/sounds/sfx/tap");
 
-        landscapeMessagePopup.UpdatePopup(onAccepButtonClick, OnMessagePopupCloseButtonClick, "YES", "NO", "EXIT", "ARE YOU SURE TO QUIT THE GAME?");
-        portraitMessagePopup.UpdatePopup(onAccepButtonClick, OnMessagePopupCloseButtonClick, "YES", "NO", "EXIT", "ARE YOU SURE TO QUIT THE GAME?");
+        landscapeMessagePopup.UpdatePopup(onAcceptButtonClick, OnMessagePopupCloseButtonClick, "YES", "NO", "EXIT", "ARE YOU SURE TO QUIT THE GAME?");
+        portraitMessagePopup.UpdatePopup(onAcceptButtonClick, OnMessagePopupCloseButtonClick, "YES", "NO", "EXIT", "ARE YOU SURE TO QUIT THE GAME?");
         if (GRScreenLayoutController.Instance.IsScreenLandscape())
         {
             landscapeMessagePopup.Show();

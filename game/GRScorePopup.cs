@@ -169,11 +169,11 @@ public class GRScorePopup : MonoBehaviour {
 		int botRT = botSeat.GetTotalRoundsPoints();
 		
 		int playerCLB = playerSeat.GetTotalLineBonusPoints();
-		int playerGB = playerRT >= 100 ? 100 : 0;
+		int playerGB = playerRT >= GRConstants.MIN_WINNER_POINTS ? GRConstants.GAME_BONUS : 0;
 		int playerGT = playerRT + playerCLB + playerGB;
 		
 		int botCLB = botSeat.GetTotalLineBonusPoints();
-		int botGB = botRT >= 100 ? 100 : 0;
+		int botGB = botRT >= GRConstants.MIN_WINNER_POINTS ? GRConstants.GAME_BONUS : 0;
 		int botGT = botRT + botCLB + botGB;
 		
 		_playerLineBonusText.Text = playerCLB.ToString();

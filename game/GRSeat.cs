@@ -670,7 +670,7 @@ public class GRSeat : MonoBehaviour
 	public void AdjustFixedPosition(GRCard card)
 	{
 		var leftSideCard = GetLeftSideCard(card);
-		var rightSideCard = GetRigthSideCard(card);
+		var rightSideCard = GetRightSideCard(card);
 		
 		if (leftSideCard != null)
 		{
@@ -763,7 +763,7 @@ public class GRSeat : MonoBehaviour
 		return Vector3.zero;
 	}
 	
-	GRCard GetRigthSideCard(GRCard card)
+	GRCard GetRightSideCard(GRCard card)
 	{
 		var sortedCards = cards.OrderBy( c => { return c.transform.localPosition.x; }).ToList();
 		for (int i = 0; i < sortedCards.Count; i++)
@@ -809,7 +809,7 @@ public class GRSeat : MonoBehaviour
 		AdjustPositions(null, true);
 		
 		var leftSideCard = GetLeftSideCard(card);
-		var rightSideCard = GetRigthSideCard(card);
+		var rightSideCard = GetRightSideCard(card);
 		
 		if (leftSideCard != null)
 		{

@@ -17,9 +17,6 @@ public class GRSeatData
 		singleDeadWood = new GRDeadwoodData();
 		melds = new List<GRMeldData>();
 		partialMelds = new List<GRMeldData>();
-		// This replaces the pile created above, so the new pile is given its seat as well.
-		cardsPile = new GRCardsPileData();
-		cardsPile.seat = this;
 	}
 
 	public void Reset()
@@ -375,15 +372,15 @@ public class GRSeatData
 
 	private void AddGroups(List<GRGroupData> groups, List<GRGroupData> listOfGroups)
 	{
-		groups.ForEach(sequence =>
+		groups.ForEach(group =>
 		{
-			listOfGroups.Add(sequence);
+			listOfGroups.Add(group);
 		});
 	}
 
 	private List<GRGroupData> GetGroups(List<GRCardData> cards, bool complete = true)
 	{
-		List<GRGroupData> group = new List<GRGroupData>();
+		List<GRGroupData> groups = new List<GRGroupData>();
 
 		for (int j = 0; j < cards.Count; j++)
 		{
@@ -408,14 +405,14 @@ public class GRSeatData
 			// GRGroupData defines them.
 			if( complete && initGroup.IsCompleted || !complete && initGroup.IsPartial)
 			{
-				if( !ContainsGroup(group, initGroup) )
+				if( !ContainsGroup(groups, initGroup) )
 				{
-					group.Add(initGroup);
+					groups.Add(initGroup);
 				}
 			}
 		}
 
-		return group;
+		return groups;
 	}
 
 	private bool ContainsGroup(List<GRGroupData> groups, GRMeldData group)
@@ -433,13 +430,13 @@ public class GRSeatData
 		return false;
 	}
 
-	private bool ContainsSequence(List<GRSequenceData> sequences, GRMeldData group)
+	private bool ContainsSequence(List<GRSequenceData> sequences, GRMeldData sequence)
 	{
 		for (int i = 0; i < sequences.Count; i++)
 		{
 			GRSequenceData containsSequence = sequences[i];
 
-			if (containsSequence.IsSameOf(group))
+			if (containsSequence.IsSameOf(sequence))
 			{
 				return true;
 			}
@@ -499,7 +496,7 @@ public class GRSeatData
 			{
 				// Every round won adds a flat 25-point line bonus, in addition to that round's
 				// stored total.
-				total += 25;
+				total += GRConstants.LINE_BONUS;
 			}
 		}
 

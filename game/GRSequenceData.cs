@@ -221,7 +221,7 @@ public class GRSequenceData : GRMeldData
 			{
 				highestCard = containsCard;
 			}
-			else if ((int)containsCard.Rank > (int)highestCard.Rank)
+			else if (containsCard.Rank > highestCard.Rank)
 			{
 				highestCard = containsCard;
 			}

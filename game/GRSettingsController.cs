@@ -169,16 +169,16 @@ public class GRSettingsController : MonoBehaviour {
         _landscapeNotificationsCheckbox.IsChecked = IsPushDisabled();
         _portraitNotificationsCheckbox.IsChecked = IsPushDisabled();
 
-        InitializateSoundSetting();
+        InitializeSoundSetting();
     }
     #endregion
 
     #region Private methods
 
     /// <summary>
-    /// Initializates the sound setting.
+    /// Initializes the sound setting.
     /// </summary>
-    private void InitializateSoundSetting() {
+    private void InitializeSoundSetting() {
         // Stored 0 or a missing key means sound on; any other value means muted, and the checkbox
         // is checked when muted.
         int settingValue = PlayerPrefs.GetInt(SOUND_SETTING_KEY, 0);
@@ -209,7 +209,7 @@ public class GRSettingsController : MonoBehaviour {
         }
 
         // The mute state is toggled from the stored value rather than from the checkbox, so the
-        // two must start out in agreement, which InitializateSoundSetting ensures.
+        // two must start out in agreement, which InitializeSoundSetting ensures.
         int settingValue = PlayerPrefs.GetInt(SOUND_SETTING_KEY, 0);
         if (settingValue == 0) {
             F2USoundManager.Instance.IsMuted = true;

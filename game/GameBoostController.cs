@@ -14,11 +14,11 @@ public class GameBoostController : MonoBehaviour
 
     void AppVersionError(bool fromNetwork, int resultCode)
     {
-        var r = System.Environment.NewLine + "The AppVersionError event occurred with the following data:";
-        r += "\tfromNetwork: " + fromNetwork;
+        var message = System.Environment.NewLine + "The AppVersionError event occurred with the following data:";
+        message += "\tfromNetwork: " + fromNetwork;
         string strError = System.Enum.GetName(typeof(GameBoostPluginCSharp.ResultCode), resultCode) ?? "no corresponding GameBoostPlugin.ResultCode";
-        r += "\tresultCode: " + resultCode + " (" + strError + ")";
-        Debug.Log(r);
+        message += "\tresultCode: " + resultCode + " (" + strError + ")";
+        Debug.Log(message);
     }
 
     void AppVersionFound(bool fromNetwork, string installedVersion, string bestVersion, 
@@ -51,13 +51,13 @@ public class GameBoostController : MonoBehaviour
 
     void ParseAdsFrequencySecureConfig(bool fromNetwork, Dictionary<string, string> values)
     {
-        string t;
-        if (!values.TryGetValue(SECURE_CONFIG_ADS_KEY, out t))
+        string adsConfigJson;
+        if (!values.TryGetValue(SECURE_CONFIG_ADS_KEY, out adsConfigJson))
         {
             return;
         }
-        JSONReader tmp = new JSONReader(t);
-        AdManager.Instance.AdsCooldownSeconds = tmp.GetInt(ADS_FREQUENCY_KEY);
+        JSONReader adsConfigReader = new JSONReader(adsConfigJson);
+        AdManager.Instance.AdsCooldownSeconds = adsConfigReader.GetInt(ADS_FREQUENCY_KEY);
     }
 
     void HandleSecureConfigErrorReceived(bool fromNetwork, int resultCode)
@@ -67,44 +67,44 @@ public class GameBoostController : MonoBehaviour
 
     void OnEnable()
     {
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.AppVersionErrorEvent += AppVersionError;
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.AppVersionFoundEvent += AppVersionFound;
+        GameBoostPlugin.Instance.CallbackHandler.AppVersionErrorEvent += AppVersionError;
+        GameBoostPlugin.Instance.CallbackHandler.AppVersionFoundEvent += AppVersionFound;
 
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.SecureConfigsFoundEvent += ParseAdsFrequencySecureConfig;
+        GameBoostPlugin.Instance.CallbackHandler.SecureConfigsFoundEvent += ParseAdsFrequencySecureConfig;
 
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.SecureConfigErrorEvent += HandleSecureConfigErrorReceived;
+        GameBoostPlugin.Instance.CallbackHandler.SecureConfigErrorEvent += HandleSecureConfigErrorReceived;
 
         string storageLocation = Application.persistentDataPath;
 #if UNITY_ANDROID
-        using (AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            using (AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                using (AndroidJavaObject extStorageFile =
+                using (AndroidJavaObject filesDir =
                        currentActivity.Call<AndroidJavaObject>("getFilesDir"))
                 {
-                    storageLocation = extStorageFile.Call<string>("getAbsolutePath");
+                    storageLocation = filesDir.Call<string>("getAbsolutePath");
                 }
             }
         }
 #endif
 
         string overrideClientKey = "YOUR_CLIENT_KEY";
-        string anId = string.Empty;
-        int stagingLevel = 0;
+        string sku = string.Empty;
+        int initFlags = 0;
 
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).BeginSession(storageLocation, overrideClientKey, anId, stagingLevel);
+        GameBoostPlugin.Instance.BeginSession(storageLocation, overrideClientKey, sku, initFlags);
     }
 
     void OnDisable()
     {
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).EndSession();
+        GameBoostPlugin.Instance.EndSession();
 
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.AppVersionFoundEvent -= AppVersionFound;
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.AppVersionErrorEvent -= AppVersionError;
+        GameBoostPlugin.Instance.CallbackHandler.AppVersionFoundEvent -= AppVersionFound;
+        GameBoostPlugin.Instance.CallbackHandler.AppVersionErrorEvent -= AppVersionError;
 
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.SecureConfigsFoundEvent -= ParseAdsFrequencySecureConfig;
+        GameBoostPlugin.Instance.CallbackHandler.SecureConfigsFoundEvent -= ParseAdsFrequencySecureConfig;
 
-        ((GameBoostPluginCSharp)GameBoostPlugin.Instance).CallbackHandler.SecureConfigErrorEvent -= HandleSecureConfigErrorReceived;
+        GameBoostPlugin.Instance.CallbackHandler.SecureConfigErrorEvent -= HandleSecureConfigErrorReceived;
     }
 }

@@ -76,7 +76,7 @@ public class GinRummyController : MonoBehaviour {
 
         // Initialization runs in Awake so the pool, deck, seats and state machine exist before any
         // Start, including Start on other objects.
-        Initializate();
+        Initialize();
     }
 
     /// <summary>
@@ -106,9 +106,9 @@ public class GinRummyController : MonoBehaviour {
     #endregion
     #region Private methods
     /// <summary>
-    /// Initializate this instance.
+    /// Initialize this instance.
     /// </summary>
-    private void Initializate() {
+    private void Initialize() {
         // The card pool is filled before the deck is initialized, and the seats are set up before
         // the state machine.
         InitializeCardsPool();
@@ -124,7 +124,7 @@ public class GinRummyController : MonoBehaviour {
     private void InitializeCardsPool() {
         F2UManagers.Instance.CreateNewManagerInstance<FPLObjectPoolManager>();
         // Exactly 52 pooled cards, one for each card in a standard deck.
-        FPLObjectPoolManager.Instance.FillFromPrefab<GRCard>(cardPrefab, 52);
+        FPLObjectPoolManager.Instance.FillFromPrefab<GRCard>(cardPrefab, GRDeckData.DECK_SIZE);
     }
 
     /// <summary>

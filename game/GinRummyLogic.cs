@@ -11,7 +11,7 @@ public class GinRummyLogic
 
 	public const int INITIAL_DEAL_CARDS = 20;
 
-	public const int END_OF_GAME_HEARTS_MAX_SCORE = 100;
+	public const int END_OF_GAME_MAX_SCORE = 100;
 
 	public enum Result
 	{
@@ -76,7 +76,7 @@ public class GinRummyLogic
 
 		// Whoever won the last hand leads the next one; the first hand of a game picks a random
 		// seat.
-		currentSeat = winnerSeat != null ? winnerSeat : GetCurrentSeat();
+		currentSeat = winnerSeat != null ? winnerSeat : GetRandomSeat();
 		isHandFinished = false;
 	}
 
@@ -138,7 +138,7 @@ public class GinRummyLogic
             {
                 score = currentSeatPoints - nextSeatPoints;
                 currentSeat.AddRoundResult(GRRoundScoreData.RoundResult.None, 0, 0);
-                currentSeat.nextSeat.AddRoundResult(GRRoundScoreData.RoundResult.Undercut, score, 10);
+                currentSeat.nextSeat.AddRoundResult(GRRoundScoreData.RoundResult.Undercut, score, GRConstants.UNDERCUT_BONUS);
                 winnerSeat = currentSeat.nextSeat;
             }
             else
@@ -157,14 +157,14 @@ public class GinRummyLogic
                 case GinRummyLogic.Result.BigGin:
                     // BigGin adds 31 on top of the deadwood difference, for example 0 against 18
                     // gives 18 + 31 = 49.
-                    currentSeat.AddRoundResult(GRRoundScoreData.RoundResult.BigGin, score, 31);
+                    currentSeat.AddRoundResult(GRRoundScoreData.RoundResult.BigGin, score, GRConstants.BIG_GIN_BONUS);
                     currentSeat.nextSeat.AddRoundResult(GRRoundScoreData.RoundResult.None, 0, 0);
                     break;
                 case GinRummyLogic.Result.Gin:
                     // Gin scores all of the opponent's deadwood plus 25, ignoring the gin player's
                     // single card.
                     score = currentSeat.nextSeat.allDeadWood.GetPoints();
-                    currentSeat.AddRoundResult(GRRoundScoreData.RoundResult.Gin, score, 25);
+                    currentSeat.AddRoundResult(GRRoundScoreData.RoundResult.Gin, score, GRConstants.GIN_BONUS);
                     currentSeat.nextSeat.AddRoundResult(GRRoundScoreData.RoundResult.None, 0, 0);
                     break;
                 case GinRummyLogic.Result.Tie:
@@ -185,7 +185,7 @@ public class GinRummyLogic
 		// The game ends only when the round winner reaches 100 and the two totals are not equal.
 		if (winnerPoints != loserPoints)
 		{
-			isEndOfGame = (winnerSeat.GetTotalRoundsPoints() >= GinRummyLogic.END_OF_GAME_HEARTS_MAX_SCORE);
+			isEndOfGame = (winnerSeat.GetTotalRoundsPoints() >= GinRummyLogic.END_OF_GAME_MAX_SCORE);
 		}
 	}
 
@@ -237,7 +237,7 @@ public class GinRummyLogic
 		return titleText;
 	}
 
-    private GRSeatData GetCurrentSeat()
+    private GRSeatData GetRandomSeat()
 	{
 		int index = 0;
 
@@ -249,7 +249,6 @@ public class GinRummyLogic
 			index--;
 		}
 
-		GRSeatData seat = seats[index];
-		return seat;
+		return seats[index];
 	}
 }

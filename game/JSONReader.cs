@@ -18,8 +18,8 @@ public class JSONReader
 		Dictionary<string, string> parsedObject = new Dictionary<string, string>();
 		string pattern = @"\""([^\""]*)\""\s*(?::|,)\s*(?:\""([^\""]*)\""|([^\s,}]+))";
 		Regex r = new Regex(pattern);
-		string cleanedJSTONString = pJSONObjectString.Trim("\r\n".ToCharArray());
-		foreach (Match m in r.Matches (cleanedJSTONString)) 
+		string cleanedJSONString = pJSONObjectString.Trim("\r\n".ToCharArray());
+		foreach (Match m in r.Matches (cleanedJSONString)) 
 		{
 			parsedObject.Add(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value);
 		}
